@@ -1,0 +1,262 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI.ProceduralImage;
+using UnityEngine.UI;
+using TMPro;
+using System.IO;
+
+/// <summary>
+/// One category tile: a thumbnail cached under persistentDataPath, a title, an optional gift cover
+/// and a completion mark.
+/// </summary>
+public class CategoryItem : MonoBehaviour
+{
+    public ProceduralImage imageStatus;
+    public TMP_Text title;
+    public bool isUsingPresentImage;
+    public List<Sprite> spriteStatusLearnedOrNot;
+    public GameObject giftAnim;
+    public ProceduralImage thumb;
+    public int categoryId = -1;
+    public string categoryTypeName = "";
+    public int id = -1;
+    public string itemName = "";
+    public string urlImg = "";
+    public int duration = -1;
+    public bool isItemInAPIList = true;
+    public int ctgType = -1;
+    public int ctgStatus = -1;
+
+    public void FillData()
+    {
+        if (isUsingPresentImage)
+        {
+            LoadPresentImage();
+        }
+
+        // Runs only when urlImg is non-empty and id is set, both checked inside.
+        StartDownloadResources(urlImg);
+
+        // Must run before the ctgStatus check below, because it can set ctgStatus to 1 from the
+        // local completed-step list.
+        CheckAndCompareWithLocalPointItem();
+
+        if (ctgStatus == 1)
+        {
+            ChangeSpriteStatus();
+        }
+
+        if (title != null && !string.IsNullOrEmpty(itemName))
+        {
+            title.text = itemName;
+        }
+    }
+
+    private void StartDownloadResources(string urlPart)
+    {
+        if (!string.IsNullOrEmpty(urlPart) && id != -1)
+        {
+            string url = LocalPathUtils.domain + urlPart;
+            // The cache path mirrors the URL path; for .png and .jpg files the item id is added to
+            // the name so that items sharing an image URL get separate files.
+            string localPath = Application.persistentDataPath + urlPart;
+            string localFileName = CheckAndSetFileName(urlPart);
+            if (!string.IsNullOrEmpty(localFileName))
+            {
+                localPath = Application.persistentDataPath + localFileName;
+            }
+
+            if (!File.Exists(localPath))
+            {
+                StartCoroutine(SaveResourceFile(url, localPath));
+            }
+            else
+            {
+                LoadImageLocal(localPath);
+            }
+        }
+    }
+
+    private IEnumerator SaveResourceFile(string url, string localPath)
+    {
+        using (UnityWebRequest www = UnityWebRequest.Get(url))
+        {
+            www.disposeDownloadHandlerOnDispose = true;
+            // The body is written straight to localPath, and the image is loaded from that file
+            // only on success.
+            www.downloadHandler = new DownloadHandlerFile(localPath);
+            yield return www.SendWebRequest();
+            if (!www.isNetworkError && !www.isHttpError && www.isDone)
+            {
+                LoadImageLocal(localPath);
+            }
+        }
+    }
+
+    private void LoadImageLocal(string localPath)
+    {
+        Texture2D texture = new Texture2D(1, 1);
+        texture.LoadImage(File.ReadAllBytes(localPath));
+        Sprite sprite = texture.ToSprite();
+        thumb.sprite = sprite;
+    }
+
+    private void LoadPresentImage()
+    {
+        if (isUsingPresentImage)
+        {
+            // Color takes 0 to 1 channels, so 255 is clamped to white; alpha 0 hides the tile
+            // image behind the gift.
+            GetComponent<Image>().color = new Color(255, 255, 255, 0);
+            if (ctgType == (int) CTG_CATEGORIES_TYPE.VIDEO ||
+                ctgType == (int) CTG_CATEGORIES_TYPE.STORY)
+            {
+                if (title != null)
+                {
+                    title.transform.parent.gameObject.SetActive(false);
+                }
+            }
+        }
+
+        Instantiate(giftAnim, transform);
+    }
+
+    private string GetDurationString(int time)
+    {
+        int numberOfMinutes = time / 60;
+        int numberOfSeconds = time % 60;
+
+        string durationTime;
+        if (numberOfMinutes < 10)
+        {
+            durationTime = "0" + numberOfMinutes;
+        }
+        else
+        {
+            durationTime = numberOfMinutes.ToString();
+        }
+
+        string durationSeconds;
+        if (numberOfSeconds < 10)
+        {
+            durationSeconds = "0" + numberOfSeconds;
+        }
+        else
+        {
+            durationSeconds = numberOfSeconds.ToString();
+        }
+
+        return durationTime + ":" + durationSeconds;
+    }
+
+    public void OnClickItemButton()
+    {
+        // Stored as the selected video id for every tile type, including stories and gift-covered
+        // tiles.
+        DataManager.Instance.babilalaCategoryConfig.idVideoSelected = this.id;
+
+        if (isUsingPresentImage)
+        {
+            isUsingPresentImage = false;
+            StartCoroutine(ShowGiftAnimAndDestroyIt());
+        }
+        else if (ctgType == (int) CTG_CATEGORIES_TYPE.VIDEO ||
+                 ctgType == (int) CTG_CATEGORIES_TYPE.STORY)
+        {
+            if (ctgType == (int) CTG_CATEGORIES_TYPE.VIDEO)
+            {
+                UsingFirebaseAnalytic.instance.BabilalaCategoryPlayVideo();
+            }
+            else
+            {
+                UsingFirebaseAnalytic.instance.BabilalaCategoryPlayStory();
+            }
+            ((LoadCategoryItem)GameObject.FindObjectOfType(typeof(LoadCategoryItem))).LoadItem(id);
+        }
+    }
+
+    public void OnClickShowFullDetailBtn()
+    {   
+        switch (ctgType) {
+            case (int)CTG_CATEGORIES_TYPE.VIDEO:
+                UsingFirebaseAnalytic.instance.BabilalaCategoryVideoList();
+                break;
+            case (int)CTG_CATEGORIES_TYPE.STORY:
+                UsingFirebaseAnalytic.instance.BabilalaCategoryStoryList();
+                break;
+            case (int)CTG_CATEGORIES_TYPE.TOPICS:
+                UsingFirebaseAnalytic.instance.BabilalaCategoryTopicList();
+                break;
+        }
+        GetComponentInParent<CategoryManager>().StartCallAPIDetail(categoryId, ctgType, categoryTypeName);
+    }
+
+    private string CheckAndSetFileName(string path)
+    {
+        if (path.EndsWith(".png"))
+        {
+            // Cuts 5 characters although the extension has only 4, so one character before the dot
+            // is also removed; for example "a/img1.png" with id 7 becomes "a/img7.png".
+            return (path.Substring(0, path.Length - 5) + id.ToString() + ".png");
+        }
+        else if (path.EndsWith(".jpg"))
+        {
+            return (path.Substring(0, path.Length - 5) + id.ToString() + ".jpg");
+        }
+        return "";
+    }
+
+    private IEnumerator ShowGiftAnimAndDestroyIt()
+    {
+        Animator giftAnimator = GetComponentInChildren<Animator>();
+        if (giftAnimator != null)
+        {
+            GetComponent<Button>().interactable = false;
+            giftAnimator.SetBool("isOpen", true);
+            // The gift is destroyed after 2.6 s, while the tile is shown again after 1.6 s.
+            Destroy(giftAnimator.gameObject, 2.6f);
+
+            yield return new WaitForSeconds(1.6f);
+
+            GetComponent<Image>().color = new Color(255, 255, 255, 1);
+            if (ctgType == (int) CTG_CATEGORIES_TYPE.VIDEO ||
+                ctgType == (int) CTG_CATEGORIES_TYPE.STORY)
+            {
+                if (title != null)
+                {
+                    title.transform.parent.gameObject.SetActive(true);
+                }
+            }
+
+            GetComponent<Button>().interactable = true;
+        }
+    }
+
+    private void CheckAndCompareWithLocalPointItem()
+    {
+        if (ctgStatus == 1)
+        {
+            return;
+        }
+
+        // A locally recorded completion marks the tile as learned even when the server's status
+        // says otherwise.
+        if (id != -1 && CategoryPointData.idStepCompleted.Exists(x => x == id))
+        {
+            ctgStatus = 1;
+        }
+    }
+
+    public void ChangeSpriteStatus()
+    {
+        // Assumes the list has at least two entries; index 1 is the learned sprite.
+        if (imageStatus != null && spriteStatusLearnedOrNot[1] != null)
+        {
+            imageStatus.sprite = spriteStatusLearnedOrNot[1];
+        }
+    }
+}
