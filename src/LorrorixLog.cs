@@ -1,6 +1,5 @@
 using UnityEngine;
 #if !UNITY_ANDROID
-using NativeShareNamespace;
 #endif
 
 public class LorrorixLog

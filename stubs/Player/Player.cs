@@ -99,13 +99,13 @@ namespace UnityStub
                 }
         }
 
-        /// <summary>The object and its descendants whose own active flag is on.</summary>
-        static IEnumerable<GameObject> Hierarchy(GameObject go, bool includeInactive)
+        /// <summary>The object and those of its descendants whose own active flag is on.</summary>
+        static IEnumerable<GameObject> Hierarchy(GameObject go, bool includeInactive, bool root = true)
         {
-            if (!includeInactive && !go.active) yield break;
+            if (!includeInactive && !root && !go.active) yield break;
             yield return go;
             foreach (var ch in go.transform.children.ToArray())
-                foreach (var g in Hierarchy(ch.gameObject, includeInactive)) yield return g;
+                foreach (var g in Hierarchy(ch.gameObject, includeInactive, false)) yield return g;
         }
 
         internal static void EnabledChanged(Behaviour b, bool value) => Messages.Call(b, value ? "OnEnable" : "OnDisable");

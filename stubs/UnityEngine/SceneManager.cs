@@ -40,7 +40,11 @@ namespace UnityEngine.SceneManagement
         public static event Action<Scene, Scene> activeSceneChanged;
 
         /// <summary>Registers the builder of a scene (the start does this).</summary>
-        public static void Register(string name, Action build) => builders.Add((name, build));
+        public static void Register(string name, Action build)
+        {
+            builders.RemoveAll(b => b.name == name);
+            builders.Add((name, build));
+        }
         internal static int IndexOf(string name) => builders.FindIndex(b => b.name == name);
         public static int sceneCount => loaded.Count;
         public static int sceneCountInBuildSettings => builders.Count;
