@@ -34,6 +34,8 @@ namespace UnityStub
         /// <summary>Called every frame after Update and the coroutines (tweens, timers).</summary>
         public static event Action OnUpdate;
         public static bool QuitRequested;
+        /// <summary>Counts the resets, so that libraries hooked on OnUpdate know to hook again.</summary>
+        public static int Generation { get; private set; }
 
         class InvokeEntry { public MonoBehaviour owner; public string method; public double at; public float repeat; }
 
@@ -307,6 +309,7 @@ namespace UnityStub
             foreach (var r in roots.ToArray()) DestroyNow(r);
             all.Clear(); roots.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear();
             OnUpdate = null;
+            Generation++;
             QuitRequested = false;
             context.Drain();
             SceneManager.ResetScenes();

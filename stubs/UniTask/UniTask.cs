@@ -19,18 +19,21 @@ namespace UnityStub
     /// <summary>Keeps the library stand-ins subscribed to Player.OnUpdate, which Player.Reset clears.</summary>
     internal static class LibraryFrameHook
     {
-        static readonly FieldInfo field = typeof(Player).GetField("OnUpdate", BindingFlags.Static | BindingFlags.NonPublic);
+        static readonly Dictionary<Action, int> hooked = new Dictionary<Action, int>();
 
         /// <summary>Subscribes tick when it is not subscribed. False when a Reset dropped it since the
         /// caller last subscribed: state kept from before the Reset should then be cleared.</summary>
         internal static bool Ensure(Action tick, ref bool subscribed)
         {
-            if (field == null) { Player.OnUpdate -= tick; Player.OnUpdate += tick; subscribed = true; return true; }
-            if (field.GetValue(null) is Action current && Array.IndexOf(current.GetInvocationList(), tick) >= 0) return true;
-            bool dropped = subscribed;
-            Player.OnUpdate += tick;
-            subscribed = true;
-            return !dropped;
+            lock (hooked)
+            {
+                if (subscribed && hooked.TryGetValue(tick, out var g) && g == Player.Generation) return true;
+                bool dropped = subscribed;
+                Player.OnUpdate += tick;
+                hooked[tick] = Player.Generation;
+                subscribed = true;
+                return !dropped;
+            }
         }
     }
 }
