@@ -123,7 +123,7 @@ namespace UnityStub
 
         static void Drag(GameObject go, float dx, float dy)
         {
-            var start = (Vector2)RectTransformUtility.WorldToScreenPoint(null, go.transform.position);
+            var start = UIInput.ScreenPosition(go);
             InputState.SetMouse(start);
             InputState.MouseDown();
             Say(UIInput.Press(go, release: false));
@@ -214,7 +214,7 @@ namespace UnityStub
             {
                 case null: return "null";
                 case string s: return "\"" + s + "\"";
-                case Object uo: return uo == null ? "null (destroyed)" : uo.name + " (" + uo.GetType().Name + ")";
+                case Object uo: return uo == null ? "null (destroyed)" : uo.name + " (" + uo.GetType().Name + " #" + uo.GetInstanceID() + ")";
                 case bool b: return b ? "true" : "false";
                 case IFormattable f: return f.ToString(null, System.Globalization.CultureInfo.InvariantCulture);
                 case IEnumerable e: return "[" + string.Join(", ", e.Cast<object>().Select(Show)) + "]";
@@ -280,6 +280,13 @@ namespace UnityStub
         }
 
         /// <summary>What each stand-in adds to a tree line (texts, sprites, states).</summary>
-        public static readonly List<Func<GameObject, string>> Describe = new List<Func<GameObject, string>>();
+        public static readonly List<Func<GameObject, string>> Describe = new List<Func<GameObject, string>>
+        {
+            go => go.GetComponent<UnityEngine.UI.Image>() is UnityEngine.UI.Image i ? "sprite=" + (i.sprite == null ? "none" : i.sprite.name + " " + i.sprite.rect.width + "x" + i.sprite.rect.height) + (i.enabled ? "" : " (disabled)") : null,
+            go => go.GetComponent<UnityEngine.UI.Text>() is UnityEngine.UI.Text t ? "text=\"" + t.text + "\"" : null,
+            go => go.GetComponent<TMPro.TMP_Text>() is TMPro.TMP_Text t ? "text=\"" + t.text + "\"" : null,
+            go => go.GetComponent<UnityEngine.UI.Selectable>() is UnityEngine.UI.Selectable s && !s.interactable ? "(not interactable)" : null,
+            go => go.GetComponent<AudioSource>() is AudioSource a && a.isPlaying ? "playing=" + a.clip?.name : null,
+        };
     }
 }

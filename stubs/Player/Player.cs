@@ -285,7 +285,9 @@ namespace UnityStub
         /// <summary>Runs an action on the frame thread at the next frame.</summary>
         public static void Post(Action a) => context.Post(_ => a(), null);
 
-        /// <summary>Runs frames until the condition holds or the (game) seconds pass; true if it held.</summary>
+        /// <summary>Runs frames until the condition holds or the (game) seconds pass; true if it held.
+        /// With time stepped fast, it also waits a tenth of them (plus one) on the wall clock, for
+        /// what runs outside the frames (HTTP).</summary>
         public static bool RunUntil(Func<bool> condition, float seconds)
         {
             EnsureContext();
@@ -299,7 +301,17 @@ namespace UnityStub
             }
             return true;
         }
-        public static void Wait(float seconds) => RunUntil(() => false, seconds);
+        /// <summary>Runs frames for the (game) seconds.</summary>
+        public static void Wait(float seconds)
+        {
+            EnsureContext();
+            double end = Time.timeAsDouble + seconds;
+            while (Time.timeAsDouble < end - 1e-6)
+            {
+                Frame();
+                Thread.Sleep(Realtime ? 15 : 1);
+            }
+        }
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
         /// <summary>Destroys every object and clears the player's state (between tests).</summary>

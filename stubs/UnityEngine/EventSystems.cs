@@ -42,7 +42,7 @@ namespace UnityEngine.EventSystems
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
         {
-            if (alreadySelecting) throw new Exception("Attempting to select " + selected + " while already selecting an object.");
+            if (alreadySelecting) { Debug.LogError("Attempting to select " + selected + " while already selecting an object."); return; }
             alreadySelecting = true;
             try
             {

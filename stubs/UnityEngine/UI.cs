@@ -31,19 +31,14 @@ namespace UnityEngine
         public int bottom { get => m_Bottom; set => m_Bottom = value; }
         public int horizontal => m_Left + m_Right;
         public int vertical => m_Top + m_Bottom;
-        public Rect Add(Rect rect) => new Rect(rect.x - left, rect.y - bottom, rect.width + horizontal, rect.height + vertical);
-        public Rect Remove(Rect rect) => new Rect(rect.x + left, rect.y + bottom, rect.width - horizontal, rect.height - vertical);
-        public override string ToString() => $"RectOffset (l:{left} r:{right} t:{top} b:{bottom})";
     }
 
     public class Font : Object
     {
         public Font() { }
         public Font(string name) { this.name = name; }
-        public bool dynamic => true;
         public int fontSize { get; set; } = 16;
         public static Font CreateDynamicFontFromOSFont(string fontname, int size) => new Font(fontname) { fontSize = size };
-        public static string[] GetOSInstalledFontNames() => new[] { "Arial" };
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -314,10 +309,8 @@ namespace UnityEngine.UI
         public static Material defaultGraphicMaterial => defaultMat ??= new Material(Shader.Find("UI/Default")) { name = "Default UI Material" };
         public virtual Color color { get => col; set => col = value; }
         public virtual bool raycastTarget { get => raycast; set => raycast = value; }
-        public Vector4 raycastPadding { get; set; }
         public virtual Material defaultMaterial => defaultGraphicMaterial;
         public virtual Material material { get => mat != null ? mat : defaultMaterial; set => mat = value; }
-        public virtual Material materialForRendering => material;
         public virtual Texture mainTexture => null;
         public RectTransform rectTransform => transform as RectTransform;
         public Canvas canvas
@@ -367,9 +360,6 @@ namespace UnityEngine.UI
     public abstract class MaskableGraphic : Graphic
     {
         public bool maskable { get; set; } = true;
-        public bool isMaskingGraphic { get; set; }
-        public virtual void RecalculateMasking() { }
-        public virtual void RecalculateClipping() { }
     }
 
     public class Image : MaskableGraphic
@@ -383,15 +373,11 @@ namespace UnityEngine.UI
         public Sprite overrideSprite { get => overrideSpr != null ? overrideSpr : spr; set => overrideSpr = value; }
         public Type type { get; set; }
         public bool preserveAspect { get; set; }
-        public bool fillCenter { get; set; } = true;
         public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
         public float fillAmount { get => fill; set => fill = Mathf.Clamp01(value); }
         public bool fillClockwise { get; set; } = true;
         public int fillOrigin { get; set; }
-        public bool useSpriteMesh { get; set; }
         public float pixelsPerUnitMultiplier { get; set; } = 1f;
-        public float alphaHitTestMinimumThreshold { get; set; }
-        public bool hasBorder => overrideSprite != null && overrideSprite.border.sqrMagnitude > 0f;
         public float pixelsPerUnit
         {
             get
@@ -469,11 +455,6 @@ namespace UnityEngine.UI
         };
     }
 
-    public struct SpriteState
-    {
-        public Sprite highlightedSprite, pressedSprite, selectedSprite, disabledSprite;
-    }
-
     public struct Navigation
     {
         [Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
@@ -505,7 +486,6 @@ namespace UnityEngine.UI
         public Image image { get => targetGraphic as Image; set => targetGraphic = value; }
         public Transition transition { get; set; } = Transition.ColorTint;
         public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
-        public SpriteState spriteState { get; set; }
         public Navigation navigation { get; set; } = Navigation.defaultNavigation;
 
         /// <summary>Its own flag, and no enabled CanvasGroup above it (up to one ignoring its parents) that is not interactable.</summary>
@@ -798,7 +778,6 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
     {
         public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
-        public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         Scrollbar hBar, vBar;
@@ -817,8 +796,6 @@ namespace UnityEngine.UI
         public bool inertia { get; set; } = true;
         public float decelerationRate { get; set; } = 0.135f;
         public float scrollSensitivity { get; set; } = 1f;
-        public ScrollbarVisibility horizontalScrollbarVisibility { get; set; }
-        public ScrollbarVisibility verticalScrollbarVisibility { get; set; }
         public Scrollbar horizontalScrollbar
         {
             get => hBar;
