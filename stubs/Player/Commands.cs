@@ -287,6 +287,7 @@ namespace UnityStub
             go => go.GetComponent<TMPro.TMP_Text>() is TMPro.TMP_Text t ? "text=\"" + t.text + "\"" : null,
             go => go.GetComponent<UnityEngine.UI.Selectable>() is UnityEngine.UI.Selectable s && !s.interactable ? "(not interactable)" : null,
             go => go.GetComponent<AudioSource>() is AudioSource a && a.isPlaying ? "playing=" + a.clip?.name : null,
+            go => go.transform is RectTransform r && r.anchorMin != r.anchorMax ? "anchors=" + r.anchorMin + "-" + r.anchorMax : null,
         };
     }
 }
