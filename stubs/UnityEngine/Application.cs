@@ -187,5 +187,6 @@ namespace UnityEngine
         public static int graphicsMemorySize => 1024;
         public static int processorCount => Environment.ProcessorCount;
         public static string graphicsDeviceName => "None";
+        public static string graphicsDeviceVersion => "None";
     }
 }

@@ -8,6 +8,7 @@ using UnityStub;
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
+    public enum UnloadSceneOptions { None, UnloadAllEmbeddedSceneObjects }
 
     public struct Scene
     {
@@ -97,6 +98,7 @@ namespace UnityEngine.SceneManagement
             return op;
         }
         public static AsyncOperation UnloadSceneAsync(Scene scene) => UnloadSceneAsync(scene.name);
+        public static AsyncOperation UnloadSceneAsync(string name, UnloadSceneOptions options) => UnloadSceneAsync(name);
 
         static void Unload(string name)
         {
