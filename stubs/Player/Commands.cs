@@ -191,7 +191,6 @@ namespace UnityStub
             if (Nullable.GetUnderlyingType(t) is Type u) return Parse(s, u);
             if (t == typeof(Vector2)) { var p = s.Split(','); return new Vector2(Num(p[0]), Num(p[1])); }
             if (t == typeof(Vector3)) { var p = s.Split(','); return new Vector3(Num(p[0]), Num(p[1]), p.Length > 2 ? Num(p[2]) : 0); }
-            if (s.StartsWith("{") || s.StartsWith("[")) return Newtonsoft.Json.JsonConvert.DeserializeObject(s, t);
             return Convert.ChangeType(s, t, inv);
         }
 
