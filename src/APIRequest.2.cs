@@ -155,8 +155,8 @@ public partial class APIRequest : MonoBehaviour
             }
         }
 
-        IsFinishedLevel resultReturn = new IsFinishedLevel { level = 1, idLv = 31, isFinished = false };
-        return resultReturn;
+        IsFinishedLevel resultDefault = new IsFinishedLevel { level = 1, idLv = 31, isFinished = false };
+        return resultDefault;
     }
 
     /// <summary>

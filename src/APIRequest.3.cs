@@ -1,10 +1,5 @@
-using DataProto;
 using DG.Tweening;
 using Firebase.Analytics;
-using I2.Loc;
-using MPro.Content;
-using MPro.Game;
-using MPro.GamePlay;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
@@ -14,15 +9,9 @@ using UnityEngine;
 using UnityEngine.Networking;
 using Random = UnityEngine.Random;
 using Cysharp.Threading.Tasks;
-using ServerFirebase;
-using TutoNhaBepCNTT;
-using UI;
 using UnityEngine.UI;
 using static System.String;
 using Object = UnityEngine.Object;
-using AppsFlyerSDK;
-using ModelSignalR;
-using TutoSignalR;
 using Firebase.RemoteConfig;
 using Firebase.Extensions;
 

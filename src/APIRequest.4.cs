@@ -23,11 +23,11 @@ public partial class APIRequest : MonoBehaviour
         using (UnityWebRequest webRequest =
                new UnityWebRequest(LocalPathUtils.API_GET_CONFIG, "POST"))
         {
-            // These header values are instance fields of this partial class and are set elsewhere.
-            // This method sends them exactly as they stand.
-            webRequest.SetRequestHeader("deviceid", deviceid);
-            webRequest.SetRequestHeader("gender", gender);
-            webRequest.SetRequestHeader("subtitle", subtitle);
+            // These header values come from this partial class: the device fields set in Start and
+            // the gender and subtitle helpers. This method sends them exactly as they stand.
+            webRequest.SetRequestHeader("deviceid", deviceID);
+            webRequest.SetRequestHeader("gender", GetGenderString());
+            webRequest.SetRequestHeader("subtitle", GetSubTitleValue());
             webRequest.SetRequestHeader("platformAction", platform);
             webRequest.SetRequestHeader("version", Application.version);
             webRequest.SetRequestHeader("devicetype", deviceOS);

@@ -843,9 +843,9 @@ public partial class APIRequest : MonoBehaviour
                         PlayerPrefs.SetString(DataInfo.KEY_TOKEN, userInfo.access_token[0].token);
 
                     }
-                    DataManager.Instance.jalnenixKeyProfile.userId = userInfo.info.id.ToString();
-                    DataManager.Instance.jalnenixKeyProfile.profileid = userInfo.users[0].id.ToString();
-                    DataManager.Instance.jalnenixKeyProfile.token = userInfo.access_token[0].token;
+                    DataManager.Instance.babilalaKeyProfile.userId = userInfo.info.id.ToString();
+                    DataManager.Instance.babilalaKeyProfile.profileid = userInfo.users[0].id.ToString();
+                    DataManager.Instance.babilalaKeyProfile.token = userInfo.access_token[0].token;
                    
                     L1New.isOn = isOnNewFreeTrial;
                     

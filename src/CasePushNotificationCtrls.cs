@@ -139,7 +139,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
     /// </summary>
     public void ReInit()
     {
-        if (DataManager.Instance.getLevel() == 1 && DataManager.Instance.jalnenixConfigL1.isL1)
+        if (DataManager.Instance.getLevel() == 1 && DataManager.Instance.babilalaConfigL1.isL1)
         {
             StartCoroutine(DelayReInit());
         }
@@ -232,8 +232,8 @@ public class CasePushNotificationCtrls : MonoBehaviour
     {
         if (!string.IsNullOrEmpty(dataContentL1) && dataContentL1.StartsWith("flash_sale"))
         {
-            DataManager.Instance.jalnenixKeyBool.isNotShowPopupUserFree = true;
-            DataManager.Instance.jalnenixKeyBool.isNotShowPopupFull = true;
+            DataManager.Instance.babilalaKeyBool.isNotShowPopupUserFree = true;
+            DataManager.Instance.babilalaKeyBool.isNotShowPopupFull = true;
 
             if (HomeManager.instance != null)
             {

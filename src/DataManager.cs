@@ -9,39 +9,39 @@ using UnityEngine;
 public class DataManager : MonoBehaviour
 {
 	public static DataManager Instance;
-	public BabilalaState babilalaState;
+	public BabilalaState babilalaState = new BabilalaState();
 
 	// Data remote config
-	public BabilalaRemoteConfig babilalaRemoteConfig;
+	public BabilalaRemoteConfig babilalaRemoteConfig = new BabilalaRemoteConfig();
 
 	// Data config by API
-	public BabilalaConfigAPI babilalaConfigAPI;
+	public BabilalaConfigAPI babilalaConfigAPI = new BabilalaConfigAPI();
 
 	// Data config Lession 1: Car
-	public BabilalaL1Config babilalaConfigL1;
+	public BabilalaL1Config babilalaConfigL1 = new BabilalaL1Config();
 
 	// Data config Math
-	public BabilalaMathConfig babilalaMathConfig;
+	public BabilalaMathConfig babilalaMathConfig = new BabilalaMathConfig();
 
 	// Data config Category
-	public BabilalaCategoryConfig babilalaCategoryConfig;
+	public BabilalaCategoryConfig babilalaCategoryConfig = new BabilalaCategoryConfig();
 
-	public BabilalaUnlockLessonConfig babilalaUnlockLessonConfig;
+	public BabilalaUnlockLessonConfig babilalaUnlockLessonConfig = new BabilalaUnlockLessonConfig();
 
-	public BabilalaKeyString babilalaKeyString;
-	public BabilalaKeyProfile babilalaKeyProfile;
+	public BabilalaKeyString babilalaKeyString = new BabilalaKeyString();
+	public BabilalaKeyProfile babilalaKeyProfile = new BabilalaKeyProfile();
 
-	public BabilalaKeyBool babilalaKeyBool;
+	public BabilalaKeyBool babilalaKeyBool = new BabilalaKeyBool();
 
-	public BabilalaKeyInt babilalaKeyInt;
+	public BabilalaKeyInt babilalaKeyInt = new BabilalaKeyInt();
 
-	public BabilalaDictionary babilalaDictionary;
+	public BabilalaDictionary babilalaDictionary = new BabilalaDictionary();
 
-	public BabilalaDateTime babilalaDate;
+	public BabilalaDateTime babilalaDate = new BabilalaDateTime();
 
-	public BabilalaPlayerFrebs babilalaPlayerFrebs;
+	public BabilalaPlayerFrebs babilalaPlayerFrebs = new BabilalaPlayerFrebs();
 
-	public BabilalaConfigLAB BabilalaConfigLAB;
+	public BabilalaConfigLAB BabilalaConfigLAB = new BabilalaConfigLAB();
 
 	private void Awake()
 	{
@@ -836,7 +836,7 @@ public class DataManager : MonoBehaviour
 		var frt = data.FirstOrDefault(x => x.Key == "trigger_event");
 		if (!frt.Equals(default(KeyValuePair<string, string>)) && !string.IsNullOrEmpty(frt.Value.ToString()))
 		{
-			StartCoroutine(APIRequest.instance.ApiSaveTrackingBabilala(data, CallAPISaveTracking));
+			StartCoroutine(APIRequest.instance.ApiSaveTrackingJalnenix(data, CallAPISaveTracking));
 		}
 	}
 

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Lean.Localization;
-using PriteVo;
 using UnityEngine.Networking;
 using Newtonsoft.Json;
 
@@ -55,6 +54,23 @@ public class Define
     /// </summary>
     public static int MAX_GAME_PER_DAY_USER_FREE = 2;
     public static int MAX_GAME_PER_DAY_CATEGORY = 5;
+
+    /// <summary>
+    /// getConfig key of the Tet (lucky money) event switch and the value that turns it on
+    /// (APIRequest.IsShowLiXiTetEvent). The push reminders read the same key.
+    /// </summary>
+    public static string KEY_TET_EVENT_CONFIG = "IS_ON_EVENT_TET2025";
+    public static string KEY_TET_EVENT_VALUE_ON = "ON";
+
+    /// <summary>
+    /// The profile's is_tutor value: 0 a normal account, 1 an assistant mentor, 2 a mentor (tutor).
+    /// </summary>
+    public enum UserTutorType
+    {
+        NONE = 0,
+        ASSIS_MENTOR = 1,
+        TUTOR = 2
+    }
 
     /// <summary>
     /// True unless the stored type is exactly the hard type. A missing key counts as default.

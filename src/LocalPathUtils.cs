@@ -43,6 +43,11 @@ public class LocalPathUtils
     public static string API_LIST_PART_MATH  = string.Format("{0}{1}", mainURL, "lesson");
     
     public static string API_LIST_GAME  = string.Format("{0}{1}", mainURL, "part");
+
+    /// <summary>
+    /// The part id is appended directly (APIRequest.TaskGetListGame), e.g. ".../partDetail/57".
+    /// </summary>
+    public static string API_PART_DETAIL = string.Format("{0}{1}", mainURL, "partDetail/");
     
     public static string API_CREATE_NEW_USER  = string.Format("{0}{1}", mainURL, "createNewUser");
 
@@ -115,6 +120,8 @@ public class LocalPathUtils
     public static string API_LESSON_REPORT = string.Format("{0}{1}", mainURL, "lessonreport");
     
     public static string API_LESSON_REPORT_MATH = string.Format("{0}{1}", mainURL, "lessonReportMath");
+    
+    public static string API_MATH_REPORT = string.Format("{0}{1}", mainURL, "mathReport");
     
     public static string API_GET_CONFIG = string.Format("{0}{1}", mainURL, "getConfig");
     
@@ -386,6 +393,8 @@ public class LocalPathUtils
             API_LIST_PART_MATH = string.Format("{0}{1}", mainURL, "lesson");
         
             API_LIST_GAME = string.Format("{0}{1}", mainURL, "part");
+            
+            API_PART_DETAIL = string.Format("{0}{1}", mainURL, "partDetail/");
         
             API_CREATE_NEW_USER = string.Format("{0}{1}", mainURL, "createNewUser");
 
@@ -452,6 +461,8 @@ public class LocalPathUtils
             API_LESSON_REPORT = string.Format("{0}{1}", mainURL, "lessonreport");
             
             API_LESSON_REPORT_MATH = string.Format("{0}{1}", mainURL, "lessonReportMath");
+            
+            API_MATH_REPORT = string.Format("{0}{1}", mainURL, "mathReport");
         
             API_GET_CONFIG = string.Format("{0}{1}", mainURL, "getConfig");
         

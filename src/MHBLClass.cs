@@ -295,7 +295,7 @@ public class MHBLClass
             eventsFirebase.Add("trigger_event", event_name);
             // The same event name goes to the company server under "trigger_event", so the two
             // reports can be matched.
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
     }
 
@@ -314,7 +314,7 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", MHBLClass.mhbl2CTAFooterSession.ToString());
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
     }
 
@@ -331,7 +331,7 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", MHBLClass.mhbl2CTAFooterSession.ToString());
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
     }
 
@@ -364,7 +364,7 @@ public class MHBLClass
             Firebase.Analytics.FirebaseAnalytics.LogEvent(event_name);
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
     }
 
@@ -381,7 +381,7 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", MHBLClass.mhbl2CTAFooterSession.ToString());
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
     }
 
@@ -398,7 +398,7 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", MHBLClass.mhbl2CTAFooterSession.ToString());
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
     }
 
@@ -433,7 +433,7 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", MHBLClass.mhbl2CTAFooterSession.ToString());
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
 
     }
@@ -451,7 +451,7 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", MHBLClass.mhbl2CTAFooterSession.ToString());
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
     }
 
@@ -484,7 +484,7 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", MHBLClass.mhbl2CTAFooterSession.ToString());
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
 
 
@@ -503,7 +503,7 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", MHBLClass.mhbl2CTAFooterSession.ToString());
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
     }
 
@@ -523,7 +523,7 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", MHBLClass.mhbl2Swipe.ToString());
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
 
 
@@ -543,7 +543,7 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", MHBLClass.mhbl2Tab.ToString());
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
 
     }
@@ -564,7 +564,7 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", MHBLClass.mhbl2Form23.ToString());
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
 
     }
@@ -574,8 +574,8 @@ public class MHBLClass
     public static void Tracking_MHBL_Ver2_COD()
     {
         // The channel is read before the availability check, so this method needs
-        // DataManager.Instance.jalnenixState even on PC or when Firebase is unavailable.
-        string channel = DataManager.Instance.jalnenixState.channelInfoParent.ToString();
+        // DataManager.Instance.babilalaState even on PC or when Firebase is unavailable.
+        string channel = DataManager.Instance.babilalaState.channelInfoParent.ToString();
        
         if (UsingFirebaseAuth.instance.isAvailable && !Define.isPC())
         {
@@ -590,13 +590,13 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", channel);
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
     }
 
     public static void Tracking_MHBL_Ver2_Form1()
     {
-        string channel = DataManager.Instance.jalnenixState.channelInfoParent.ToString();
+        string channel = DataManager.Instance.babilalaState.channelInfoParent.ToString();
         
         if (UsingFirebaseAuth.instance.isAvailable && !Define.isPC())
         {
@@ -608,14 +608,14 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", channel);
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
 
     }
 
     public static void Tracking_MHBL_Ver2_Form2()
     {
-        string channel = DataManager.Instance.jalnenixState.channelInfoParent.ToString();
+        string channel = DataManager.Instance.babilalaState.channelInfoParent.ToString();
         
         if (UsingFirebaseAuth.instance.isAvailable && !Define.isPC())
         {
@@ -628,12 +628,12 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", channel);
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
     }
     public static void Tracking_MHBL_Ver2_Form2_TE()
     {
-        string channel = DataManager.Instance.jalnenixState.channelInfoParent.ToString();
+        string channel = DataManager.Instance.babilalaState.channelInfoParent.ToString();
         
         if (UsingFirebaseAuth.instance.isAvailable && !Define.isPC())
         {
@@ -644,12 +644,12 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", channel);
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
     }
     public static void Tracking_MHBL_Ver2_Form3()
     {
-        string channel = DataManager.Instance.jalnenixState.channelInfoParent.ToString();
+        string channel = DataManager.Instance.babilalaState.channelInfoParent.ToString();
        
         if (UsingFirebaseAuth.instance.isAvailable && !Define.isPC())
         {
@@ -662,14 +662,14 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", channel);
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
 
     }
 
     public static void Tracking_MHBL_Ver2_Form3_TE()
     {
-        string channel = DataManager.Instance.jalnenixState.channelInfoParent.ToString();
+        string channel = DataManager.Instance.babilalaState.channelInfoParent.ToString();
         
         if (UsingFirebaseAuth.instance.isAvailable && !Define.isPC())
         {
@@ -680,12 +680,12 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", channel);
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
     }
     public static void Tracking_MHBL_Ver3_View()
     {
-        string channel = DataManager.Instance.jalnenixState.channelInfoParent.ToString();
+        string channel = DataManager.Instance.babilalaState.channelInfoParent.ToString();
         
         if (UsingFirebaseAuth.instance.isAvailable && !Define.isPC())
         {
@@ -696,7 +696,7 @@ public class MHBLClass
             Dictionary<string, string> eventsFirebase = new Dictionary<string, string>();
             eventsFirebase.Add("trigger_event", event_name);
             eventsFirebase.Add("channel", channel);
-            DataManager.Instance.TrackingForJalnenixServer(eventsFirebase);
+            DataManager.Instance.TrackingForBabilalaServer(eventsFirebase);
         }
     }
 }

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BaseSignalRModel.Request;
-using BaseSignalRModel.Respone;
-using MPro.Game;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -76,6 +73,7 @@ public class PartDetail
 public class DataPartDetail
 {
     public List<Games> games;
+    public DataPartDetailInfo data;
 }
 
 /// <summary>
@@ -141,6 +139,12 @@ public class Data
     public List<QuestionsSing> questions;
     public Dictionary<string, Dictionary<string, string>> authors;
     public Lyric lyric;
+    // The exercise's video (exerciseinfo): pack_file_window is used when pack_file is set, else
+    // sub_video when subtitles are on, else video.
+    public string pack_file;
+    public string pack_file_window;
+    public string sub_video;
+    public string video;
 }
 
 [Serializable]
@@ -167,6 +171,10 @@ public class Level
     public string level;
     public float time1;
     public float time2;
+    // The English level list (DataHome.data) uses this class too: the level's id on the server
+    // (24, 25...) and its number (1, 2...).
+    public int id;
+    public int levelId;
 }
 
 /// <summary>
@@ -233,6 +241,12 @@ public class LessonAndPartIdentity : MonoBehaviour
     /// There is one entry per part id. Lookups match on partIdentity.
     /// </summary>
     public static List<PartResourcesStatus> partIdentity = new List<PartResourcesStatus>();
+
+    /// <summary>
+    /// The parts of the lesson whose part list was fetched last (APIRequest.ApiGetListPart and
+    /// ApiGetListPartNgam replace it whole).
+    /// </summary>
+    public static List<PartResourcesStatus> partIdentityNgam = new List<PartResourcesStatus>();
 }
 
 [Serializable]

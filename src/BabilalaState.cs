@@ -1,0 +1,37 @@
+using System;
+
+/// <summary>
+/// Where the user is in the app during this session: the subject in use, the category tab, the
+/// game state, and the channels that led the user towards registration or the parent-info form.
+/// DataManager holds one (babilalaState) and its Reset* methods put the values back.
+/// </summary>
+[Serializable]
+public class BabilalaState
+{
+    /// <summary>
+    /// The subject the screens show and that DataManager's "current lesson" getters answer for.
+    /// The app starts in English; Define.SetBabilalaMath switches it.
+    /// </summary>
+    public BABILALA_EDU_FOR BabilalaEdu = BABILALA_EDU_FOR.ENGLISH;
+
+    public TYPE_TAB_CATEGORY typeTabCategory = TYPE_TAB_CATEGORY.NONE;
+
+    /// <summary>
+    /// The scene that sent the user to the registration (MHBL) screen; NONE when the user came
+    /// there directly.
+    /// </summary>
+    public CHANNEL_TO_MHBL_FROM_SCENE channelMHBLFromAnother = CHANNEL_TO_MHBL_FROM_SCENE.NONE;
+
+    public STATE_GAME stateGame = STATE_GAME.NONE;
+
+    /// <summary>
+    /// Which gift the English category screen offers; Define.checkNewDay sets the daily one.
+    /// </summary>
+    public TYPE_GIFT_CATEGORY_ENGLISH typeGiftCategoryEnglish;
+
+    /// <summary>
+    /// The popup or screen that opened the parent-info form. The registration tracking of
+    /// MHBLClass sends it as the "channel" of its events.
+    /// </summary>
+    public CHANNEL_INFO_PARENT channelInfoParent;
+}

@@ -1,0 +1,19 @@
+namespace MHBLLorrorixPro
+{
+    /// <summary>
+    /// Switches of the in-app "Pro" package offer, set from the server's getConfig list
+    /// (IS_ON_BABIPRO_INAPP and the icon and popup keys). All off until the server turns them on.
+    /// </summary>
+    public static class MHBLBabilalaPro
+    {
+        /// <summary>The offer exists at all.</summary>
+        public static bool IS_ON_BABIPRO_INAPP;
+
+        /// <summary>The offer's icon on the spin wheel.</summary>
+        public static bool IS_ON_SPIN_ICON_BABIPRO_INAPP;
+
+        /// <summary>The offer's popup on the English and the Math home.</summary>
+        public static bool IS_ON_POPUP_ENG_BABIPRO_INAPP;
+        public static bool IS_ON_POPUP_MATH_BABIPRO_INAPP;
+    }
+}

@@ -1,0 +1,30 @@
+namespace ReferralSocial
+{
+    /// <summary>
+    /// Sharing the app with other parents (referral). Its switches come from the server's getConfig
+    /// list.
+    /// </summary>
+    public static class Referral
+    {
+        public const string KEY_IS_ON_SHARE_LIVECLASS = "IS_ON_SHARE_LIVECLASS";
+
+        /// <summary>Whether the live class offers the screenshot to share.</summary>
+        public static bool IS_ON_SHARE_LIVECLASS;
+
+        /// <summary>
+        /// Reads the referral switches from the config APIRequest holds: "ON" in any case turns one
+        /// on, any other value off; a missing key or a config not loaded yet changes nothing.
+        /// </summary>
+        public static void ReadConfigCMS()
+        {
+            var configs = APIRequest.instance?.dataConfig?.data?.configs;
+            if (configs == null) return;
+
+            NodeConfig shareLiveClass = configs.Find(x => x != null && KEY_IS_ON_SHARE_LIVECLASS.Equals(x.key));
+            if (shareLiveClass != null)
+            {
+                IS_ON_SHARE_LIVECLASS = !string.IsNullOrEmpty(shareLiveClass.value) && shareLiveClass.value.ToUpper().Equals("ON");
+            }
+        }
+    }
+}

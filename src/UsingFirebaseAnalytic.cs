@@ -1,0 +1,101 @@
+using Firebase.Analytics;
+using UnityEngine;
+
+/// <summary>
+/// Sends the app's analytics events to Firebase Analytics. One instance lives for the whole
+/// session (the first one to wake); later copies remove only this component.
+/// </summary>
+public class UsingFirebaseAnalytic : MonoBehaviour
+{
+    public static UsingFirebaseAnalytic instance;
+
+    private void Awake()
+    {
+        if (instance == null)
+        {
+            instance = this;
+            DontDestroyOnLoad(gameObject);
+        }
+        else
+        {
+            Destroy(this);
+        }
+    }
+
+    private void LogEvent(string eventName, params Parameter[] parameters)
+    {
+        FirebaseAnalytics.LogEvent(eventName, parameters);
+    }
+
+    // Parent gate of the purchase flow: the normal flow and the flash-sale flow have their own
+    // events. The flash-sale ones carry the channel that brought the user to the sale.
+
+    public void TrackingParentGate_Close()
+    {
+        LogEvent("ParentGate_Close");
+    }
+
+    public void TrackingParentGate_Success()
+    {
+        LogEvent("ParentGate_Success");
+    }
+
+    public void TrackingParentGate_Failed()
+    {
+        LogEvent("ParentGate_Failed");
+    }
+
+    public void TrackingFlashSale_ParentGate_Close()
+    {
+        LogEvent("FlashSale_ParentGate_Close", new Parameter("channel", FlashSale.channel.ToString()));
+    }
+
+    public void TrackingFlashSale_ParentGate_Verify()
+    {
+        LogEvent("FlashSale_ParentGate_Verify", new Parameter("channel", FlashSale.channel.ToString()));
+    }
+
+    public void TrackingFlashSale_ParentGate_NoneVerify()
+    {
+        LogEvent("FlashSale_ParentGate_NoneVerify", new Parameter("channel", FlashSale.channel.ToString()));
+    }
+
+    /// <summary>A flash-sale reminder was scheduled; "notification" names which one (US_8 .. US_12).</summary>
+    public void TrackingFlashSale_SendNoti(TYPE_NOTIFICATION type)
+    {
+        LogEvent("FlashSale_SendNoti", new Parameter("notification", type.ToString()));
+    }
+
+    /// <summary>The app was opened from a flash-sale reminder.</summary>
+    public void TrackingFlashSale_ClickNoti(TYPE_NOTIFICATION type)
+    {
+        LogEvent("FlashSale_ClickNoti", new Parameter("notification", type.ToString()));
+    }
+
+    /// <summary>The user reached the flash sale's order form (cash on delivery) from the channel in FlashSale.channel.</summary>
+    public void TrackingFlashSale_COD()
+    {
+        LogEvent("FlashSale_COD", new Parameter("channel", FlashSale.channel.ToString()));
+    }
+
+    /// <summary>The marketing reminders could not be fetched and the backup copy was used.</summary>
+    public void TrackingSplash_GetNotificationError()
+    {
+        LogEvent("Splash_GetNotification_Error");
+    }
+
+    /// <summary>The user asked to contact a teacher.</summary>
+    public void TeachersConnect()
+    {
+        LogEvent("Teachers_Connect");
+    }
+
+    /// <summary>
+    /// A sticker was unlocked after a lesson. "source" says how it was chosen: UserChoose,
+    /// LesionSticker, RandomSticker or NoStickerLeft.
+    /// </summary>
+    public void UnlockSticker(int stickerId, string source)
+    {
+        LogEvent("Unlock_Sticker", new Parameter("sticker_id", stickerId), new Parameter("source", source));
+    }
+}
