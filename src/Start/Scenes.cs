@@ -51,6 +51,10 @@ namespace Start
         {
             Player.Build(() =>
             {
+                UnityEngine.Object.DontDestroyOnLoad(new GameObject("DataManager", typeof(DataManager)));
+                UnityEngine.Object.DontDestroyOnLoad(new GameObject("APIRequest", typeof(APIRequest)));
+                UnityEngine.Object.DontDestroyOnLoad(new GameObject("Firebase", typeof(UsingFirebaseAnalytic), typeof(UsingFirebaseAuth)));
+                UnityEngine.Object.DontDestroyOnLoad(new GameObject("PushNotification", typeof(CasePushNotificationCtrls)));
                 var sound = new GameObject("SoundManager").AddComponent<SoundManager>();
                 sound.musicSource = sound.gameObject.AddComponent<AudioSource>();
                 sound.fxSource = sound.gameObject.AddComponent<AudioSource>();
