@@ -43,13 +43,6 @@ namespace ApiServer
                 return Results.Json(UserInfo(c, u, "Your phone number is saved."));
             });
 
-            // The account again (days left on each package, phone), as after a login.
-            app.MapPost("/api/user/info", (HttpContext c) =>
-            {
-                var u = StoreOf(c).Authorize(Int(c, "userid"), H(c, "token"), H(c, "deviceid"));
-                return u == null ? Message(0, "Your session has expired. Please log in again.") : Results.Json(UserInfo(c, u, ""));
-            });
-
             // The active child's profile (APIRequest.ApiProfileUser): progress computed from the
             // scores stored by uppoint.
             app.MapPost("/api/profile/info", (HttpContext c) =>
