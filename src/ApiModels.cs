@@ -53,7 +53,8 @@ public class PackagePaid
 
 /// <summary>
 /// A paid package with the days since its activation, measured against the server time
-/// (DataManager.FetchDataPackageProduct).
+/// (DataManager.FetchDataPackageProduct). Two entries are the same package when the product and
+/// its activation time match, so a repeated fetch does not list it twice.
 /// </summary>
 [Serializable]
 public class PackageProduct
@@ -62,6 +63,16 @@ public class PackageProduct
     public long lastTimeActive;
     public string lastTimeActiveConvert;
     public int daysTimeAfterActive;
+
+    public override bool Equals(object obj)
+    {
+        return obj is PackageProduct other && product == other.product && lastTimeActive == other.lastTimeActive;
+    }
+
+    public override int GetHashCode()
+    {
+        return HashCode.Combine(product, lastTimeActive);
+    }
 }
 
 [Serializable]

@@ -259,9 +259,9 @@ public class CasePushNotificationCtrls : MonoBehaviour
         , int countNotify, string group, int id, TYPE_NOTIFICATION type, DateTime dateTime, bool isFirst)
     {
         notification.Group = group;
-        // With id 1 a US_8 reminder is scheduled as 801 (800 + 1). Its history record gets 802
-        // (800 + 1 + 1).
-        notification.Id = countNotify + id;
+        // A US_8 reminder is scheduled as 800, the id the cancel methods use. With id 1 its history
+        // record gets 802 (800 + 1 + 1).
+        notification.Id = countNotify;
         notification.Data = data;
         notification.Title = notificationDetails.title;
         notification.Subtitle = notificationDetails.subTitle;

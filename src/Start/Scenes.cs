@@ -52,7 +52,11 @@ namespace Start
             Player.Build(() =>
             {
                 UnityEngine.Object.DontDestroyOnLoad(new GameObject("DataManager", typeof(DataManager)));
-                UnityEngine.Object.DontDestroyOnLoad(new GameObject("APIRequest", typeof(APIRequest)));
+                var api = new GameObject("APIRequest").AddComponent<APIRequest>();
+                // the scene's serialized lists, empty until the sticker topics are fetched
+                api.dataListStickerTopic = new List<DataListStickerTopic>();
+                api.listStickerTopicsMath = new List<DataListStickerTopic>();
+                UnityEngine.Object.DontDestroyOnLoad(api.gameObject);
                 UnityEngine.Object.DontDestroyOnLoad(new GameObject("Firebase", typeof(UsingFirebaseAnalytic), typeof(UsingFirebaseAuth)));
                 UnityEngine.Object.DontDestroyOnLoad(new GameObject("PushNotification", typeof(CasePushNotificationCtrls)));
                 var sound = new GameObject("SoundManager").AddComponent<SoundManager>();

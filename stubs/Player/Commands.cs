@@ -140,6 +140,12 @@ namespace UnityStub
         }
 
         // ---- call PATH Component.Method [args] ----
+        // Component (or a type, with `-` as PATH) may be followed by fields or properties, e.g.
+        // `call - LocalStickerProfile.Instance.DoUnlockSticker`; a field or property in the place of
+        // the method, with no argument, prints its value (read only), e.g. `call DataManager
+        // DataManager.babilalaKeyInt.numberStar`. An argument for a list or an object is JSON (strings
+        // in single quotes, as the line's double quotes group words), e.g. `[3,4]`; for a Sprite, a
+        // blank sprite of that name.
         static void Call(List<string> words)
         {
             var go = words[1] == "-" ? null : Find(words[1]);
@@ -152,13 +158,20 @@ namespace UnityStub
             else
             {
                 target = go?.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == typeName || c.GetType().FullName == typeName);
-                type = target?.GetType() ?? FindType(typeName) ?? throw new InvalidOperationException("no component or type " + typeName + (go ? " on " + words[1] : ""));
+                type = target?.GetType() ?? FindType(typeName);
+                if (type == null && !MemberPath(go, typeName, out target, out type))
+                    throw new InvalidOperationException("no component or type " + typeName + (go ? " on " + words[1] : ""));
             }
             var flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | (target != null ? BindingFlags.Instance : 0) | BindingFlags.FlattenHierarchy;
             var m = type.GetMethods(flags).Where(x => x.Name == method && !x.IsGenericMethodDefinition)
                 .OrderBy(x => x.GetParameters().Length == args.Count ? 0 : 1)
-                .FirstOrDefault(x => x.GetParameters().Count(p => !p.HasDefaultValue && !IsDelegate(p.ParameterType)) <= args.Count && x.GetParameters().Count(p => !IsDelegate(p.ParameterType)) >= args.Count)
-                ?? throw new InvalidOperationException("no method " + method + " on " + type.Name + " taking " + args.Count + " argument(s)");
+                .FirstOrDefault(x => x.GetParameters().Count(p => !p.HasDefaultValue && !IsDelegate(p.ParameterType)) <= args.Count && x.GetParameters().Count(p => !IsDelegate(p.ParameterType)) >= args.Count);
+            if (m == null && args.Count == 0 && Member(type, target, method, out var value))
+            {
+                Say("[call] " + typeName + "." + method + " -> " + Show(value));
+                return;
+            }
+            if (m == null) throw new InvalidOperationException("no method " + method + " on " + type.Name + " taking " + args.Count + " argument(s)");
             var ps = m.GetParameters();
             var values = new object[ps.Length];
             int a = 0;
@@ -174,6 +187,42 @@ namespace UnityStub
         }
 
         static bool IsDelegate(Type t) => typeof(Delegate).IsAssignableFrom(t);
+
+        /// <summary>`Head.a.b`: Head a component on the object (or a type), then fields or properties.</summary>
+        static bool MemberPath(GameObject go, string path, out object target, out Type type)
+        {
+            target = null; type = null;
+            var parts = path.Split('.');
+            for (int i = parts.Length - 1; i > 0; i--)
+            {
+                var head = string.Join(".", parts.Take(i));
+                object obj = go?.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == head || c.GetType().FullName == head);
+                Type t = obj?.GetType() ?? FindType(head);
+                if (t == null) continue;
+                foreach (var name in parts.Skip(i))
+                {
+                    if (!Member(t, obj, name, out obj)) throw new InvalidOperationException("no field or property " + name + " on " + t.Name);
+                    if (obj == null) throw new InvalidOperationException(name + " is null");
+                    t = obj.GetType();
+                }
+                target = obj; type = t;
+                return true;
+            }
+            return false;
+        }
+
+        static bool Member(Type type, object target, string name, out object value)
+        {
+            var flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | (target != null ? BindingFlags.Instance : 0) | BindingFlags.FlattenHierarchy;
+            value = null;
+            if (type.GetField(name, flags) is FieldInfo f) { value = f.GetValue(f.IsStatic ? null : target); return true; }
+            if (type.GetProperty(name, flags) is PropertyInfo p && p.GetIndexParameters().Length == 0 && p.GetGetMethod(true) is MethodInfo g)
+            {
+                value = g.Invoke(g.IsStatic ? null : target, null);
+                return true;
+            }
+            return false;
+        }
 
         static Type FindType(string name) => AppDomain.CurrentDomain.GetAssemblies()
             .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
@@ -191,6 +240,8 @@ namespace UnityStub
             if (Nullable.GetUnderlyingType(t) is Type u) return Parse(s, u);
             if (t == typeof(Vector2)) { var p = s.Split(','); return new Vector2(Num(p[0]), Num(p[1])); }
             if (t == typeof(Vector3)) { var p = s.Split(','); return new Vector3(Num(p[0]), Num(p[1]), p.Length > 2 ? Num(p[2]) : 0); }
+            if (t == typeof(Sprite)) return Sprite.Placeholder(s);
+            if (s.StartsWith("[") || s.StartsWith("{")) return Newtonsoft.Json.JsonConvert.DeserializeObject(s, t);
             return Convert.ChangeType(s, t, inv);
         }
 
@@ -220,7 +271,16 @@ namespace UnityStub
                 case IEnumerable e: return "[" + string.Join(", ", e.Cast<object>().Select(Show)) + "]";
             }
             var text = o.ToString();
-            return text == o.GetType().ToString() ? Newtonsoft.Json.JsonConvert.SerializeObject(o) : text;
+            return text == o.GetType().ToString() ? Newtonsoft.Json.JsonConvert.SerializeObject(o, new ObjectName()) : text;
+        }
+
+        /// <summary>Inside a value shown as JSON, an engine object is written as Show writes it.</summary>
+        sealed class ObjectName : Newtonsoft.Json.JsonConverter
+        {
+            public override bool CanConvert(Type t) => typeof(Object).IsAssignableFrom(t);
+            public override bool CanRead => false;
+            public override object ReadJson(Newtonsoft.Json.JsonReader r, Type t, object v, Newtonsoft.Json.JsonSerializer s) => throw new NotSupportedException();
+            public override void WriteJson(Newtonsoft.Json.JsonWriter w, object v, Newtonsoft.Json.JsonSerializer s) => w.WriteValue(Show(v));
         }
 
         static void Report(string label, object result, MonoBehaviour owner)
