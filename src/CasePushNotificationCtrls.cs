@@ -139,7 +139,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
     /// </summary>
     public void ReInit()
     {
-        if (DataManager.Instance.getLevel() == 1 && DataManager.Instance.jalnenixConfigL1.isL1)
+        if (DataManager.Instance.getLevel() == 1 && DataManager.Instance.babilalaConfigL1.isL1)
         {
             StartCoroutine(DelayReInit());
         }
@@ -232,8 +232,8 @@ public class CasePushNotificationCtrls : MonoBehaviour
     {
         if (!string.IsNullOrEmpty(dataContentL1) && dataContentL1.StartsWith("flash_sale"))
         {
-            DataManager.Instance.jalnenixKeyBool.isNotShowPopupUserFree = true;
-            DataManager.Instance.jalnenixKeyBool.isNotShowPopupFull = true;
+            DataManager.Instance.babilalaKeyBool.isNotShowPopupUserFree = true;
+            DataManager.Instance.babilalaKeyBool.isNotShowPopupFull = true;
 
             if (HomeManager.instance != null)
             {
@@ -259,9 +259,9 @@ public class CasePushNotificationCtrls : MonoBehaviour
         , int countNotify, string group, int id, TYPE_NOTIFICATION type, DateTime dateTime, bool isFirst)
     {
         notification.Group = group;
-        // With id 1 a US_8 reminder is scheduled as 801 (800 + 1). Its history record gets 802
-        // (800 + 1 + 1).
-        notification.Id = countNotify + id;
+        // A US_8 reminder is scheduled as 800, the id the cancel methods use. With id 1 its history
+        // record gets 802 (800 + 1 + 1).
+        notification.Id = countNotify;
         notification.Data = data;
         notification.Title = notificationDetails.title;
         notification.Subtitle = notificationDetails.subTitle;
