@@ -33,9 +33,9 @@ namespace UnityStub
             SceneManager.ProcessPending();
             while (!QuitRequested)
             {
+                Frame();
                 if (lines.TryTake(out var line, 15)) Commands.Execute(line);
                 else if (lines.IsCompleted) break;
-                Frame();
             }
             Commands.Execute("quit");
         }
