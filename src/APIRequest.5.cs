@@ -204,43 +204,10 @@ public partial class APIRequest : MonoBehaviour
     /// </summary>
     public async UniTask<bool> TaskGetNotification()
     {
-        using (UnityWebRequest www = UnityWebRequest.Post(LocalPathUtils.API_GET_NOTIFICATION_MKT, new WWWForm()))
-        {
-            www.SetRequestHeader("userid", GetUserIdString());
-            www.SetRequestHeader("profileid", GetProfileIdString());
-            www.SetRequestHeader("devicetype", deviceOS);
-            www.SetRequestHeader("version", Application.version);
-            www.SetRequestHeader("lang", GetLanguageString());
-            www.timeout = 10;
-            try
-            {
-                await www.SendWebRequest();
-            }
-            catch (UnityWebRequestException e)
-            {
-                Debug.Log(e);
-                return false;
-            }
-
-            if (www.isNetworkError || www.isHttpError)
-            {
-                Debug.Log(www.error + LocalPathUtils.API_GET_NOTIFICATION_MKT);
-                return false;
-            }
-
-            try
-            {
-                var result = JsonConvert.DeserializeObject<NotifyMKT>(www.downloadHandler.text);
-                if (result == null) return false;
-                notifyMKT = result;
-                return true;
-            }
-            catch (JsonException e)
-            {
-                Debug.Log(e);
-                return false;
-            }
-        }
+        var result = await PostForMarketing<NotifyMKT>(LocalPathUtils.API_GET_NOTIFICATION_MKT);
+        if (result == null) return false;
+        notifyMKT = result;
+        return true;
     }
 
     /// <summary>
@@ -249,7 +216,18 @@ public partial class APIRequest : MonoBehaviour
     /// </summary>
     public async UniTask<bool> TaskGetPopupMKT()
     {
-        using (UnityWebRequest www = UnityWebRequest.Post(LocalPathUtils.API_GET_MKT_POPUP, new WWWForm()))
+        var result = await PostForMarketing<PopupList>(LocalPathUtils.API_GET_MKT_POPUP);
+        if (result == null) return false;
+        popupMKTList = result;
+        return true;
+    }
+
+    /// <summary>
+    /// Posts the user's ids, device and language, and reads the answer as T; null on any failure.
+    /// </summary>
+    private async UniTask<T> PostForMarketing<T>(string url) where T : class
+    {
+        using (UnityWebRequest www = UnityWebRequest.Post(url, new WWWForm()))
         {
             www.SetRequestHeader("userid", GetUserIdString());
             www.SetRequestHeader("profileid", GetProfileIdString());
@@ -264,26 +242,23 @@ public partial class APIRequest : MonoBehaviour
             catch (UnityWebRequestException e)
             {
                 Debug.Log(e);
-                return false;
+                return null;
             }
 
             if (www.isNetworkError || www.isHttpError)
             {
-                Debug.Log(www.error + LocalPathUtils.API_GET_MKT_POPUP);
-                return false;
+                Debug.Log(www.error + url);
+                return null;
             }
 
             try
             {
-                var result = JsonConvert.DeserializeObject<PopupList>(www.downloadHandler.text);
-                if (result == null) return false;
-                popupMKTList = result;
-                return true;
+                return JsonConvert.DeserializeObject<T>(www.downloadHandler.text);
             }
             catch (JsonException e)
             {
                 Debug.Log(e);
-                return false;
+                return null;
             }
         }
     }
