@@ -286,7 +286,7 @@ namespace UnityStub
         public static void Post(Action a) => context.Post(_ => a(), null);
 
         /// <summary>Runs frames until the condition holds or the (game) seconds pass; true if it held.
-        /// With time stepped fast, it also waits a tenth of them (plus one) on the wall clock, for
+        /// With time stepped fast, it also waits a quarter of them (plus two) on the wall clock, for
         /// what runs outside the frames (HTTP).</summary>
         public static bool RunUntil(Func<bool> condition, float seconds)
         {
@@ -295,7 +295,7 @@ namespace UnityStub
             var wall = Stopwatch.StartNew();
             while (!condition())
             {
-                if (Time.timeAsDouble >= end && (Realtime || wall.Elapsed.TotalSeconds > seconds / 10 + 1)) return false;
+                if (Time.timeAsDouble >= end && (Realtime || wall.Elapsed.TotalSeconds > seconds / 4 + 2)) return false;
                 Frame();
                 if (!Realtime) Thread.Sleep(1); else Thread.Sleep(15);
             }

@@ -169,7 +169,7 @@ namespace UnityEngine.Networking
                         while (seconds > 0 && !http.IsCompleted)
                         {
                             await Task.WhenAny(http, Task.Delay(20));
-                            if (!http.IsCompleted && Time.realtimeSinceStartupAsDouble - t0 >= seconds && wall.Elapsed.TotalSeconds >= seconds / 10.0 + 1)
+                            if (!http.IsCompleted && Time.realtimeSinceStartupAsDouble - t0 >= seconds && wall.Elapsed.TotalSeconds >= seconds / 4.0 + 2)
                             {
                                 cts.Cancel();
                                 break;
