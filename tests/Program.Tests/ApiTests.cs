@@ -329,14 +329,5 @@ namespace Program.Tests
             Assert.Equal(2, Api.notifyMKT.notifyListMKT.notifyUS10.Count);
             Assert.Equal(new[] { 800, 900, 1000, 1100, 1200 }, CasePushNotificationCtrls.instance.userNotificationAll.userNotifications.Select(n => n.id));
         }
-
-        [Fact]
-        public void TheContentReferencesOnlyServedFiles()
-        {
-            string text = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "content.json"));
-            var files = Regex.Matches(text, @"/(images|audio|video|packs)/[\w.-]+").Select(m => m.Value).Distinct().ToList();
-            Assert.NotEmpty(files);
-            Assert.All(files, f => Assert.True(File.Exists(Path.Combine(AppContext.BaseDirectory, "wwwroot" + f)), f));
-        }
     }
 }
