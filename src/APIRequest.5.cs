@@ -235,21 +235,7 @@ public partial class APIRequest : MonoBehaviour
             www.SetRequestHeader("version", Application.version);
             www.SetRequestHeader("lang", GetLanguageString());
             www.timeout = 10;
-            try
-            {
-                await www.SendWebRequest();
-            }
-            catch (UnityWebRequestException e)
-            {
-                Debug.Log(e);
-                return null;
-            }
-
-            if (www.isNetworkError || www.isHttpError)
-            {
-                Debug.Log(www.error + url);
-                return null;
-            }
+            if (!await Send(www, url)) return null;
 
             try
             {
@@ -348,21 +334,7 @@ public partial class APIRequest : MonoBehaviour
             www.SetRequestHeader("devicetype", deviceOS);
             www.SetRequestHeader("lang", GetLanguageString());
             www.timeout = 10;
-            try
-            {
-                await www.SendWebRequest();
-            }
-            catch (UnityWebRequestException e)
-            {
-                Debug.Log(e);
-                return false;
-            }
-
-            if (www.isNetworkError || www.isHttpError)
-            {
-                Debug.Log(www.error + url);
-                return false;
-            }
+            if (!await Send(www, url)) return false;
 
             var response = ReadResponseMessage(www.downloadHandler.text);
             return response != null && response.resultCode == 1;
@@ -476,21 +448,7 @@ public partial class APIRequest : MonoBehaviour
             www.SetRequestHeader("version", Application.version);
             www.SetRequestHeader("lang", GetLanguageString());
             www.timeout = 10;
-            try
-            {
-                await www.SendWebRequest();
-            }
-            catch (UnityWebRequestException e)
-            {
-                Debug.Log(e);
-                return false;
-            }
-
-            if (www.isNetworkError || www.isHttpError)
-            {
-                Debug.Log(www.error + LocalPathUtils.API_SAVE_TYPE_USER);
-                return false;
-            }
+            if (!await Send(www, LocalPathUtils.API_SAVE_TYPE_USER)) return false;
 
             var response = ReadResponseMessage(www.downloadHandler.text);
             return response != null && response.resultCode == 1;
@@ -532,21 +490,7 @@ public partial class APIRequest : MonoBehaviour
             www.SetRequestHeader("version", Application.version);
             www.SetRequestHeader("lang", GetLanguageString());
             www.timeout = 20;
-            try
-            {
-                await www.SendWebRequest();
-            }
-            catch (UnityWebRequestException e)
-            {
-                Debug.Log(e);
-                return false;
-            }
-
-            if (www.isNetworkError || www.isHttpError)
-            {
-                Debug.Log(www.error + LocalPathUtils.API_UP_POINT);
-                return false;
-            }
+            if (!await Send(www, LocalPathUtils.API_UP_POINT)) return false;
 
             var response = ReadResponseMessage(www.downloadHandler.text);
             return response != null && response.resultCode == 1;
@@ -591,21 +535,7 @@ public partial class APIRequest : MonoBehaviour
             www.SetRequestHeader("deviceid", deviceID);
             www.SetRequestHeader("devicetype", deviceOS);
             www.timeout = 10;
-            try
-            {
-                await www.SendWebRequest();
-            }
-            catch (UnityWebRequestException e)
-            {
-                Debug.Log(e);
-                return false;
-            }
-
-            if (www.isNetworkError || www.isHttpError)
-            {
-                Debug.Log(www.error + url);
-                return false;
-            }
+            if (!await Send(www, url)) return false;
             return true;
         }
     }
@@ -740,6 +670,30 @@ public partial class APIRequest : MonoBehaviour
     }
 
     #endregion
+
+    /// <summary>
+    /// Sends the request; false, with the reason logged, when it did not reach the server or the
+    /// server answered an error status.
+    /// </summary>
+    private static async UniTask<bool> Send(UnityWebRequest www, string url)
+    {
+        try
+        {
+            await www.SendWebRequest();
+        }
+        catch (UnityWebRequestException e)
+        {
+            Debug.Log(e);
+            return false;
+        }
+
+        if (www.isNetworkError || www.isHttpError)
+        {
+            Debug.Log(www.error + url);
+            return false;
+        }
+        return true;
+    }
 
     private ResponseMessage ReadResponseMessage(string json)
     {
