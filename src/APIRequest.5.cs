@@ -251,6 +251,30 @@ public partial class APIRequest : MonoBehaviour
 
     #endregion
 
+    #region Stickers
+
+    /// <summary>
+    /// Fetches the sticker topics, each with its stickers and unlock level, into
+    /// dataListStickerTopic. On a failure the list keeps what it held and the callback gets false.
+    /// </summary>
+    public IEnumerator ApiGetStickerTopic(Action<bool> callback)
+    {
+        StickerTopicList result = null;
+        yield return PostForMarketing<StickerTopicList>(LocalPathUtils.API_GET_STICKER_TOPIC).ToCoroutine(r => result = r);
+        if (result?.data != null)
+        {
+            dataListStickerTopic = result.data;
+        }
+        callback?.Invoke(result?.data != null);
+    }
+
+    private class StickerTopicList
+    {
+        public List<DataListStickerTopic> data;
+    }
+
+    #endregion
+
     #region Push notifications
 
     /// <summary>

@@ -8,6 +8,14 @@ using UnityEngine;
 [Serializable]
 public class DataListStickerTopic
 {
+    public int id;
+    public string name;
+    /// <summary>The topic's detail background, icon and the icon shown instead when set (URLs).</summary>
+    public string background;
+    public string icon;
+    public string icon2;
+    /// <summary>The level from which the topic is open.</summary>
+    public int levelUnlock;
     public List<Sticker> stickers;
 }
 

@@ -20,7 +20,7 @@ namespace Start
     /// scene would, and sets what the filling of serialized fields can't (lists, wiring of buttons
     /// made in the editor, art stand-ins).
     /// </summary>
-    public static class Scenes
+    public static partial class Scenes
     {
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>
         {

@@ -17,6 +17,8 @@ namespace ApiServer
         public Dictionary<string, string> Config { get; set; } = new();
         public JsonElement NotifyMKT { get; set; }
         public List<Popup> Popups { get; set; } = new();
+        /// <summary>The sticker topics as the app reads them (id, name, icons, levelUnlock, stickers).</summary>
+        public JsonElement StickerTopics { get; set; }
         public List<Account> Accounts { get; set; } = new();
 
         public static Content Load(string path)

@@ -46,6 +46,9 @@ namespace ApiServer
                 bool vip = u != null && (u.DaysVip > 0 || u.DaysVipMath > 0);
                 return Results.Json(new { data = ContentOf(c).Popups.Where(p => p.ForVip == vip).Select(p => new { id = p.Id, title = p.Title, image = p.Image, link = p.Link }) });
             });
+
+            // The sticker topics (ApiGetStickerTopic), each with its stickers and unlock level.
+            app.MapPost("/api/getStickerTopics", (HttpContext c) => Results.Json(new { data = ContentOf(c).StickerTopics }));
         }
 
         static IResult Keep(HttpContext c, string kind)
