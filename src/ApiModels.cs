@@ -162,6 +162,8 @@ public class LevelInfo
     public Dictionary<string, float> lessonPoints;
     /// <summary>Score by part id.</summary>
     public Dictionary<string, float> partPoints;
+    /// <summary>Words the finished lessons of the level teach.</summary>
+    public int totalWordLearned;
 }
 
 [Serializable]
@@ -458,6 +460,21 @@ public class CategoryListGame
 [Serializable]
 public class ThemeResponse
 {
+    public ThemeConfigObject data;
+}
+
+/// <summary>A theme's textures by the place they dress (addresses of the images).</summary>
+[Serializable]
+public class ThemeConfigObject
+{
+    public ThemeBgFolder bgFolder;
+}
+
+[Serializable]
+public class ThemeBgFolder
+{
+    /// <summary>The home's long background, repeated behind the level list.</summary>
+    public string bg_Home_long;
 }
 
 [Serializable]

@@ -41,6 +41,8 @@ public class BabilalaKeyBool
     public bool isClickPartReport;
     public bool isLevelComplete;
     public bool isClickReportFirst;
+    /// <summary>The home's gift (lucky wheel) was opened; its close clears it.</summary>
+    public bool isClickGiftHome;
 
     /// <summary>getConfig TRIAL_LESSON_NEW_VIEW_2: the new view of the trial lesson.</summary>
     public bool isShowTrialLessonNewView;

@@ -68,6 +68,18 @@ public static class FlashSale
     }
 
     /// <summary>
+    /// At the home load: a user for whom the sale runs and who has not registered (form 3 not
+    /// done) is tracked.
+    /// </summary>
+    public static void Tracking_FlashSale_UserLogin_NotDoneForm3()
+    {
+        if (isFlashSale() && !APIRequest.instance.IsRegisteredMHBL())
+        {
+            Firebase.Analytics.FirebaseAnalytics.LogEvent("FlashSale_UserLogin_NotDoneForm3");
+        }
+    }
+
+    /// <summary>
     /// Clears what belongs to the signed-in user at logout: the channel, and the next home load
     /// again skips the sale as after a launch.
     /// </summary>

@@ -24,6 +24,15 @@ public static class NonVipInstall
     /// <summary>getConfig DAYS_NON_VIP_OFF_POPUP: days a closed popup stays away.</summary>
     public static int dayOffPopup = 14;
 
+    /// <summary>The popup that led the user to the registration flow, for its tracking.</summary>
+    public static TYPE_POPUP_NORMAL typePopupNormal = TYPE_POPUP_NORMAL.None;
+
+    public enum TYPE_POPUP_NORMAL
+    {
+        None,
+        PopupSpinGift
+    }
+
     /// <summary>
     /// True when no install gate applies: the key is unset (as on PC, where no defaults are
     /// registered), "Normal" or "None". The purchase screen then opens directly

@@ -104,9 +104,22 @@ public class UserNotificationsSent
 }
 
 /// <summary>
-/// The marketing popups ("popupMKT"). The core files only check whether it was loaded.
+/// The marketing popups ("popupMKT"): each under its key (e.g. "BannerFooter"), with its image and
+/// sound.
 /// </summary>
 [Serializable]
 public class PopupList
 {
+    public List<PopupMKT> data;
+}
+
+[Serializable]
+public class PopupMKT
+{
+    public int id;
+    public string key;
+    public string title;
+    public string image;
+    public string sound;
+    public string link;
 }

@@ -26,5 +26,18 @@ namespace ReferralSocial
                 IS_ON_SHARE_LIVECLASS = !string.IsNullOrEmpty(shareLiveClass.value) && shareLiveClass.value.ToUpper().Equals("ON");
             }
         }
+
+        /// <summary>
+        /// At the home load: reads the switches again; only a user with a package is offered the
+        /// sharing.
+        /// </summary>
+        public static void CheckConfigWithVipUser()
+        {
+            ReadConfigCMS();
+            if (!Define.isUserVip())
+            {
+                IS_ON_SHARE_LIVECLASS = false;
+            }
+        }
     }
 }

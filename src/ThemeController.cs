@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -36,6 +37,24 @@ public class ThemeController : MonoBehaviour
 
     /// <summary>Whether the screens use the event theme.</summary>
     public bool mIsUsingTheme;
+
+    /// <summary>The theme's textures, by address, once downloaded.</summary>
+    private readonly Dictionary<string, Texture2D> textures = new Dictionary<string, Texture2D>();
+
+    /// <summary>The description of the fetched theme; null before.</summary>
+    public ThemeConfigObject MConfigObject => APIRequest.instance?.themeInApp?.data;
+
+    /// <summary>True once theming is on and the theme's textures are downloaded.</summary>
+    public bool IsThemePrepare()
+    {
+        return mIsUsingTheme && MConfigObject?.bgFolder != null && textures.ContainsKey(MConfigObject.bgFolder.bg_Home_long ?? "");
+    }
+
+    /// <summary>The downloaded texture of that address; null when it is not there.</summary>
+    public Texture LoadTexture(string address)
+    {
+        return address != null && textures.TryGetValue(address, out var texture) ? texture : null;
+    }
 
     private void Awake()
     {
@@ -90,7 +109,21 @@ public class ThemeController : MonoBehaviour
             catch (JsonException e)
             {
                 Debug.Log("Theme unreadable: " + e.Message);
+                yield break;
             }
+        }
+
+        string background = MConfigObject?.bgFolder?.bg_Home_long;
+        if (string.IsNullOrEmpty(background)) yield break;
+        using (UnityWebRequest www = UnityWebRequestTexture.GetTexture(background))
+        {
+            yield return www.SendWebRequest();
+            if (www.isNetworkError || www.isHttpError)
+            {
+                Debug.Log(www.error + background);
+                yield break;
+            }
+            textures[background] = DownloadHandlerTexture.GetContent(www);
         }
     }
 }

@@ -98,4 +98,34 @@ public class UsingFirebaseAnalytic : MonoBehaviour
     {
         LogEvent("Unlock_Sticker", new Parameter("sticker_id", stickerId), new Parameter("source", source));
     }
+
+    /// <summary>The popup that led to the registration flow, sent with its result.</summary>
+    public REGISTER_RESULT_SOURCE sourceRegisterResult = REGISTER_RESULT_SOURCE.other;
+
+    public void SetSourceRegisterResult(REGISTER_RESULT_SOURCE source)
+    {
+        sourceRegisterResult = source;
+    }
+
+    // The Tet popup of the home screen: for a new day or a finished lesson, shown and opened.
+
+    public void Tet2024ShowNewDayPopup()
+    {
+        LogEvent("Tet2024_Show_NewDay_Popup");
+    }
+
+    public void Tet2024ShowFinishPartPopup()
+    {
+        LogEvent("Tet2024_Show_FinishPart_Popup");
+    }
+
+    public void Tet2024ClickNewDayPopup()
+    {
+        LogEvent("Tet2024_Click_NewDay_Popup");
+    }
+
+    public void Tet2024ClickFinishPartPopup()
+    {
+        LogEvent("Tet2024_Click_FinishPart_Popup");
+    }
 }
