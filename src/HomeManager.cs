@@ -68,6 +68,16 @@ public class HomeManager : MonoBehaviour
     /// <summary>Words learned in the current level (from the profile).</summary>
     public int totalWordLearned;
 
+    /// <summary>The lucky wheel popup the home's gift opens.</summary>
+    public GameObject popupLuckyWheel;
+
+    /// <summary>The home's gift: opens the lucky wheel popup on the popup canvas.</summary>
+    public void OnClickGiftHome()
+    {
+        DataManager.Instance.babilalaKeyBool.isClickGiftHome = true;
+        Instantiate(popupLuckyWheel, canvas2.transform);
+    }
+
     /// <summary>Reads the free category games the user still has today.</summary>
     public void GetCategoryAutomatic()
     {

@@ -69,7 +69,7 @@ namespace AdjustMKTPopup
                 Debug.Log(e.Message);
                 return false;
             }
-            return true;
+            return !www.isNetworkError && !www.isHttpError;
         }
     }
 }

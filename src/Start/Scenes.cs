@@ -35,6 +35,8 @@ namespace Start
             ["StickerUnit"] = StickerUnitScene,
             ["MHBLSafeArea"] = SafeArea,
             ["FillBar"] = FillBarScene,
+            ["Home"] = Home,
+            ["Math_1"] = Math1,
         };
 
         public static IEnumerable<string> Names => builders.Keys;
@@ -90,8 +92,12 @@ namespace Start
 
         static void FortuneWheel()
         {
-            var canvas = Canvas();
-            var wheel = UI("FortuneWheel", canvas.transform).AddComponent<FortuneWheelManager>();
+            Wheel(Canvas().transform);
+        }
+
+        static FortuneWheelManager Wheel(Transform parent)
+        {
+            var wheel = UI("FortuneWheel", parent).AddComponent<FortuneWheelManager>();
             wheel.Circle = UI("Circle", wheel.transform, typeof(Image));
             wheel.FreeTurnButton = ButtonTo("FreeTurnButton", wheel.transform, wheel.TurnWheelButtonClick);
             int[] weights = { 5, 10, 20, 30, 10, 10, 10, 5 };
@@ -112,6 +118,7 @@ namespace Start
             var lights = new List<GameObject>();
             for (int i = 0; i < 4; i++) lights.Add(UI("Light" + i, wheel.transform, typeof(Image)));
             Set(wheel, "lights", lights);
+            return wheel;
         }
 
         static void SpeechSample()

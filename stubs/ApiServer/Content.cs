@@ -20,6 +20,10 @@ namespace ApiServer
         /// <summary>The sticker topics as the app reads them (id, name, icons, levelUnlock, stickers).</summary>
         public JsonElement StickerTopics { get; set; }
         public List<Account> Accounts { get; set; } = new();
+        /// <summary>The event themes by name (assetTheme): the addresses of their textures.</summary>
+        public Dictionary<string, JsonElement> Themes { get; set; } = new();
+        /// <summary>Words each lesson teaches, by lesson id (the profile's totalWordLearned).</summary>
+        public Dictionary<string, int> LessonWords { get; set; } = new();
 
         public static Content Load(string path)
         {
@@ -111,6 +115,9 @@ namespace ApiServer
         public string Title { get; set; }
         public string Image { get; set; }
         public string Link { get; set; }
+        /// <summary>The place it fills in the app (e.g. "BannerFooter"), and its sound.</summary>
+        public string Key { get; set; }
+        public string Sound { get; set; }
         /// <summary>Shown to accounts with a package (true) or without one (false).</summary>
         public bool ForVip { get; set; }
     }

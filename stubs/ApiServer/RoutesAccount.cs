@@ -129,6 +129,7 @@ namespace ApiServer
                         lessonFinished = finished.Select(s => s.Id.ToString()),
                         lessonPoints = finished.ToDictionary(s => s.Id.ToString(), s => s.Parts.Average(x => points[x.Id])),
                         partPoints = lessons.SelectMany(s => s.Parts).Where(x => points.ContainsKey(x.Id)).ToDictionary(x => x.Id.ToString(), x => points[x.Id]),
+                        totalWordLearned = finished.Sum(s => content.LessonWords.GetValueOrDefault(s.Id.ToString())),
                     };
                 });
             return new

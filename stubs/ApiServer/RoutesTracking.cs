@@ -44,7 +44,7 @@ namespace ApiServer
             {
                 var u = StoreOf(c).FindUser(Int(c, "userid"));
                 bool vip = u != null && (u.DaysVip > 0 || u.DaysVipMath > 0);
-                return Results.Json(new { data = ContentOf(c).Popups.Where(p => p.ForVip == vip).Select(p => new { id = p.Id, title = p.Title, image = p.Image, link = p.Link }) });
+                return Results.Json(new { data = ContentOf(c).Popups.Where(p => p.ForVip == vip).Select(p => new { id = p.Id, key = p.Key, title = p.Title, image = p.Image, sound = p.Sound, link = p.Link }) });
             });
 
             // The sticker topics (ApiGetStickerTopic), each with its stickers and unlock level.
