@@ -28,9 +28,8 @@ public class BackGroundRepeat : MonoBehaviour
     void RepeatBG(Vector2 value)
     {
         Vector2 offset = mat.mainTextureOffset;
-        // Operator precedence divides only the constant: offset equals position minus 0.082 with
-        // SlowBG at 5, so SlowBG does not slow the scroll itself.
-        offset.x = scrollHorizontal.horizontalNormalizedPosition - 0.41f / SlowBG;
+        // The background moves SlowBG times slower than the list.
+        offset.x = (scrollHorizontal.horizontalNormalizedPosition - 0.41f) / SlowBG;
         mat.mainTextureOffset = offset;
     }
 

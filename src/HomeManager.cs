@@ -105,10 +105,9 @@ public class HomeManager : MonoBehaviour
         txtWordLearned.text = totalWordLearned.ToString();
     }
 
-    /// <summary>Acts on the notices: fetches the marketing texts and popups, then a tapped reminder.</summary>
+    /// <summary>Acts on the reminder the app was opened from, if any.</summary>
     public void ActionNotify()
     {
-        DataManager.Instance.FetchDataMKT();
         CasePushNotificationCtrls.instance.GetTrackingData();
     }
 
