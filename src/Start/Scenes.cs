@@ -53,7 +53,7 @@ namespace Start
         {
             Player.Build(() =>
             {
-                UnityEngine.Object.DontDestroyOnLoad(new GameObject("DataManager", typeof(DataManager)));
+                UnityEngine.Object.DontDestroyOnLoad(new GameObject("DataManager", typeof(DataManager), typeof(MHBLDownloadForce)));
                 var api = new GameObject("APIRequest").AddComponent<APIRequest>();
                 // the scene's serialized lists, empty until the sticker topics are fetched
                 api.dataListStickerTopic = new List<DataListStickerTopic>();

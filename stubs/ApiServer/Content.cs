@@ -22,6 +22,8 @@ namespace ApiServer
         public List<Account> Accounts { get; set; } = new();
         /// <summary>The event themes by name (assetTheme): the addresses of their textures.</summary>
         public Dictionary<string, JsonElement> Themes { get; set; } = new();
+        /// <summary>The registration screen's bundles (getBundleMHBL): name, address by platform, version.</summary>
+        public JsonElement MhblBundles { get; set; }
         /// <summary>Words each lesson teaches, by lesson id (the profile's totalWordLearned).</summary>
         public Dictionary<string, int> LessonWords { get; set; } = new();
 

@@ -49,6 +49,8 @@ namespace Program.Tests
             Assert.StartsWith("Animals (level 1)", Get<Text>("Canvas/PanelHome/TxtStickerTopics").text);
             Assert.False(Obj("Canvas/PanelThongBao").activeSelf);
             Assert.Equal("theme_tet_bg_home_long", Obj("Background").GetComponent<MeshRenderer>().material.mainTexture.name);
+            WaitFor(() => MHBLClass.stateDownload == MHBLClass.MHBL_STATE_DOWNLOAD.SUCCESS);
+            Assert.Equal("3", MHBLClass.versionForce);
 
             WaitFor(() => Get<Image>("Canvas/PanelHome/BannerFooter/imgBackground").sprite != null);
             Assert.Equal("banner_footer", Get<Image>("Canvas/PanelHome/BannerFooter/imgBackground").sprite.name);
