@@ -3,8 +3,9 @@ using UnityEngine;
 namespace Spin
 {
     /// <summary>
-    /// Kept on the DataManager object in builds that download the gift popup's videos ahead of the
-    /// popup; the home's first load starts it.
+    /// In builds that download the gift popup's videos ahead of the popup, it sits on the
+    /// DataManager object and the home's first load starts it. No file of this build names those
+    /// videos, so the DataManager object does not carry it and Loadding skips the call.
     /// </summary>
     public class PopupVideoDownloadForce : MonoBehaviour
     {
