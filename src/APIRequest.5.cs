@@ -275,6 +275,85 @@ public partial class APIRequest : MonoBehaviour
 
     #endregion
 
+    #region Math stickers, user settings and the Tet event
+
+    /// <summary>
+    /// Fetches the math sticker topics into listStickerTopicsMath, as ApiGetStickerTopic does the
+    /// English ones.
+    /// </summary>
+    public IEnumerator ApiGetStickerTopicMath(Action<bool> callback)
+    {
+        StickerTopicList result = null;
+        yield return PostForMarketing<StickerTopicList>(LocalPathUtils.API_GET_STICKER_TOPIC_MATH).ToCoroutine(r => result = r);
+        if (result?.data != null)
+        {
+            listStickerTopicsMath = result.data;
+        }
+        callback?.Invoke(result?.data != null);
+    }
+
+    /// <summary>
+    /// Reads a setting of the profile (e.g. the Tet board's sticker positions): the answer's JSON
+    /// text, which the callers read as DataGetUserSeting; empty on a failure.
+    /// </summary>
+    public async UniTask<string> TaskGetTet2024StickerPosition(string profileid, string token, string key, string value)
+    {
+        using (UnityWebRequest www = UnityWebRequest.Post(LocalPathUtils.API_GET_USER_SETTING, new WWWForm()))
+        {
+            www.SetRequestHeader("profileid", profileid ?? string.Empty);
+            www.SetRequestHeader("token", token ?? string.Empty);
+            www.SetRequestHeader("key", key);
+            www.SetRequestHeader("value", value);
+            www.SetRequestHeader("lang", GetLanguageString());
+            www.timeout = 10;
+            if (!await Send(www, LocalPathUtils.API_GET_USER_SETTING)) return string.Empty;
+            return www.downloadHandler.text;
+        }
+    }
+
+    /// <summary>
+    /// Saves a setting of the profile: the key and value in headers, the JSON as the body. The
+    /// callback gets whether the server kept it.
+    /// </summary>
+    public IEnumerator ApiUpdateUserSetting(string key, string value1, string json, Action<bool> callback)
+    {
+        using (UnityWebRequest www = new UnityWebRequest(LocalPathUtils.API_UPDATE_USER_SETTING, "POST"))
+        {
+            www.uploadHandler = new UploadHandlerRaw(Encoding.UTF8.GetBytes(json ?? "{}"));
+            www.uploadHandler.contentType = "application/json";
+            www.downloadHandler = new DownloadHandlerBuffer();
+            www.SetRequestHeader("profileid", GetProfileIdString());
+            www.SetRequestHeader("token", GetSessionToken());
+            www.SetRequestHeader("key", key);
+            www.SetRequestHeader("value", value1);
+            www.SetRequestHeader("lang", GetLanguageString());
+            www.timeout = 10;
+            bool ok = false;
+            yield return Send(www, LocalPathUtils.API_UPDATE_USER_SETTING).ToCoroutine(r => ok = r);
+            var response = ok ? ReadResponseMessage(www.downloadHandler.text) : null;
+            callback?.Invoke(response != null && response.resultCode == 1);
+        }
+    }
+
+    /// <summary>
+    /// Records a sticker won from a Tet envelope in the profile's event collection (the server
+    /// also counts the envelope as opened).
+    /// </summary>
+    public async UniTask TaskSaveStickerTet2024(int stickerId)
+    {
+        using (UnityWebRequest www = UnityWebRequest.Post(LocalPathUtils.API_SAVE_STICKER_TET_2025, new WWWForm()))
+        {
+            www.SetRequestHeader("profileid", GetProfileIdString());
+            www.SetRequestHeader("token", GetSessionToken());
+            www.SetRequestHeader("stickerid", stickerId.ToString());
+            www.SetRequestHeader("lang", GetLanguageString());
+            www.timeout = 10;
+            await Send(www, LocalPathUtils.API_SAVE_STICKER_TET_2025);
+        }
+    }
+
+    #endregion
+
     #region Push notifications
 
     /// <summary>

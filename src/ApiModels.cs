@@ -180,6 +180,10 @@ public class TetEvent2024
 {
     /// <summary>Ids of the event stickers received (repeats possible).</summary>
     public List<int> dataEvent;
+    /// <summary>Envelopes given each day of the event.</summary>
+    public int numberEventDay;
+    /// <summary>Envelopes left to open.</summary>
+    public int totalEventSticker;
 }
 
 //Levels, units
@@ -403,6 +407,10 @@ public class DataListDevice
 [Serializable]
 public class DataGetUserSeting
 {
+    /// <summary>"1" when the setting was found (compared as text).</summary>
+    public string resultCode;
+    /// <summary>The setting's value: positions by sticker id, as [x, y, 0].</summary>
+    public Dictionary<string, float[]> data;
 }
 
 [Serializable]

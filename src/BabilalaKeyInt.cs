@@ -21,6 +21,9 @@ public class BabilalaKeyInt
     /// <summary>The sticker the current English lesson gives (LocalStickerProfile.DoUnlockSticker).</summary>
     public int idSticker;
 
+    /// <summary>Set to 1 when the parent gate of the locked stickers sends the user to registration.</summary>
+    public int idInfoParent;
+
     /// <summary>Page of the story being read; stories start at page 1.</summary>
     public int currentPageStory = 1;
 

@@ -76,4 +76,10 @@ public static class FlashSale
         channel = default(FLASH_SALE_CHANNEL);
         isIgnoreLoadHomeFlashSale = true;
     }
+
+    /// <summary>Opens the flash sale's registration (purchase) screen.</summary>
+    public static void MoveMHBL()
+    {
+        Define.loadScene(Define.SCENE_MHBL_FLASH_SALE);
+    }
 }

@@ -36,4 +36,10 @@ public static class NonVipInstall
                || gate.Equals("Normal", StringComparison.OrdinalIgnoreCase)
                || gate.Equals("None", StringComparison.OrdinalIgnoreCase);
     }
+
+    /// <summary>True once the profile has registered for the English course (MHBL).</summary>
+    public static bool IsRegisteredMHBL()
+    {
+        return APIRequest.instance != null && APIRequest.instance.IsRegisteredMHBL();
+    }
 }

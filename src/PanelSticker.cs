@@ -74,7 +74,8 @@ public class PanelSticker : MonoBehaviour
         instance = this;
         // Runs in Awake, before Start begins any request, and acts on whichever window is active
         // at that moment.
-        ShowWindow(GetActiveWindow(), 3);
+        // The window call exists only on Windows.
+        if (Application.platform == RuntimePlatform.WindowsPlayer) ShowWindow(GetActiveWindow(), 3);
     }
 
 
@@ -177,13 +178,13 @@ public class PanelSticker : MonoBehaviour
         }
         else
         {
-            if (DataManager.Instance.jalnenixKeyBool.checkVipDay &&
+            if (DataManager.Instance.babilalaKeyBool.checkVipDay &&
                 PlayerPrefs.GetInt("CompleteUnitTrial") == 1)
             {
                 SoundManager.instance.PlayFxSound(SoundManager.instance.SIEU_TAP_STICKER);
             }
 
-            if (!DataManager.Instance.jalnenixKeyBool.isClickButtonSticker)
+            if (!DataManager.Instance.babilalaKeyBool.isClickButtonSticker)
             {
                 if (topicList.Count > 0)
                 {
@@ -235,9 +236,9 @@ public class PanelSticker : MonoBehaviour
     private IEnumerator DelayShowBannerSticker()
     {
         yield return new WaitForSeconds(3f);
-        if (!FlashSale.isFlashSale() && !DataManager.Instance.jalnenixKeyBool.isIgnoreShowStickerFull)
+        if (!FlashSale.isFlashSale() && !DataManager.Instance.babilalaKeyBool.isIgnoreShowStickerFull)
         {
-            if (DataManager.Instance.jalnenixMathConfig.isOffEnglishForVipMath()) yield break;
+            if (DataManager.Instance.babilalaMathConfig.isOffEnglishForVipMath()) yield break;
 
             if (NonVipInstall.IsRegisteredMHBL()) yield break;
             // Spawned under the second canvas; repeated calls stack a new banner each time.
@@ -288,15 +289,15 @@ public class PanelSticker : MonoBehaviour
     {
         // These flags are reset before leaving, so the next visit to this screen may show the full
         // sticker banner again.
-        DataManager.Instance.jalnenixKeyBool.isClickReportFirst = false;
-        DataManager.Instance.jalnenixKeyBool.isIgnoreShowStickerFull = false;
+        DataManager.Instance.babilalaKeyBool.isClickReportFirst = false;
+        DataManager.Instance.babilalaKeyBool.isIgnoreShowStickerFull = false;
         WaitingCycle.WaitingForResponse(Canvas2.transform);
         // The scene change waits half a second, with the waiting indicator placed on the second
         // canvas.
         TaskUtil.Delay(this, () =>
         {
             DataManager.Instance.ResetDataHome();
-            DataManager.Instance.jalnenixState.channelMHBLFromAnother = CHANNEL_TO_MHBL_FROM_SCENE.NONE;
+            DataManager.Instance.babilalaState.channelMHBLFromAnother = CHANNEL_TO_MHBL_FROM_SCENE.NONE;
             Define.loadScene(Define.SCENE_HOME);
         }, 0.5f);
     }
@@ -423,8 +424,8 @@ public class PanelSticker : MonoBehaviour
     private async UniTaskVoid GetPosStickerTet2024()
         {
             var posString = await APIRequest.instance.TaskGetTet2024StickerPosition(
-                            DataManager.Instance.jalnenixKeyProfile.profileid,
-                            DataManager.Instance.jalnenixKeyProfile.token, EVENT2024_POSITION, "1");
+                            DataManager.Instance.babilalaKeyProfile.profileid,
+                            DataManager.Instance.babilalaKeyProfile.token, EVENT2024_POSITION, "1");
             // Empty or failed responses leave the dictionary as it was; only a result code of "1"
             // with data present replaces it.
             if (!string.IsNullOrEmpty(posString))
@@ -445,8 +446,8 @@ public class PanelSticker : MonoBehaviour
         private async UniTaskVoid GetPosStickerTet2025()
         {
             var posString = await APIRequest.instance.TaskGetTet2024StickerPosition(
-                            DataManager.Instance.jalnenixKeyProfile.profileid,
-                            DataManager.Instance.jalnenixKeyProfile.token, EVENT2025_POSITION, "1");
+                            DataManager.Instance.babilalaKeyProfile.profileid,
+                            DataManager.Instance.babilalaKeyProfile.token, EVENT2025_POSITION, "1");
             if (!string.IsNullOrEmpty(posString))
             {
                 var mJSONSerializerSettings = new JsonSerializerSettings

@@ -26,5 +26,15 @@ namespace ReferralSocial
                 IS_ON_SHARE_LIVECLASS = !string.IsNullOrEmpty(shareLiveClass.value) && shareLiveClass.value.ToUpper().Equals("ON");
             }
         }
+
+        /// <summary>
+        /// Captures the screen into the image and shows the referral panel that shares it.
+        /// </summary>
+        public static void TakeScreenshot(UnityEngine.UI.ProceduralImage.ProceduralImage image, UnityEngine.GameObject referral)
+        {
+            var shot = UnityEngine.ScreenCapture.CaptureScreenshotAsTexture();
+            image.sprite = UnityEngine.Sprite.Create(shot, new UnityEngine.Rect(0, 0, shot.width, shot.height), UnityEngine.Vector2.one / 2);
+            referral.SetActive(true);
+        }
     }
 }

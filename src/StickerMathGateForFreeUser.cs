@@ -20,7 +20,7 @@ public class StickerMathGateForFreeUser: FreeUserMathGate
             int age = thisYear - value;
             // Remote range is expected as "min-max", e.g. "3-8". A value without a dash leaves
             // only one element, so reading the second index throws.
-            string rangeAge = DataManager.Instance.jalnenixConfigAPI.rangeVerifyAgeFreeUserMathNew;
+            string rangeAge = DataManager.Instance.babilalaConfigAPI.rangeVerifyAgeFreeUserMathNew;
             if (!String.IsNullOrEmpty(rangeAge))
             {
                 string[] homo = rangeAge.Split('-');

@@ -27,5 +27,30 @@ public class TetEventListLixiMenu : MonoBehaviour
     {
         
     }
+
+    /// <summary>Set by TetEventManager when the scene was opened from the home popup's envelope.</summary>
+    public bool IsFromPopupHome { get; set; }
+
+    /// <summary>
+    /// Opens one envelope (Tet2024EventManager.OpenLixi) when the event is on and one is left,
+    /// shows the count left, and hands the sticker won to the opening panel; "0" with nothing
+    /// opened otherwise.
+    /// </summary>
+    public void PlayARound()
+    {
+        if (Tet2024EventManager.LocalProfile == null) Tet2024EventManager.FetchTet2024EventData();
+        if (!Tet2024EventManager.MIsEventAvalable || Tet2024EventManager.GetAvailableOpen() <= 0)
+        {
+            mText.text = "0";
+            return;
+        }
+        int stickerId = Tet2024EventManager.OpenLixi();
+        mText.text = Tet2024EventManager.GetAvailableOpen().ToString();
+        if (stickerId >= 0)
+        {
+            mOpenLixiMenu.SetActive(true);
+            mOpenLixiMenu.GetComponent<TetEventOpenLixiMenu>().SetUnlockedSticker(stickerId);
+        }
+    }
     
 }

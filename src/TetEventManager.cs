@@ -14,9 +14,9 @@ public class TetEventManager : MonoBehaviour
 {
     public static TetEventManager Instance;
     
-    [SerializeField] private Tet2024HomeMenu mMainMenu;
+    [SerializeField] private TetEventHomeMenu mMainMenu;
     [SerializeField] private GameObject mRules;
-    [SerializeField] private Tet2024ListLixiMenu mOpenSticker;
+    [SerializeField] private TetEventListLixiMenu mOpenSticker;
     [SerializeField] private Tet2024StickerListMenu mStickerCollection;
     [SerializeField] private List<GameObject> mAllPanel;
 

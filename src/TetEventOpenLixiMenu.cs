@@ -16,7 +16,9 @@ public class TetEventOpenLixiMenu : MonoBehaviour
 
     public void SetUnlockedSticker(int id)
     {
-        
+        mUnlockedStickerID = id;
+        Debug.Log("envelope opened: sticker " + id);
+        StartCoroutine(DoUnlock());
     }
 
     public void OnEnable()

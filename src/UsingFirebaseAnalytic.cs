@@ -98,4 +98,26 @@ public class UsingFirebaseAnalytic : MonoBehaviour
     {
         LogEvent("Unlock_Sticker", new Parameter("sticker_id", stickerId), new Parameter("source", source));
     }
+
+    // The sticker screen and its parent gate.
+
+    /// <summary>The sticker list was opened from its button.</summary>
+    public void EnterStickerList()
+    {
+        LogEvent("Enter_Sticker_List");
+    }
+
+    /// <summary>The parent gate of the locked stickers was shown.</summary>
+    public void TrackingParentGate_Showup()
+    {
+        LogEvent("ParentGate_Showup");
+    }
+
+    /// <summary>The screen that sent the user to registration; the registration result events carry it.</summary>
+    public REGISTER_RESULT_SOURCE sourceRegisterResult;
+
+    public void SetSourceRegisterResult(REGISTER_RESULT_SOURCE source)
+    {
+        sourceRegisterResult = source;
+    }
 }

@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Screen controller of the math sticker topics: one TopicStickerMath tile per server math topic;
+/// an open tile shows its topic's detail, a locked one the free user's math age gate (the way to
+/// the math registration).
+/// </summary>
+public class PanelStickerMath : MonoBehaviour
+{
+    public static PanelStickerMath instance;
+
+    [SerializeField] private GameObject mTopicPrefab;
+    [SerializeField] private Transform mTopicParent;
+    [SerializeField] private Transform mCanvasPopup;
+    [SerializeField] private GameObject mTopicDetail;
+    [SerializeField] private GameObject mRegisterPopup;
+
+    private readonly List<TopicStickerMath> topics = new List<TopicStickerMath>();
+
+    private void Awake()
+    {
+        instance = this;
+    }
+
+    private void Start()
+    {
+        StartCoroutine(APIRequest.instance.ApiGetStickerTopicMath(OnTopics));
+    }
+
+    private void OnDestroy()
+    {
+        instance = null;
+    }
+
+    private void OnTopics(bool ok)
+    {
+        if (!ok) return;
+        var list = APIRequest.instance.listStickerTopicsMath;
+        for (int i = 0; i < list.Count; i++)
+        {
+            var tile = Instantiate(mTopicPrefab, mTopicParent).GetComponent<TopicStickerMath>();
+            tile.gameObject.name = "Topic" + list[i].id;
+            tile.SetIndex(i);
+            tile.GetTopicData(list[i]);
+            topics.Add(tile);
+        }
+    }
+
+    public Transform GetCanvasPopupTransform()
+    {
+        return mCanvasPopup;
+    }
+
+    public void ShowTopicDetail(DataListStickerTopic topic, bool unlocked, int total, int unlockedCount)
+    {
+        Debug.Log("open math sticker topic " + topic.id + " " + topic.name + " " + unlockedCount + "/" + total);
+        mTopicDetail.SetActive(true);
+        Define.LoadImage(topic.background, mTopicDetail);
+    }
+
+    public void ShowRegisterMHBLPopup()
+    {
+        mRegisterPopup.SetActive(true);
+    }
+
+    public void BackToHome()
+    {
+        Define.loadScene(Define.SCENE_HOME);
+    }
+}
