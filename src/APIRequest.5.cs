@@ -300,8 +300,11 @@ public partial class APIRequest : MonoBehaviour
     {
         using (UnityWebRequest www = UnityWebRequest.Post(LocalPathUtils.API_GET_USER_SETTING, new WWWForm()))
         {
-            www.SetRequestHeader("profileid", profileid ?? string.Empty);
-            www.SetRequestHeader("token", token ?? string.Empty);
+            // After a login the ids are in PlayerPrefs only; the session's ones stand in for them.
+            www.SetRequestHeader("profileid", string.IsNullOrEmpty(profileid) ? GetProfileIdString() : profileid);
+            www.SetRequestHeader("token", string.IsNullOrEmpty(token) ? GetSessionToken() : token);
+            www.SetRequestHeader("userid", GetUserIdString());
+            www.SetRequestHeader("deviceid", deviceID);
             www.SetRequestHeader("key", key);
             www.SetRequestHeader("value", value);
             www.SetRequestHeader("lang", GetLanguageString());
@@ -324,6 +327,8 @@ public partial class APIRequest : MonoBehaviour
             www.downloadHandler = new DownloadHandlerBuffer();
             www.SetRequestHeader("profileid", GetProfileIdString());
             www.SetRequestHeader("token", GetSessionToken());
+            www.SetRequestHeader("userid", GetUserIdString());
+            www.SetRequestHeader("deviceid", deviceID);
             www.SetRequestHeader("key", key);
             www.SetRequestHeader("value", value1);
             www.SetRequestHeader("lang", GetLanguageString());
@@ -345,6 +350,8 @@ public partial class APIRequest : MonoBehaviour
         {
             www.SetRequestHeader("profileid", GetProfileIdString());
             www.SetRequestHeader("token", GetSessionToken());
+            www.SetRequestHeader("userid", GetUserIdString());
+            www.SetRequestHeader("deviceid", deviceID);
             www.SetRequestHeader("stickerid", stickerId.ToString());
             www.SetRequestHeader("lang", GetLanguageString());
             www.timeout = 10;

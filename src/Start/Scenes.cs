@@ -29,12 +29,14 @@ namespace Start
             ["PronunciationButtons"] = PronunciationButtons,
             ["LoadImageOnDemand"] = LoadImageOnDemandScene,
             ["LineAlert"] = LineAlerts,
-            ["TetEvent"] = TetEvent,
             ["DeliveryGame"] = DeliveryGame,
             ["SRC_Pool"] = Pool,
             ["StickerUnit"] = StickerUnitScene,
             ["MHBLSafeArea"] = SafeArea,
             ["FillBar"] = FillBarScene,
+            ["HomeSticker"] = HomeSticker,
+            ["MathSticker"] = MathSticker,
+            ["Tet2024"] = Tet2024,
         };
 
         public static IEnumerable<string> Names => builders.Keys;
@@ -163,40 +165,6 @@ namespace Start
             }
             lines[0].SetObjNext(lines[1]);
             lines[1].SetObjNext(lines[0]);
-        }
-
-        static void TetEvent()
-        {
-            var canvas = Canvas();
-            var home = UI("TetEventHomeMenu", canvas.transform).AddComponent<TetEventHomeMenu>();
-            var list = UI("ListLixiMenu", canvas.transform).AddComponent<TetEventListLixiMenu>();
-            var open = UI("OpenLixiMenu", canvas.transform).AddComponent<TetEventOpenLixiMenu>();
-            var stickers = UI("StickerListMenu", canvas.transform);
-            home.mListLixiMenu = list.gameObject;
-            home.mStickerListMenu = stickers;
-            ButtonTo("BtnOpenLixi", home.transform, home.OnclickOpenLixi);
-            ButtonTo("BtnStickerList", home.transform, home.OnClickOpenStickerList);
-            list.mMainEventMenu = home.gameObject;
-            list.mOpenLixiMenu = open.gameObject;
-            list.mText = UI("Text", list.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-            ButtonTo("BtnBack", list.transform, list.OnlickBack);
-            ButtonTo("BtnLixi", list.transform, list.OnClickLixi);
-            open.mListStickerMenu = stickers;
-
-            var panel = UI("PinPanel", stickers.transform);
-            var target = UI("TargetSticker", panel.transform, typeof(Image)).AddComponent<TetStickerCtrl>();
-            ((RectTransform)target.transform).anchoredPosition = new Vector2(300, 0);
-            var sticker = UI("UnpinSticker", panel.transform, typeof(Image)).AddComponent<TetUnpinSticker>();
-            ((RectTransform)sticker.transform).anchoredPosition = new Vector2(-300, 0);
-            sticker.mGuildingObj = UI("Guiding", canvas.transform, typeof(Image));
-            sticker.mGuildingObj.SetActive(false);
-            var trigger = sticker.gameObject.AddComponent<EventTrigger>();
-            var down = new EventTrigger.Entry { eventID = EventTriggerType.PointerDown };
-            down.callback.AddListener(_ => sticker.OnPointerDown());
-            trigger.triggers.Add(down);
-            list.gameObject.SetActive(false);
-            open.gameObject.SetActive(false);
-            stickers.SetActive(false);
         }
 
         static void DeliveryGame()

@@ -20,6 +20,10 @@ namespace ApiServer
         /// <summary>The sticker topics as the app reads them (id, name, icons, levelUnlock, stickers).</summary>
         public JsonElement StickerTopics { get; set; }
         public List<Account> Accounts { get; set; } = new();
+        /// <summary>The math sticker topics, in the form of StickerTopics.</summary>
+        public JsonElement StickerTopicsMath { get; set; }
+        /// <summary>The Tet 2025 envelopes a new profile has to open, and those given each day.</summary>
+        public TetEventContent TetEvent { get; set; } = new();
 
         public static Content Load(string path)
         {
@@ -130,5 +134,13 @@ namespace ApiServer
         public string Name { get; set; }
         public int Gender { get; set; }
         public string Birthday { get; set; }
+        /// <summary>The child's Tet 2024 stickers (that event is over).</summary>
+        public List<int> Tet2024 { get; set; } = new();
+    }
+
+    public class TetEventContent
+    {
+        public int TotalEventSticker { get; set; }
+        public int NumberEventDay { get; set; }
     }
 }

@@ -148,8 +148,8 @@ namespace ApiServer
                 days_register_mhbl_math = 0,
                 // Counted from 1 on the day level 1 was finished.
                 days_complete_l1 = p.CompletedL1At == null ? 0 : (int)(DateTime.UtcNow - p.CompletedL1At.Value).TotalDays + 1,
-                event_stickers_tet = new { dataEvent = new int[0] },
-                event_stickers_tet_2025 = new { dataEvent = new int[0] },
+                event_stickers_tet = new { dataEvent = p.Tet2024.ToList() },
+                event_stickers_tet_2025 = new { dataEvent = p.Tet2025.ToList(), numberEventDay = p.EnvelopesPerDay, totalEventSticker = p.EnvelopesLeft },
             };
         }
     }

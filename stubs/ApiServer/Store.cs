@@ -38,6 +38,11 @@ namespace ApiServer
         public List<string> Stickers = new();
         /// <summary>When the first English level was finished.</summary>
         public DateTime? CompletedL1At;
+        /// <summary>The profile's settings (updateUserSetting) by key, as the JSON text sent.</summary>
+        public Dictionary<string, string> Settings = new();
+        /// <summary>The Tet event stickers (ids, repeats possible) of 2024 and 2025, and the 2025 envelopes: left to open and given each day.</summary>
+        public List<int> Tet2024 = new(), Tet2025 = new();
+        public int EnvelopesLeft, EnvelopesPerDay;
     }
 
     /// <summary>
@@ -61,8 +66,16 @@ namespace ApiServer
                 var u = NewUser();
                 u.Username = a.Username; u.Email = a.Email; u.Password = a.Password; u.Phone = a.Phone; u.PhoneVerified = true;
                 foreach (var c in a.Children)
-                    u.Profiles.Add(new Profile { Id = nextProfileId++, Name = c.Name, Gender = c.Gender, IsUpdatedGender = true, NewVersionOver2024 = true });
+                    u.Profiles.Add(NewEventProfile(new Profile { Id = nextProfileId++, Name = c.Name, Gender = c.Gender, IsUpdatedGender = true, NewVersionOver2024 = true, Tet2024 = c.Tet2024.ToList() }));
             }
+        }
+
+        /// <summary>A new profile's Tet envelopes, from content.json's tetEvent.</summary>
+        Profile NewEventProfile(Profile p)
+        {
+            p.EnvelopesLeft = content.TetEvent.TotalEventSticker;
+            p.EnvelopesPerDay = content.TetEvent.NumberEventDay;
+            return p;
         }
 
         User NewUser()
@@ -86,7 +99,7 @@ namespace ApiServer
                     u = NewUser();
                     u.DeviceId = deviceId;
                     u.Birthday = birthday;
-                    u.Profiles.Add(new Profile { Id = nextProfileId++, Name = "", StartLevel = Math.Max(1, level), NewVersionOver2024 = newVersionOver2024 });
+                    u.Profiles.Add(NewEventProfile(new Profile { Id = nextProfileId++, Name = "", StartLevel = Math.Max(1, level), NewVersionOver2024 = newVersionOver2024 }));
                 }
                 u.Device = device;
                 u.Tokens.Insert(0, Guid.NewGuid().ToString("N"));
@@ -192,6 +205,21 @@ namespace ApiServer
         public List<string> Scheduled(int userId)
         {
             lock (gate) return schedules.TryGetValue(userId, out var set) ? set.ToList() : new List<string>();
+        }
+
+        /// <summary>Keeps a profile's setting (the JSON text) under its key, replacing the older one.</summary>
+        public void SaveSetting(Profile p, string key, string json) { lock (gate) p.Settings[key] = json; }
+
+        public string Setting(Profile p, string key) { lock (gate) return p.Settings.TryGetValue(key, out var v) ? v : null; }
+
+        /// <summary>A sticker won from a 2025 envelope: kept in the collection, and one envelope fewer is left.</summary>
+        public void AddEventSticker(Profile p, int stickerId)
+        {
+            lock (gate)
+            {
+                p.Tet2025.Add(stickerId);
+                if (p.EnvelopesLeft > 0) p.EnvelopesLeft--;
+            }
         }
 
         public User FindUser(int userId) { lock (gate) return users.FirstOrDefault(x => x.Id == userId); }
