@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Screen controller of the math sticker topics: one TopicStickerMath tile per server math topic;
@@ -41,6 +42,7 @@ public class PanelStickerMath : MonoBehaviour
         {
             var tile = Instantiate(mTopicPrefab, mTopicParent).GetComponent<TopicStickerMath>();
             tile.gameObject.name = "Topic" + list[i].id;
+            tile.GetComponent<Button>().onClick.AddListener(() => tile.OnClickTopic(false));
             tile.SetIndex(i);
             tile.GetTopicData(list[i]);
             topics.Add(tile);

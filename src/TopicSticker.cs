@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// One topic tile of the sticker screen (PanelSticker): locked while the profile's level is below
@@ -13,6 +14,18 @@ public class TopicSticker : MonoBehaviour
 
     private int mProfileLevel = 1;
     private int mUnlockLvl = 1;
+
+    private void Awake()
+    {
+        // The tile's own button opens it.
+        GetComponent<Button>().onClick.AddListener(() => OnClickTopic(false));
+    }
+
+    private void Start()
+    {
+        // Named after its topic, so each tile of the list can be told apart.
+        gameObject.name = "Topic" + idTopic;
+    }
 
     /// <summary>The profile's highest level id (APIRequest.GetMaxLevelIdInProfile).</summary>
     public void SetProfileLevel(int levelId)

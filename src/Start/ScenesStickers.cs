@@ -46,7 +46,6 @@ namespace Start
             // the topic tile
             var tile = UI("TopicSticker", prefabs, typeof(Image), typeof(Button)).AddComponent<TopicSticker>();
             Set(tile, "mLockPanel", UI("Lock", tile.transform, typeof(Image)));
-            tile.GetComponent<Button>().onClick.AddListener(() => tile.OnClickTopic(false));
             panel.mStickerTopicPref = tile.gameObject;
 
             // the parent gate: digits as words, the typed digits, the keypad
@@ -102,7 +101,6 @@ namespace Start
             Set(tile, "topicNameText", UI("Name", tile.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
             Set(tile, "stickersCount", UI("Count", tile.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
             Set(tile, "mLockPanel", UI("Lock", tile.transform, typeof(Image)));
-            tile.GetComponent<Button>().onClick.AddListener(() => tile.OnClickTopic(false));
             Set(panel, "mTopicPrefab", tile.gameObject);
             Set(panel, "mTopicParent", UI("Topics", panel.transform).transform);
             Set(panel, "mTopicDetail", Hidden(UI("TopicDetail", panel.transform, typeof(Image))));
