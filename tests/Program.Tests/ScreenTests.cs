@@ -12,7 +12,7 @@ namespace Program.Tests
         [Fact]
         public void TetMenus_SwitchPanels()
         {
-            Load("TetEvent");
+            Load("Tet2024");
             Run("click Canvas/TetEventHomeMenu/BtnOpenLixi");
             Assert.False(Obj("Canvas/TetEventHomeMenu").activeSelf);
             Assert.True(Obj("Canvas/ListLixiMenu").activeSelf);
@@ -27,8 +27,8 @@ namespace Program.Tests
         [Fact]
         public void TetUnpinSticker_ShowsTheHintThenFollowsTheDrag()
         {
-            Load("TetEvent");
-            Run("click Canvas/TetEventHomeMenu/BtnStickerList",
+            Load("Tet2024");
+            Run("call - Tet2024EventManager.FetchTet2024EventData", "click Canvas/TetEventHomeMenu/BtnStickerList",
                 "call Canvas/StickerListMenu/PinPanel/UnpinSticker TetUnpinSticker.ActivePinFearture Canvas/StickerListMenu/PinPanel/TargetSticker");
             var guide = Obj("Canvas/Guiding");
             Player.Wait(2.5f);
