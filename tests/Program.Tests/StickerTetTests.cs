@@ -185,8 +185,9 @@ namespace Program.Tests
             WaitFor(() => store.Setting(Profile, PanelSticker.EVENT2025_POSITION) != null);
 
             Run("click Canvas/TetEventHomeMenu/BtnStickerScene");
-            WaitFor(() => SceneManager.GetActiveScene().name == "HomeSticker" && Exists("Canvas/PanelSticker/Topics/Topic1"));
-            Assert.False(Tet2024EventManager.MOpenStickerScene);
+            // The sticker scene opens on its Tet tab, once.
+            WaitFor(() => SceneManager.GetActiveScene().name == "HomeSticker" && !Tet2024EventManager.MOpenStickerScene);
+            Assert.Equal(Color.white, Get<Image>("Canvas/PanelSticker/BtnTet").color);
         }
 
         [Fact]
