@@ -72,7 +72,8 @@ public class Tet2024DetailPanel : MonoBehaviour
 
     private void OnDestroy() {
 
-        posSticker.Clear();
+        // Null when the board was shown before any saved positions had arrived.
+        posSticker?.Clear();
         posSticker = null;
         eventData = null;
 

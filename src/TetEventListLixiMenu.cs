@@ -1,3 +1,4 @@
+using System.Linq;
 using TMPro;
 using UnityEngine;
 
@@ -44,7 +45,9 @@ public class TetEventListLixiMenu : MonoBehaviour
             mText.text = "0";
             return;
         }
-        int stickerId = Tet2024EventManager.OpenLixi();
+        // Once every drawable sticker (0 to 17) is owned, the envelope holds the special one.
+        bool onlySpecialLeft = Enumerable.Range(0, 18).All(Tet2024EventManager.IsActiveSticker);
+        int stickerId = Tet2024EventManager.OpenLixi(onlySpecialLeft ? 99 : -1);
         mText.text = Tet2024EventManager.GetAvailableOpen().ToString();
         if (stickerId >= 0)
         {

@@ -215,8 +215,13 @@ namespace Program.Tests
             Run("call - Tet2024EventManager.CheckAndEnableEvent");
             Tet2024EventManager.LocalProfile = new TetEvent2024 { dataEvent = Enumerable.Range(0, 17).ToList(), totalEventSticker = 2 };
             Assert.Equal(17, Tet2024EventManager.OpenLixi());
-            Assert.Equal(99, Tet2024EventManager.OpenLixi(99));
-            Assert.Equal(0, Tet2024EventManager.GetAvailableOpen());
+            Assert.Equal(1, Tet2024EventManager.GetAvailableOpen());
+
+            // All of 0 to 17 owned: the envelope of the event scene holds the special sticker.
+            Load("Tet2024");
+            Run("click Canvas/TetEventHomeMenu/BtnOpenLixi");
+            WaitFor(() => Profile.Tet2025.Count == 2);
+            Assert.Equal(new[] { 17, 99 }, Profile.Tet2025);
             Assert.Equal(-1, Tet2024EventManager.OpenLixi());
         }
 
