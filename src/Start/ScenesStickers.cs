@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Start
@@ -173,8 +173,8 @@ namespace Start
             var sticker = UI("UnpinSticker", pin.transform, typeof(Image)).AddComponent<TetUnpinSticker>();
             ((RectTransform)sticker.transform).anchoredPosition = new Vector2(-300, 0);
             sticker.mGuildingObj = Hidden(UI("Guiding", canvas.transform, typeof(Image)));
-            var trigger = sticker.gameObject.AddComponent<UnityEngine.EventSystems.EventTrigger>();
-            var down = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = UnityEngine.EventSystems.EventTriggerType.PointerDown };
+            var trigger = sticker.gameObject.AddComponent<EventTrigger>();
+            var down = new EventTrigger.Entry { eventID = EventTriggerType.PointerDown };
             down.callback.AddListener(_ => sticker.OnPointerDown());
             trigger.triggers.Add(down);
             list.gameObject.SetActive(false);
