@@ -162,6 +162,7 @@ public class HomeManager : MonoBehaviour
     /// </summary>
     public void OnGotoTet2024FromHome(bool isFromPopup)
     {
+        Tet2024EventManager.CurrentInput = isFromPopup ? Tet2024EventManager.CURRENT_PROCESS.POPUP_HOME : Tet2024EventManager.CURRENT_PROCESS.ICON_HOME;
         Define.loadScene(Define.SCENE_TET_2024);
     }
 

@@ -101,6 +101,20 @@ public class UsingFirebaseAnalytic : MonoBehaviour
 
     /// <summary>The popup that led to the registration flow, sent with its result.</summary>
     public REGISTER_RESULT_SOURCE sourceRegisterResult = REGISTER_RESULT_SOURCE.other;
+    // The sticker screen and its parent gate.
+
+    /// <summary>The sticker list was opened from its button.</summary>
+    public void EnterStickerList()
+    {
+        LogEvent("Enter_Sticker_List");
+    }
+
+    /// <summary>The parent gate of the locked stickers was shown.</summary>
+    public void TrackingParentGate_Showup()
+    {
+        LogEvent("ParentGate_Showup");
+    }
+
 
     public void SetSourceRegisterResult(REGISTER_RESULT_SOURCE source)
     {

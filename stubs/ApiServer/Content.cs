@@ -26,6 +26,10 @@ namespace ApiServer
         public JsonElement MhblBundles { get; set; }
         /// <summary>Words each lesson teaches, by lesson id (the profile's totalWordLearned).</summary>
         public Dictionary<string, int> LessonWords { get; set; } = new();
+        /// <summary>The math sticker topics, in the form of StickerTopics.</summary>
+        public JsonElement StickerTopicsMath { get; set; }
+        /// <summary>The Tet 2025 envelopes a new profile has to open, and those given each day.</summary>
+        public TetEventContent TetEvent { get; set; } = new();
 
         public static Content Load(string path)
         {
@@ -139,5 +143,13 @@ namespace ApiServer
         public string Name { get; set; }
         public int Gender { get; set; }
         public string Birthday { get; set; }
+        /// <summary>The child's Tet 2024 stickers (that event is over).</summary>
+        public List<int> Tet2024 { get; set; } = new();
+    }
+
+    public class TetEventContent
+    {
+        public int TotalEventSticker { get; set; }
+        public int NumberEventDay { get; set; }
     }
 }
