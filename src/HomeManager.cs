@@ -157,11 +157,13 @@ public class HomeManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Goes to the Tet event; from a popup (true) the event opens at the envelope, else at its
-    /// menu.
+    /// Goes to the Tet event, with its availability and the profile's collection read first;
+    /// from a popup (true) the event opens at the envelope, else at its menu.
     /// </summary>
     public void OnGotoTet2024FromHome(bool isFromPopup)
     {
+        Tet2024EventManager.CheckAndEnableEvent();
+        Tet2024EventManager.FetchTet2024EventData();
         Tet2024EventManager.CurrentInput = isFromPopup ? Tet2024EventManager.CURRENT_PROCESS.POPUP_HOME : Tet2024EventManager.CURRENT_PROCESS.ICON_HOME;
         Define.loadScene(Define.SCENE_TET_2024);
     }
