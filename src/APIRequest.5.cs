@@ -411,13 +411,25 @@ public partial class APIRequest : MonoBehaviour
     }
 
     /// <summary>
+    /// Form 2's answer to "who is using the app": isParent "yes" for the parent, "no" for the
+    /// child, sent with the order's form (MHBLForm2ControllerVer1).
+    /// </summary>
+    public IEnumerator ApiBuyPackageV2SaveParent(string name, string phone, string address, string packageId, string yearOfBirth,
+        string childAge, string quantity, string userId, string token, string utmSource, string utmMedium,
+        string utmCampaign, string utmContent, string isParent, Action<bool> callback)
+    {
+        return SendOrder(LocalPathUtils.API_BUY_PACKAGE_v2_SAVE_PARENT, name, phone, address, packageId, quantity, yearOfBirth, childAge,
+            userId, token, utmSource, utmMedium, utmCampaign, utmContent, callback, isParent);
+    }
+
+    /// <summary>
     /// The form values travel in the body (names and addresses hold letters a header cannot
     /// carry); the account travels in headers as in the other requests. The step-2 values are
-    /// sent only by the step-2 orders.
+    /// sent only by the step-2 orders, isParent only by form 2.
     /// </summary>
     private IEnumerator SendOrder(string url, string name, string phone, string address, string packageId, string quantity,
         string yearOfBirth, string childAge, string userId, string token, string utmSource, string utmMedium,
-        string utmCampaign, string utmContent, Action<bool> callback)
+        string utmCampaign, string utmContent, Action<bool> callback, string isParent = null)
     {
         WWWForm form = new WWWForm();
         form.AddField("name", name ?? string.Empty);
@@ -427,6 +439,7 @@ public partial class APIRequest : MonoBehaviour
         form.AddField("quantity", quantity ?? string.Empty);
         if (yearOfBirth != null) form.AddField("yearofbirth", yearOfBirth);
         if (childAge != null) form.AddField("childage", childAge);
+        if (isParent != null) form.AddField("isparent", isParent);
         form.AddField("utm_source", utmSource ?? string.Empty);
         form.AddField("utm_medium", utmMedium ?? string.Empty);
         form.AddField("utm_campaign", utmCampaign ?? string.Empty);

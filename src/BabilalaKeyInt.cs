@@ -38,4 +38,7 @@ public class BabilalaKeyInt
 
     /// <summary>getConfig TIME_AUTO_NEXT_TRIAL_PART: seconds before a trial part moves on by itself.</summary>
     public int timeAutoNextTrialPart = 5;
+
+    /// <summary>The parent-info form's step; the registration screens set it back to 1 when left.</summary>
+    public int idInfoParent = 1;
 }

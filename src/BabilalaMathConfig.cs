@@ -37,6 +37,10 @@ public class BabilalaMathConfig
     public bool isLessonCurrentCompleteMath;
     public bool isLevelCurrentCompleteMath;
     public bool isIgnoreShowMHBLFromLevel;
+    /// <summary>A Math popup (the Benefit popup) is waiting to be shown; cleared when it closes.</summary>
+    public bool isShowPopupMath;
+    /// <summary>The Math popup that sent the user to registration (RegisterMHBLMathFromPopup).</summary>
+    public MATH_BABILALA.SOURCE_TO_MATH_MHBL sourceToMathMHBL = MATH_BABILALA.SOURCE_TO_MATH_MHBL.NONE;
     public MATH_BABILALA.TYPE_MOVE_MHBL typeMoveMHBL = MATH_BABILALA.TYPE_MOVE_MHBL.NONE;
     public MATH_BABILALA.POPUP_VIP typePopupRequireVipMath = MATH_BABILALA.POPUP_VIP.NONE;
 

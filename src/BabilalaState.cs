@@ -34,4 +34,10 @@ public class BabilalaState
     /// MHBLClass sends it as the "channel" of its events.
     /// </summary>
     public CHANNEL_INFO_PARENT channelInfoParent;
+
+    /// <summary>The level 1 report behind a registration; reset when the registration screen is left.</summary>
+    public REGISTER_RESULT_SOURCE_REPORT registerSourceReportL1 = REGISTER_RESULT_SOURCE_REPORT.None;
+
+    /// <summary>Where the Math parent gate leads once passed (set by the Benefit popup).</summary>
+    public PARENT_GATE_MATH_SCENE_MOVE parentGateMathSceneMove = PARENT_GATE_MATH_SCENE_MOVE.NONE;
 }

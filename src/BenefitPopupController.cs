@@ -16,7 +16,7 @@ public class BenefitPopupController : MonoBehaviour
     public void OnClose()
     {
         BenefitClass.source = BenefitClass.BENEFIT_SOUCRE.None;
-        DataManager.Instance.jalnenixMathConfig.isShowPopupMath = false;
+        DataManager.Instance.babilalaMathConfig.isShowPopupMath = false;
         Destroy(gameObject);
     }
 
@@ -60,7 +60,7 @@ public class BenefitPopupController : MonoBehaviour
         // raises the parent gate.
         if (Define.isSceneHomeEnglish())
         {
-            DataManager.Instance.jalnenixState.channelMHBLFromAnother = CHANNEL_TO_MHBL_FROM_SCENE.NONE;
+            DataManager.Instance.babilalaState.channelMHBLFromAnother = CHANNEL_TO_MHBL_FROM_SCENE.NONE;
             GameObject panelBonus = Instantiate(HomeManager.instance.PanelParentLock, HomeManager.instance.canvas2.transform);
             PanelBoMe panel = panelBonus.GetComponent<PanelBoMe>();
             panel.indexChild = 14;
@@ -68,14 +68,14 @@ public class BenefitPopupController : MonoBehaviour
 
         if (Define.isSceneHomeMath())
         {
-            DataManager.Instance.jalnenixState.channelMHBLFromAnother = CHANNEL_TO_MHBL_FROM_SCENE.MATH;
-            DataManager.Instance.jalnenixMathConfig.isShowPopupMath = false;
-            DataManager.Instance.jalnenixState.parentGateMathSceneMove = PARENT_GATE_MATH_SCENE_MOVE.BENEFIT;
+            DataManager.Instance.babilalaState.channelMHBLFromAnother = CHANNEL_TO_MHBL_FROM_SCENE.MATH;
+            DataManager.Instance.babilalaMathConfig.isShowPopupMath = false;
+            DataManager.Instance.babilalaState.parentGateMathSceneMove = PARENT_GATE_MATH_SCENE_MOVE.BENEFIT;
             MathManager.instance.PostEventShowParentGate(true);
         }
 
         // Cleared on every path, including scenes matching neither branch.
-        DataManager.Instance.jalnenixMathConfig.isShowPopupMath = false;
+        DataManager.Instance.babilalaMathConfig.isShowPopupMath = false;
         Destroy(gameObject);
     }
 

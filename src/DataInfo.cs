@@ -23,6 +23,10 @@ public static class DataInfo
     public const string KEY_L1_TYPE = "KEY_L1_TYPE";
     /// <summary>YES once the Form3 registration succeeded on this device.</summary>
     public const string REGISTER_FORM_V3_SUCCESS = "REGISTER_FORM_V3_SUCCESS";
+    /// <summary>The registration form's parent name, phone and address (MHBLFormRegisterController).</summary>
+    public const string NAME_MHBL = "NAME_MHBL";
+    public const string PHONE_MHBL = "PHONE_MHBL";
+    public const string ADDRESS_MHBL = "ADDRESS_MHBL";
 
     // Daily reset (Define.checkNewDay): dates as "MM/dd/yyyy", flags as YES/NO, counts as int.
     public const string KEY_TIME_LOGIN_CATEGORY = "KEY_TIME_LOGIN_CATEGORY";

@@ -252,4 +252,31 @@ public static class MATH_BABILALA
         ON,
         OFF
     }
+
+    /// <summary>The Math popup that sent the user to registration, sent with its view and click events.</summary>
+    public enum SOURCE_TO_MATH_MHBL
+    {
+        NONE,
+        StickerMath,
+        StickerMathFree
+    }
+}
+
+/// <summary>
+/// The level 1 report that led to a registration, for tracking. None once the registration
+/// screen is left.
+/// </summary>
+public enum REGISTER_RESULT_SOURCE_REPORT
+{
+    None
+}
+
+/// <summary>
+/// Where the Math parent gate leads once passed: BENEFIT is the registration the Benefit popup
+/// asked for.
+/// </summary>
+public enum PARENT_GATE_MATH_SCENE_MOVE
+{
+    NONE,
+    BENEFIT
 }

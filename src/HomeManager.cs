@@ -9,6 +9,10 @@ public class HomeManager : MonoBehaviour
     /// <summary>The home screen now open; null on every other scene.</summary>
     public static HomeManager instance;
 
+    /// <summary>The parent lock (a PanelBoMe behind it) and the popup canvas it opens on.</summary>
+    public GameObject PanelParentLock;
+    public Canvas canvas2;
+
     private void Awake()
     {
         instance = this;

@@ -36,4 +36,12 @@ public static class NonVipInstall
                || gate.Equals("Normal", StringComparison.OrdinalIgnoreCase)
                || gate.Equals("None", StringComparison.OrdinalIgnoreCase);
     }
+
+    /// <summary>The popup of the install gate now open; None when the registration screen is left.</summary>
+    public enum TYPE_POPUP_NORMAL
+    {
+        None
+    }
+
+    public static TYPE_POPUP_NORMAL typePopupNormal = TYPE_POPUP_NORMAL.None;
 }

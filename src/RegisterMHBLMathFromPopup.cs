@@ -26,13 +26,13 @@ public class RegisterMHBLMathFromPopup : MonoBehaviour
         {
             if (Define.isUserVip() && !Define.isUserVipMath())
             {
-                DataManager.Instance.jalnenixMathConfig.sourceToMathMHBL = MATH_JALNENIX.SOURCE_TO_MATH_MHBL.StickerMath;
-                UsingFirebaseAnalytic.instance.MathPopupView(DataManager.Instance.jalnenixMathConfig.sourceToMathMHBL.ToString());
+                DataManager.Instance.babilalaMathConfig.sourceToMathMHBL = MATH_BABILALA.SOURCE_TO_MATH_MHBL.StickerMath;
+                UsingFirebaseAnalytic.instance.MathPopupView(DataManager.Instance.babilalaMathConfig.sourceToMathMHBL.ToString());
             }
             if (RemindLessonsForFreeUser.IsFreeUserMathNew())
             {
-                DataManager.Instance.jalnenixMathConfig.sourceToMathMHBL = MATH_JALNENIX.SOURCE_TO_MATH_MHBL.StickerMathFree;
-                UsingFirebaseAnalytic.instance.FreeUserMathPopupView(DataManager.Instance.jalnenixMathConfig.sourceToMathMHBL.ToString());
+                DataManager.Instance.babilalaMathConfig.sourceToMathMHBL = MATH_BABILALA.SOURCE_TO_MATH_MHBL.StickerMathFree;
+                UsingFirebaseAnalytic.instance.FreeUserMathPopupView(DataManager.Instance.babilalaMathConfig.sourceToMathMHBL.ToString());
             }
         }
     }
@@ -85,11 +85,11 @@ public class RegisterMHBLMathFromPopup : MonoBehaviour
         {
             if (Define.isUserVip() && !Define.isUserVipMath())
             {
-                UsingFirebaseAnalytic.instance.MathPopupClick(DataManager.Instance.jalnenixMathConfig.sourceToMathMHBL.ToString());
+                UsingFirebaseAnalytic.instance.MathPopupClick(DataManager.Instance.babilalaMathConfig.sourceToMathMHBL.ToString());
             }
             if (RemindLessonsForFreeUser.IsFreeUserMathNew())
             {
-                UsingFirebaseAnalytic.instance.FreeUserMathPopupClick(DataManager.Instance.jalnenixMathConfig.sourceToMathMHBL.ToString());
+                UsingFirebaseAnalytic.instance.FreeUserMathPopupClick(DataManager.Instance.babilalaMathConfig.sourceToMathMHBL.ToString());
             }
         }
 

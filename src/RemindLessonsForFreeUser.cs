@@ -227,13 +227,13 @@ public class RemindLessonsForFreeUser
         string weight = f1mins.ToString();
 
 
-        if (DataManager.Instance.jalnenixDictionary.dicTotalPart.ContainsKey(partid))
+        if (DataManager.Instance.babilalaDictionary.dicTotalPart.ContainsKey(partid))
         {
-            DataManager.Instance.jalnenixDictionary.dicTotalPart[partid] = f1mins;
+            DataManager.Instance.babilalaDictionary.dicTotalPart[partid] = f1mins;
         }
         else
         {
-            DataManager.Instance.jalnenixDictionary.dicTotalPart.Add(partid, f1mins);
+            DataManager.Instance.babilalaDictionary.dicTotalPart.Add(partid, f1mins);
         }
 
         UpPoint upPointResult = new UpPoint();
@@ -262,13 +262,13 @@ public class RemindLessonsForFreeUser
         string weight = f1mins.ToString();
 
 
-        if (DataManager.Instance.jalnenixDictionary.dicTotalPart.ContainsKey(partid))
+        if (DataManager.Instance.babilalaDictionary.dicTotalPart.ContainsKey(partid))
         {
-            DataManager.Instance.jalnenixDictionary.dicTotalPart[partid] = f1mins;
+            DataManager.Instance.babilalaDictionary.dicTotalPart[partid] = f1mins;
         }
         else
         {
-            DataManager.Instance.jalnenixDictionary.dicTotalPart.Add(partid, f1mins);
+            DataManager.Instance.babilalaDictionary.dicTotalPart.Add(partid, f1mins);
         }
 
         UpPoint upPointResult = new UpPoint();

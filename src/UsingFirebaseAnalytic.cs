@@ -98,4 +98,35 @@ public class UsingFirebaseAnalytic : MonoBehaviour
     {
         LogEvent("Unlock_Sticker", new Parameter("sticker_id", stickerId), new Parameter("source", source));
     }
+
+    // Registration: the source the next registration result is reported under, and the Math
+    // registration popups (RegisterMHBLMathFromPopup) with the source that opened them.
+
+    /// <summary>Where the next registration result comes from; "other" once the registration screen is left.</summary>
+    public REGISTER_RESULT_SOURCE sourceRegisterResult = REGISTER_RESULT_SOURCE.other;
+
+    public void SetSourceRegisterResult(REGISTER_RESULT_SOURCE source)
+    {
+        sourceRegisterResult = source;
+    }
+
+    public void MathPopupView(string source)
+    {
+        LogEvent("Math_Popup_View", new Parameter("source", source));
+    }
+
+    public void FreeUserMathPopupView(string source)
+    {
+        LogEvent("FreeUser_Math_Popup_View", new Parameter("source", source));
+    }
+
+    public void MathPopupClick(string source)
+    {
+        LogEvent("Math_Popup_Click", new Parameter("source", source));
+    }
+
+    public void FreeUserMathPopupClick(string source)
+    {
+        LogEvent("FreeUser_Math_Popup_Click", new Parameter("source", source));
+    }
 }

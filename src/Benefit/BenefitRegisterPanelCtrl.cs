@@ -94,46 +94,46 @@ namespace Benefit
             WaitingCycle.WaitingForResponse(null);
             NonVipInstall.typePopupNormal = NonVipInstall.TYPE_POPUP_NORMAL.None;
             UsingFirebaseAnalytic.instance.SetSourceRegisterResult(REGISTER_RESULT_SOURCE.other);
-            DataManager.Instance.jalnenixState.channelInfoParent = CHANNEL_INFO_PARENT.other;
-            DataManager.Instance.jalnenixState.registerSourceReportL1 = REGISTER_RESULT_SOURCE_REPORT.None;
+            DataManager.Instance.babilalaState.channelInfoParent = CHANNEL_INFO_PARENT.other;
+            DataManager.Instance.babilalaState.registerSourceReportL1 = REGISTER_RESULT_SOURCE_REPORT.None;
             TaskUtil.Delay(this, () =>
             {
                 // Runs after the delay so the spinner is shown first; the channel is reset
                 // afterwards so a later exit defaults to home.
-                DataManager.Instance.jalnenixKeyInt.idInfoParent = 1;
-                switch (DataManager.Instance.jalnenixState.channelMHBLFromAnother)
+                DataManager.Instance.babilalaKeyInt.idInfoParent = 1;
+                switch (DataManager.Instance.babilalaState.channelMHBLFromAnother)
                 {
                     case CHANNEL_TO_MHBL_FROM_SCENE.MATH:
-                        DataManager.Instance.jalnenixState.JalnenixEdu = JALNENIX_EDU_FOR.MATH;
+                        DataManager.Instance.babilalaState.BabilalaEdu = BABILALA_EDU_FOR.MATH;
                         Define.loadScene(DataManager.Instance.getMathLevelCurrent());
                         break;
                     case CHANNEL_TO_MHBL_FROM_SCENE.LIVECLASS:
-                        DataManager.Instance.jalnenixState.JalnenixEdu = JALNENIX_EDU_FOR.ENGLISH;
+                        DataManager.Instance.babilalaState.BabilalaEdu = BABILALA_EDU_FOR.ENGLISH;
                         Define.loadScene(Define.SCENE_HOME_LIVE_CLASS);
                         break;
                     case CHANNEL_TO_MHBL_FROM_SCENE.CATEGORY:
-                        DataManager.Instance.jalnenixState.JalnenixEdu = JALNENIX_EDU_FOR.ENGLISH;
+                        DataManager.Instance.babilalaState.BabilalaEdu = BABILALA_EDU_FOR.ENGLISH;
                         Define.loadScene(Define.SCENE_CATEGORIES);
                         break;
                     case CHANNEL_TO_MHBL_FROM_SCENE.SUPPERMARKET:
-                        DataManager.Instance.jalnenixState.JalnenixEdu = JALNENIX_EDU_FOR.ENGLISH;
+                        DataManager.Instance.babilalaState.BabilalaEdu = BABILALA_EDU_FOR.ENGLISH;
                         Define.loadScene(Define.SCENE_SUPPER_MARKET);
                         break;
                     case CHANNEL_TO_MHBL_FROM_SCENE.STICKER:
-                        DataManager.Instance.jalnenixState.JalnenixEdu = JALNENIX_EDU_FOR.ENGLISH;
+                        DataManager.Instance.babilalaState.BabilalaEdu = BABILALA_EDU_FOR.ENGLISH;
                         Define.loadScene(Define.SCENE_HOME_STICKER);
                         break;
                     case CHANNEL_TO_MHBL_FROM_SCENE.L1_NEW:
-                        DataManager.Instance.jalnenixState.JalnenixEdu = JALNENIX_EDU_FOR.ENGLISH;
+                        DataManager.Instance.babilalaState.BabilalaEdu = BABILALA_EDU_FOR.ENGLISH;
                         Define.loadScene(Define.SCENE_L1_NEW);
                         break;
                     case CHANNEL_TO_MHBL_FROM_SCENE.NONE:
-                        DataManager.Instance.jalnenixState.JalnenixEdu = JALNENIX_EDU_FOR.ENGLISH;
+                        DataManager.Instance.babilalaState.BabilalaEdu = BABILALA_EDU_FOR.ENGLISH;
                         Define.loadScene(Define.SCENE_HOME);
                         break;
                 }
 
-                DataManager.Instance.jalnenixState.channelMHBLFromAnother = CHANNEL_TO_MHBL_FROM_SCENE.NONE;
+                DataManager.Instance.babilalaState.channelMHBLFromAnother = CHANNEL_TO_MHBL_FROM_SCENE.NONE;
             }, 0.5f);
 
 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using CHSH_NEW.API;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using TMPro;
-using UniversityAdmissionNamespace;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CHSH_NEW.API;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using UnityEngine;

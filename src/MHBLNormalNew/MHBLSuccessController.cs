@@ -1,4 +1,3 @@
-using funzioanalytics;
 using UnityEngine;
 
 namespace MHBLNormalNew

@@ -166,6 +166,12 @@ namespace UnityEngine
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
+    /// <summary>The main display; its size is the default screen's.</summary>
+    public class Display
+    {
+        public static Display main { get; } = new Display();
+        public int systemHeight => 1080;
+    }
     public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
 
     public enum DeviceType { Unknown, Handheld, Console, Desktop }
