@@ -35,6 +35,10 @@ namespace Start
             ["StickerUnit"] = StickerUnitScene,
             ["MHBLSafeArea"] = SafeArea,
             ["FillBar"] = FillBarScene,
+            ["MHBLNormalVer2"] = MHBLNormalVer2,
+            ["MHBLBenefit"] = MHBLBenefit,
+            ["RegisterMHBLMathFromPopup"] = RegisterMHBLMathPopupScene,
+            ["BenefitPopup"] = BenefitPopupScene,
         };
 
         public static IEnumerable<string> Names => builders.Keys;

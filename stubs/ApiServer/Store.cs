@@ -21,6 +21,15 @@ namespace ApiServer
         public List<string> Tokens = new();
         public List<Profile> Profiles = new();
         public Dictionary<string, string> Device = new();
+        /// <summary>The registration orders, oldest first, and the parent's details they gave (the latest non-empty of each).</summary>
+        public List<Order> Orders = new();
+        public Order Parent = new();
+    }
+
+    /// <summary>A registration order: the form's values as sent ("" for those not sent). Never paid.</summary>
+    public class Order
+    {
+        public string Kind, Name, Phone, Address, PackageId, Quantity, YearOfBirth, ChildAge, IsParent;
     }
 
     public class Profile
@@ -192,6 +201,20 @@ namespace ApiServer
         public List<string> Scheduled(int userId)
         {
             lock (gate) return schedules.TryGetValue(userId, out var set) ? set.ToList() : new List<string>();
+        }
+
+        /// <summary>Keeps the order with the user and returns a copy of the parent's details it updates.</summary>
+        public Order AddOrder(User u, Order o)
+        {
+            lock (gate)
+            {
+                u.Orders.Add(o);
+                var p = u.Parent;
+                string Pick(string now, string old) => string.IsNullOrEmpty(now) ? old : now;
+                p.Name = Pick(o.Name, p.Name); p.Phone = Pick(o.Phone, p.Phone); p.Address = Pick(o.Address, p.Address);
+                p.YearOfBirth = Pick(o.YearOfBirth, p.YearOfBirth); p.IsParent = Pick(o.IsParent, p.IsParent);
+                return new Order { Name = p.Name, Phone = p.Phone, Address = p.Address, YearOfBirth = p.YearOfBirth, IsParent = p.IsParent };
+            }
         }
 
         public User FindUser(int userId) { lock (gate) return users.FirstOrDefault(x => x.Id == userId); }
