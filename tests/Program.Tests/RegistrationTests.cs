@@ -167,8 +167,11 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void Form2_AChildsBirthYearUsesTheChildRange()
+        public void Form2_AChildsBirthYearUsesTheChildRangeAndTheServersYear()
         {
+            // The server's clock, not the device's, dates the range.
+            APIRequest.instance.dataConfig.data.current_time = "2040-06-01 08:00:00";
+            const int Year = 2040;
             Load("MHBLNormalVer2");
             SendForm1();
             const string f = Page + "/Form2Ver1";
@@ -284,18 +287,22 @@ namespace Program.Tests
             Assert.False(RemindLessonsForFreeUser.UsingBackFromL1New());
             Assert.False(RemindLessonsForFreeUser.CanShowCallOrMathPopup());
 
-            int profile = PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID, -1);
-            Run("call - RemindLessonsForFreeUser.AddInfomationL1ObjectUpPoint 24 101 1001 [10011,10012] 3",
-                "call - RemindLessonsForFreeUser.L1NewUpPointFake");
-            WaitFor(() => store.Points(store.FindProfile(profile)).Count == 2);
-            Assert.Contains("3", store.FindProfile(profile).Stickers);
-
             // A user with a package gets no reminder popup.
             store.SetVip(User.Id, 30);
             Run($"call APIRequest APIRequest.ApiCreateNewUser 2019-05-12 {APIRequest.instance.deviceID} 1 Pixel7 android Pixel7 Pixel7 8192 1080x2400 GLES3.2 Android14");
             WaitFor(() => APIRequest.instance.IsVIPUser());
             RemindLessonsForFreeUser.SetBackFromL1NewValue(true);
             Assert.False(RemindLessonsForFreeUser.CanShowCallOrMathPopup());
+
+            int profile = PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID, -1);
+            Run("call - RemindLessonsForFreeUser.AddInfomationL1ObjectUpPoint 24 101 1001 [10011,10012,10013] 3",
+                "call - RemindLessonsForFreeUser.L1NewUpPointFake");
+            WaitFor(() => store.Points(store.FindProfile(profile)).Count == 3);
+            Assert.Contains("3", store.FindProfile(profile).Stickers);
+            // The credited parts finish lesson 1: the reminder is over.
+            Run("call APIRequest APIRequest.ApiProfileUser");
+            WaitFor(() => !APIRequest.instance.HaveNotCompletedAllL1LessonYet());
+
         }
     }
 }
