@@ -75,6 +75,10 @@ namespace Program.Tests
             Assert.Equal(1800, Body.anchoredPosition.y);
             Assert.True(Border(2).activeSelf);
             Assert.False(Border(1).activeSelf);
+            // The footer's CTA with the form not filled scrolls back to the form.
+            Run($"click {Page}/Footer/BtnRegister");
+            Player.Wait(0.5f);
+            Assert.Equal(900, Body.anchoredPosition.y);
             Run($"click {Page}/BtnHeader");
             Player.Wait(1.5f);
             Assert.True(Border(0).activeSelf);
