@@ -12,6 +12,9 @@ public class HomeManager : MonoBehaviour
     /// <summary>The home screen now open; null on every other scene.</summary>
     public static HomeManager instance;
 
+    /// <summary>The parent lock (a PanelBoMe behind it), opened on canvas2.</summary>
+    public GameObject PanelParentLock;
+
     private void Awake()
     {
         instance = this;

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The Math home screen. Only what the line alerts call on it is here: the popup canvas and the
-/// Pro offer opened from an alert's "see more".
+/// The Math home screen. Only what the line alerts and its popups call on it is here: the popup
+/// canvas, the Pro offer opened from an alert's "see more", and its parent gate.
 /// </summary>
 public class MathManager : MonoBehaviour
 {
@@ -11,6 +11,9 @@ public class MathManager : MonoBehaviour
 
     /// <summary>The canvas the popups (and the waiting spinner) open on.</summary>
     public Transform canvasPopup;
+
+    /// <summary>The parent gate shown before a purchase.</summary>
+    public GameObject panelParentGate;
 
     private void Awake()
     {
@@ -31,5 +34,10 @@ public class MathManager : MonoBehaviour
     public void CheckEventBabilalaProFromLineAlert()
     {
         Define.loadSceneAddtive(Define.SCENE_MHBL_BABILALA_PRO);
+    }
+
+    public void PostEventShowParentGate(bool isShow)
+    {
+        panelParentGate.SetActive(isShow);
     }
 }

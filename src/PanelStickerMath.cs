@@ -66,6 +66,13 @@ public class PanelStickerMath : MonoBehaviour
         mRegisterPopup.SetActive(true);
     }
 
+    /// <summary>Opens the registration; leaving it comes back to the Math screens.</summary>
+    public void GoToMHBL()
+    {
+        DataManager.Instance.babilalaState.channelMHBLFromAnother = CHANNEL_TO_MHBL_FROM_SCENE.MATH;
+        MHBLClass.MoveMHBL();
+    }
+
     public void BackToHome()
     {
         Define.loadScene(Define.SCENE_HOME);

@@ -115,6 +115,9 @@ public class UsingFirebaseAnalytic : MonoBehaviour
         LogEvent("ParentGate_Showup");
     }
 
+    // Registration: the source the next registration result is reported under, and the Math
+    // registration popups (RegisterMHBLMathFromPopup) with the source that opened them.
+
 
     public void SetSourceRegisterResult(REGISTER_RESULT_SOURCE source)
     {
@@ -141,5 +144,25 @@ public class UsingFirebaseAnalytic : MonoBehaviour
     public void Tet2024ClickFinishPartPopup()
     {
         LogEvent("Tet2024_Click_FinishPart_Popup");
+    }
+
+    public void MathPopupView(string source)
+    {
+        LogEvent("Math_Popup_View", new Parameter("source", source));
+    }
+
+    public void FreeUserMathPopupView(string source)
+    {
+        LogEvent("FreeUser_Math_Popup_View", new Parameter("source", source));
+    }
+
+    public void MathPopupClick(string source)
+    {
+        LogEvent("Math_Popup_Click", new Parameter("source", source));
+    }
+
+    public void FreeUserMathPopupClick(string source)
+    {
+        LogEvent("FreeUser_Math_Popup_Click", new Parameter("source", source));
     }
 }

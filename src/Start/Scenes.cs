@@ -39,6 +39,10 @@ namespace Start
             ["HomeSticker"] = HomeSticker,
             ["MathSticker"] = MathSticker,
             ["Tet2024"] = Tet2024,
+            ["MHBLNormalVer2"] = MHBLNormalVer2,
+            ["MHBLBenefit"] = MHBLBenefit,
+            ["RegisterMHBLMathFromPopup"] = RegisterMHBLMathPopupScene,
+            ["BenefitPopup"] = BenefitPopupScene,
         };
 
         public static IEnumerable<string> Names => builders.Keys;

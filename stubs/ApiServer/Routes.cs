@@ -17,6 +17,7 @@ namespace ApiServer
             MapTracking(app);
             MapHome(app);
             MapStickers(app);
+            MapOrders(app);
         }
 
         static string H(HttpContext c, string name) => c.Request.Headers[name].ToString();
