@@ -683,7 +683,7 @@ public partial class APIRequest : MonoBehaviour
                 dicData[game.id.ToString()] = game.jsonObj;
                 if (game.jsonObj != null)
                 {
-                    game.jsonObj.scriptId = game.scriptAi;
+                    game.jsonObj.scriptId = game.scriptAi.ToString();
                 }
                 status.listStepsId.Add(game.id);
             }
@@ -732,4 +732,69 @@ public partial class APIRequest : MonoBehaviour
             return null;
         }
     }
+
+    #region Lesson part and picture quiz
+
+    /// <summary>Logs a failed pack download of the game screen (saveLogReport, code "download").</summary>
+    public IEnumerator ApiSaveLogDownloadError(string userId, string deviceId, string content, string errorString)
+    {
+        yield return SendLogReport(new Dictionary<string, string>
+        {
+            { "userid", userId }, { "deviceid", deviceId }, { "content", content }, { "error", errorString }, { "code", "download" }
+        }).ToCoroutine();
+    }
+
+    /// <summary>Logs a step of a lesson part with a code ("9": the trial part's step ended; "15": paused).</summary>
+    public IEnumerator ApiSaveLogReport(string userId, string deviceId, string lessonId, string partId, string stepId, string code)
+    {
+        yield return SendLogReport(new Dictionary<string, string>
+        {
+            { "userid", userId }, { "deviceid", deviceId }, { "lessonid", lessonId }, { "partid", partId }, { "stepid", stepId }, { "code", code }
+        }).ToCoroutine();
+    }
+
+    private async UniTask SendLogReport(Dictionary<string, string> values)
+    {
+        using (UnityWebRequest www = UnityWebRequest.Post(LocalPathUtils.API_SAVE_LOG_REPORT, new WWWForm()))
+        {
+            foreach (var kv in values)
+            {
+                www.SetRequestHeader(kv.Key, kv.Value ?? "");
+            }
+            await Send(www, LocalPathUtils.API_SAVE_LOG_REPORT);
+        }
+    }
+
+    /// <summary>
+    /// Sends one message of the AI talk (JSON: message, scriptId, threadId when the thread exists)
+    /// and returns the service's answer text; null when it did not answer.
+    /// </summary>
+    public async UniTask<string> ApiSollabexGenMessage(string json)
+    {
+        using (var www = new UnityWebRequest(LocalPathUtils.API_SOLLABEX_GEN_MESSAGE, "POST"))
+        {
+            www.uploadHandler = new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(json));
+            www.downloadHandler = new DownloadHandlerBuffer();
+            www.SetRequestHeader("Content-Type", "application/json");
+            www.timeout = 20;
+            return await Send(www, LocalPathUtils.API_SOLLABEX_GEN_MESSAGE) ? www.downloadHandler.text : null;
+        }
+    }
+
+    /// <summary>
+    /// The right and approximate forms of each word of a comma list, as the answer text (the
+    /// awaitable twin of ApiGetTuDongAm); null when the service did not answer.
+    /// </summary>
+    public async UniTask<string> TaskGetTuDongAm(string listDA)
+    {
+        const string url = "https://api.lessons.example/api/wordsInfo";
+        using (UnityWebRequest www = UnityWebRequest.Post(url, new WWWForm()))
+        {
+            www.SetRequestHeader("word", listDA);
+            www.SetRequestHeader("lang", GetLanguageString());
+            return await Send(www, url) ? www.downloadHandler.text : null;
+        }
+    }
+
+    #endregion
 }

@@ -234,12 +234,21 @@ public class DataUnit
 public class Unit
 {
     public InfoUnit info;
+    /// <summary>The unit's lessons in order (the game screen finds the next lesson here).</summary>
+    public List<UnitLesson> lessons;
 }
 
 [Serializable]
 public class InfoUnit
 {
+    public int id;
     public int levelId;
+}
+
+[Serializable]
+public class UnitLesson
+{
+    public int id;
 }
 
 /// <summary>
@@ -306,6 +315,10 @@ public class TuDongAm
 [Serializable]
 public class TrueFalse
 {
+    /// <summary>The word's right forms.</summary>
+    public List<string> right;
+    /// <summary>Near-misses the speech check accepts too.</summary>
+    public List<string> approximate;
 }
 
 /// <summary>
@@ -324,6 +337,12 @@ public class StepInfo
     public float point;
     /// <summary>The score of each round of the step, by round number.</summary>
     public Dictionary<string, InfoPerRound> result;
+    /// <summary>Seconds the step took.</summary>
+    public int time;
+    /// <summary>The kind of game, as the game reports it.</summary>
+    public string typeGame;
+    /// <summary>The share of turns that ran out of time, as the game reports it.</summary>
+    public string rateTimeOut;
 }
 
 [Serializable]

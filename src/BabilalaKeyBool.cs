@@ -45,6 +45,9 @@ public class BabilalaKeyBool
     /// <summary>getConfig TRIAL_LESSON_NEW_VIEW_2: the new view of the trial lesson.</summary>
     public bool isShowTrialLessonNewView;
 
+    /// <summary>The app runs inside a native Android/iOS host (live class only); false in this build.</summary>
+    public bool isBuildAndroidNative_IOS;
+
     /// <summary>getConfig SHOW_RATING_APP: ask the user to rate the app.</summary>
     public bool isShowRatingApp;
 

@@ -14,6 +14,8 @@ public class BabilalaKeyInt
     public int idLesson;
     public int idLessonPreviousClicked;
     public int idPart;
+    /// <summary>The lesson step being played (the game screen sets it as steps start).</summary>
+    public int idStep;
 
     /// <summary>Stars of the part just played (DataManager.ShowPartRatingScene): 1 to 3, 0 for none.</summary>
     public int numberStar;

@@ -10,6 +10,9 @@ public class BabilalaKeyString
     /// <summary>Code of the English part being played (DataManager.getPartCode).</summary>
     public string part_Code;
 
+    /// <summary>Code of the English lesson being played, e.g. "L1U01B01".</summary>
+    public string lesson_Code = string.Empty;
+
     /// <summary>Code of the level-1 part swapped in for the current one; empty when none.</summary>
     public string usingSwapPartL1Code = string.Empty;
 

@@ -24,6 +24,9 @@ public class BabilalaState
 
     public STATE_GAME stateGame = STATE_GAME.NONE;
 
+    /// <summary>The subject whose part the game screen downloads (its analytics events differ).</summary>
+    public STATE_DOWNLOAD_THREAD stateGameThread = STATE_DOWNLOAD_THREAD.ENGLISH;
+
     /// <summary>
     /// Which gift the English category screen offers; Define.checkNewDay sets the daily one.
     /// </summary>

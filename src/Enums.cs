@@ -253,3 +253,26 @@ public static class MATH_BABILALA
         OFF
     }
 }
+
+/// <summary>
+/// The subject of the part the game screen is downloading; it picks the analytics events of the
+/// download (DataManager.babilalaState.stateGameThread).
+/// </summary>
+public enum STATE_DOWNLOAD_THREAD
+{
+    ENGLISH,
+    MATH
+}
+
+/// <summary>
+/// A step's platform type, the number before the first '.' of its platform_code. Types up to 99
+/// are the built-in games (7 is a video); 100 and 102 are the extra racing and tracing games, 101
+/// the level-3 story, and 200 or more the big games that GameLoader builds.
+/// </summary>
+public enum eGamePlatform
+{
+    G_PLATFORM_VIDEO_GAME = 7,
+    G_PLATFORM_EXTRA_RACING = 100,
+    G_PLATFORM_STORY_LVL3 = 101,
+    G_PLATFORM_EXTRA_TRACING = 102
+}

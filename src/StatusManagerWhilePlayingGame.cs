@@ -2,15 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using BW;
-using PathCreation;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Game_1_Demo;
 using Cysharp.Threading.Tasks;
-using Cysharp.Threading.Tasks.Linq;
-using UnityEngine.Rendering;
 using Firebase.Analytics;
 
 public class StatusManagerWhilePlayingGame : MonoBehaviour
@@ -148,7 +144,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         timeStart = DateTime.UtcNow;
         _isLiveClass = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == DataManager.Instance.getIdPart()).isLiveClass;
         serialStep = 0;
-        hasPartInfoDataLocal = DataManager.Instance.jalnenixPlayerFrebs.localDownloadPart.hasPartInfo(DataManager.Instance.getIdPart().ToString());
+        hasPartInfoDataLocal = DataManager.Instance.babilalaPlayerFrebs.localDownloadPart.hasPartInfo(DataManager.Instance.getIdPart().ToString());
         // The listener is added in Start and never removed.
         buttonPause.GetComponent<Button>().onClick.AddListener(() =>
         {
@@ -178,7 +174,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
             if (!_isLiveClass)
             {
-                switch (DataManager.Instance.jalnenixState.stateGameThread)
+                switch (DataManager.Instance.babilalaState.stateGameThread)
                 {
                     case STATE_DOWNLOAD_THREAD.ENGLISH:
                         {
@@ -227,7 +223,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
             if (!_isLiveClass)
             {
-                switch (DataManager.Instance.jalnenixState.stateGameThread)
+                switch (DataManager.Instance.babilalaState.stateGameThread)
                 {
                     case STATE_DOWNLOAD_THREAD.ENGLISH:
                         {
@@ -294,7 +290,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
     public virtual void ShowSkipVideoButton()
     {
-        if (DataManager.Instance.jalnenixConfigL1.isL1 && DataManager.Instance.jalnenixConfigL1.isInFirstPart && SkipVideoButton != null)
+        if (DataManager.Instance.babilalaConfigL1.isL1 && DataManager.Instance.babilalaConfigL1.isInFirstPart && SkipVideoButton != null)
         {
             SkipVideoButton.SetActive(true);
         }
@@ -347,7 +343,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         Unit unit = null;
         for (int i = 0; i < APIRequest.instance.dataUnit.data.Count; i++)
         {
-            if (APIRequest.instance.dataUnit.data[i].info.id == DataManager.Instance.jalnenixKeyInt.idUnit)
+            if (APIRequest.instance.dataUnit.data[i].info.id == DataManager.Instance.babilalaKeyInt.idUnit)
             {
                 unit = APIRequest.instance.dataUnit.data[i];
                 break;
@@ -358,7 +354,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         {
             for (int i = 0; i < unit.lessons.Count; i++)
             {
-                if (unit.lessons[i].id == DataManager.Instance.jalnenixKeyInt.idLesson)
+                if (unit.lessons[i].id == DataManager.Instance.babilalaKeyInt.idLesson)
                 {
                     int currentIndex = i;
                     if (currentIndex < unit.lessons.Count - 1)
@@ -415,7 +411,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             }
 
             bool downForCurrentLevel = true;
-            StartCoroutine(DownloadNgam(DataManager.Instance.jalnenixKeyInt.idLesson, _lstIdPartTmp, downForCurrentLevel));
+            StartCoroutine(DownloadNgam(DataManager.Instance.babilalaKeyInt.idLesson, _lstIdPartTmp, downForCurrentLevel));
         }
 
     }
@@ -459,7 +455,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     {
         UsingFirebaseAnalytic.instance.DowloadFileError(content, code, errorString);
         mIsDownloadSesionHasError = true;
-        StartCoroutine(APIRequest.instance.ApiSaveLogDownloadError(DataManager.Instance.jalnenixKeyProfile.userId, DataManager.Instance.jalnenixKeyProfile.deviceId, content, errorString));
+        StartCoroutine(APIRequest.instance.ApiSaveLogDownloadError(DataManager.Instance.babilalaKeyProfile.userId, DataManager.Instance.babilalaKeyProfile.deviceId, content, errorString));
     }
 
     
@@ -483,7 +479,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             _paratInfo.idLesson = DataManager.Instance.getIdLesson().ToString();
             _paratInfo.idPart = DataManager.Instance.getIdPart().ToString();
             _paratInfo.isDownloaded = true;
-            DataManager.Instance.jalnenixPlayerFrebs.localDownloadPart.addPartInfo(_paratInfo);
+            DataManager.Instance.babilalaPlayerFrebs.localDownloadPart.addPartInfo(_paratInfo);
 
             string _timeTracker = getTimeTracking(mDownloadTime, false);
             string _timeTrackerJalnenix = getTimeTracking(mDownloadTime, true);
@@ -669,7 +665,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         // pause game
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            if (!PanelLiveClass.activeSelf && !DataManager.Instance.jalnenixKeyBool.isBuildAndroidNative_IOS)
+            if (!PanelLiveClass.activeSelf && !DataManager.Instance.babilalaKeyBool.isBuildAndroidNative_IOS)
             {
                 CheckAndCreatePanelQuit((res) =>
                 {
@@ -703,7 +699,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 var _data = new Dictionary<string, string>
                             {
                                 {"PartId" , DataManager.Instance.getIdPart().ToString() },
-                                {"ProfileId", DataManager.Instance.jalnenixKeyProfile.profileid },
+                                {"ProfileId", DataManager.Instance.babilalaKeyProfile.profileid },
                                 {"LoadMiniGame" , "LoadMiniGame" }
                             };
                 UsingFirebaseAnalytic.instance.TriggerEvents("part_download_again", _data);
@@ -830,7 +826,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     var _data = new Dictionary<string, string>
                             {
                                 {"PartId" , DataManager.Instance.getIdPart().ToString() },
-                                {"ProfileId", DataManager.Instance.jalnenixKeyProfile.profileid },
+                                {"ProfileId", DataManager.Instance.babilalaKeyProfile.profileid },
                                 {"Extra_Trace" , "Extra_Trace" }
                             };
                     UsingFirebaseAnalytic.instance.TriggerEvents("part_download_again", _data);
@@ -893,7 +889,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     var _data = new Dictionary<string, string>
                             {
                                 {"PartId" , DataManager.Instance.getIdPart().ToString() },
-                                {"ProfileId", DataManager.Instance.jalnenixKeyProfile.profileid },
+                                {"ProfileId", DataManager.Instance.babilalaKeyProfile.profileid },
                                 {"LoadExtraGame" , "LoadExtraGame" }
                             };
                     UsingFirebaseAnalytic.instance.TriggerEvents("part_download_again", _data);
@@ -1128,7 +1124,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     string value = "videoCanSkip";
                     // The first condition is always true because value is a constant. typeVideo 0
                     // is therefore chosen purely by the part code.
-                    if (!"default".Equals(value) && DataManager.Instance.jalnenixKeyString.part_Code.Equals("L1U01B01P01"))
+                    if (!"default".Equals(value) && DataManager.Instance.babilalaKeyString.part_Code.Equals("L1U01B01P01"))
                     {
                         gameObj.GetComponent<VideoGame>().typeVideo = 0;
                     }
@@ -1191,7 +1187,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 }
                 else
                 {
-                    if (DataManager.Instance.jalnenixKeyBool.isShowTrialLessonNewView && "L1U01B01".Equals(DataManager.Instance.jalnenixKeyString.lesson_Code))
+                    if (DataManager.Instance.babilalaKeyBool.isShowTrialLessonNewView && "L1U01B01".Equals(DataManager.Instance.babilalaKeyString.lesson_Code))
                     {
                         PauseBtnStatus = PAUSE_BTN_TRANSPARENCY.ALMOST_TRANSPARENT;
                     }
@@ -1224,7 +1220,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
         int _partId = DataManager.Instance.getIdPart();
         string _partIdString = _partId.ToString();
-        if (DataManager.Instance.jalnenixKeyString.lesson_Code.Equals("L1U01B01"))
+        if (DataManager.Instance.babilalaKeyString.lesson_Code.Equals("L1U01B01"))
         {
             TrackingOpenPartL1(_partIdString);
         }
@@ -1243,7 +1239,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 timeEnd = DateTime.UtcNow;
                 string _timeTracker = getTimeTracking(mDownloadTime, false);
                 _timeTrackerJalnenix = getTimeTracking(mDownloadTime, true);
-                switch (DataManager.Instance.jalnenixState.stateGameThread)
+                switch (DataManager.Instance.babilalaState.stateGameThread)
                 {
                     case STATE_DOWNLOAD_THREAD.ENGLISH:
                         {
@@ -1285,8 +1281,8 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             }
             // idStep and timeStartStep start the first step's timing. NextStep repeats this for
             // each later step.
-            DataManager.Instance.jalnenixKeyInt.idStep = _currentPartData.listStepsId[0];
-            DataManager.Instance.jalnenixDate.timeStartStep = DateTime.Now;
+            DataManager.Instance.babilalaKeyInt.idStep = _currentPartData.listStepsId[0];
+            DataManager.Instance.babilalaDate.timeStartStep = DateTime.Now;
             loadingPanelController = null;
         }
         else
@@ -1323,7 +1319,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         {
             if (!_isLiveClass)
             {
-                switch (DataManager.Instance.jalnenixState.stateGameThread)
+                switch (DataManager.Instance.babilalaState.stateGameThread)
                 {
                     case STATE_DOWNLOAD_THREAD.ENGLISH:
                         {
@@ -1579,9 +1575,9 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             StartCoroutine(mCategoryDetailController.OnGameEnded());
             return;
         }
-        if (DataManager.Instance?.jalnenixKeyString.part_Code == "L1U01B01P01")
+        if (DataManager.Instance?.babilalaKeyString.part_Code == "L1U01B01P01")
         {
-            StartCoroutine(APIRequest.instance.ApiSaveLogReport(DataManager.Instance.jalnenixKeyProfile.userId, DataManager.Instance.jalnenixKeyProfile.deviceId, DataManager.Instance.jalnenixKeyInt.idLesson.ToString(), DataManager.Instance.getIdPart().ToString(), idGame.ToString(), "9"));
+            StartCoroutine(APIRequest.instance.ApiSaveLogReport(DataManager.Instance.babilalaKeyProfile.userId, DataManager.Instance.babilalaKeyProfile.deviceId, DataManager.Instance.babilalaKeyInt.idLesson.ToString(), DataManager.Instance.getIdPart().ToString(), idGame.ToString(), "9"));
         }
 
         EndStepsL1Action(idGame);
@@ -1618,7 +1614,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     else
                     {
                         buttonPause.gameObject.SetActive(true);
-                        if (DataManager.Instance.jalnenixKeyBool.isShowTrialLessonNewView && "L1U01B01".Equals(DataManager.Instance.jalnenixKeyString.lesson_Code))
+                        if (DataManager.Instance.babilalaKeyBool.isShowTrialLessonNewView && "L1U01B01".Equals(DataManager.Instance.babilalaKeyString.lesson_Code))
                         {
                             PauseBtnStatus = PAUSE_BTN_TRANSPARENCY.ALMOST_TRANSPARENT;
                         }
@@ -1640,8 +1636,8 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         }
         // This records the id of the step that just ended, not the one now shown. 1181 records the
         // first step's id.
-        DataManager.Instance.jalnenixKeyInt.idStep = idGame;
-        DataManager.Instance.jalnenixDate.timeStartStep = DateTime.Now;
+        DataManager.Instance.babilalaKeyInt.idStep = idGame;
+        DataManager.Instance.babilalaDate.timeStartStep = DateTime.Now;
     }
 
     public void OnPartEnded()
@@ -1655,7 +1651,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     {
         float Rating = DataManager.Instance.CalAvgPoint();
         DataManager.Instance.ShowPartRatingScene(Rating);
-        DataManager.Instance.jalnenixKeyBool.isFromSceneGame = true;
+        DataManager.Instance.babilalaKeyBool.isFromSceneGame = true;
         Define.loadScene(Define.SCENE_PART_RATING);
     }
 
@@ -1682,11 +1678,11 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         string nameScene = Define.getNameScene();
         if (nameScene.Equals(Define.SCENE_GAME))
         {
-            DataManager.Instance.jalnenixKeyBool.isFromSceneGame = true;
+            DataManager.Instance.babilalaKeyBool.isFromSceneGame = true;
         }
         else
         {
-            DataManager.Instance.jalnenixKeyBool.isFromSceneGame = false;
+            DataManager.Instance.babilalaKeyBool.isFromSceneGame = false;
         }
         Define.loadScene(Define.SCENE_HOME);
     }
@@ -1742,9 +1738,9 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             Time.timeScale = 0;
             SoundManager.instance.PauseFxAndMusic();
             // Unit 48 gets an extra pause report tagged "15" for the current step.
-            if (DataManager.Instance.jalnenixKeyInt.idUnit == 48)
+            if (DataManager.Instance.babilalaKeyInt.idUnit == 48)
             {
-                StartCoroutine(APIRequest.instance.ApiSaveLogReport(DataManager.Instance.jalnenixKeyProfile.userId, DataManager.Instance.jalnenixKeyProfile.deviceId, DataManager.Instance.jalnenixKeyInt.idLesson.ToString(), DataManager.Instance.getIdPart().ToString(), DataManager.Instance.jalnenixKeyInt.idStep.ToString(), "15"));
+                StartCoroutine(APIRequest.instance.ApiSaveLogReport(DataManager.Instance.babilalaKeyProfile.userId, DataManager.Instance.babilalaKeyProfile.deviceId, DataManager.Instance.babilalaKeyInt.idLesson.ToString(), DataManager.Instance.getIdPart().ToString(), DataManager.Instance.babilalaKeyInt.idStep.ToString(), "15"));
             }
             // The bound check here prevents the index error that PauseCurrentVideo does not guard
             // against.
@@ -1892,29 +1888,29 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         Dictionary<string, string> parameters = new Dictionary<string, string>();
         parameters.Add("trigger_event", "open_part_L1");
         parameters.Add("PartId", partId);
-        DataManager.Instance.TrackingForJalnenixServer(parameters);
+        DataManager.Instance.TrackingForBabilalaServer(parameters);
     }
 
     private void TrackStartStepsL1(string eventName = "unknown", int stepId = -1)
     {
         Dictionary<string, string> parameters = new Dictionary<string, string>();
-        parameters["ProifileId"] = DataManager.Instance.jalnenixKeyProfile.profileid;
+        parameters["ProifileId"] = DataManager.Instance.babilalaKeyProfile.profileid;
         parameters["PartId"] = DataManager.Instance.getIdPart().ToString();
         parameters["StepId"] = stepId.ToString();
         parameters.Add("trigger_event", eventName);
-        DataManager.Instance.TrackingForJalnenixServer(parameters);
+        DataManager.Instance.TrackingForBabilalaServer(parameters);
 
     }
 
     private void TrackEndStepsL1(string eventName = "unknown", int stepId = -1, float pointOfStep = -1)
     {
         Dictionary<string, string> parameters = new Dictionary<string, string>();
-        parameters["ProifileId"] = DataManager.Instance.jalnenixKeyProfile.profileid;
+        parameters["ProifileId"] = DataManager.Instance.babilalaKeyProfile.profileid;
         parameters["PartId"] = DataManager.Instance.getIdPart().ToString();
         parameters["StepId"] = stepId.ToString();
         parameters["Point"] = (pointOfStep).ToString();
         parameters.Add("trigger_event", eventName);
-        DataManager.Instance.TrackingForJalnenixServer(parameters);
+        DataManager.Instance.TrackingForBabilalaServer(parameters);
 
     }
 
@@ -1924,7 +1920,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     /// </summary>
     private void StartStepsL1Action(int stepId = -1)
     {
-        if ("L1U01B01".Equals(DataManager.Instance.jalnenixKeyString.lesson_Code))
+        if ("L1U01B01".Equals(DataManager.Instance.babilalaKeyString.lesson_Code))
         {
             PartResourcesStatus _currentPartData = LessonAndPartIdentity.partIdentity.Find(x => x.partIdentity == DataManager.Instance.getIdPart());
             if (_currentPartData.listStepsId.Count > 0)
@@ -1946,15 +1942,15 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                         }
                     }
                 }
-                if ("L1U01B01P01".Equals(DataManager.Instance?.jalnenixKeyString.part_Code))
+                if ("L1U01B01P01".Equals(DataManager.Instance?.babilalaKeyString.part_Code))
                 {
                     nameSignalEvent = "start_stepN_P1L1";
                 }
-                else if ("L1U01B01P02".Equals(DataManager.Instance?.jalnenixKeyString.part_Code))
+                else if ("L1U01B01P02".Equals(DataManager.Instance?.babilalaKeyString.part_Code))
                 {
                     nameSignalEvent = "start_stepN_P2L1";
                 }
-                else if ("L1U01B01P03".Equals(DataManager.Instance?.jalnenixKeyString.part_Code))
+                else if ("L1U01B01P03".Equals(DataManager.Instance?.babilalaKeyString.part_Code))
                 {
                     nameSignalEvent = "start_stepN_P3L1";
                 }
@@ -1965,18 +1961,18 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
     private void EndStepsL1Action(int stepId = -1)
     {
-        if ("L1U01B01".Equals(DataManager.Instance.jalnenixKeyString.lesson_Code))
+        if ("L1U01B01".Equals(DataManager.Instance.babilalaKeyString.lesson_Code))
         {
             string nameSignalEvent = "unknown";
-            if ("L1U01B01P01".Equals(DataManager.Instance?.jalnenixKeyString.part_Code))
+            if ("L1U01B01P01".Equals(DataManager.Instance?.babilalaKeyString.part_Code))
             {
                 nameSignalEvent = "finish_stepN_P1L1";
             }
-            else if ("L1U01B01P02".Equals(DataManager.Instance?.jalnenixKeyString.part_Code))
+            else if ("L1U01B01P02".Equals(DataManager.Instance?.babilalaKeyString.part_Code))
             {
                 nameSignalEvent = "finish_stepN_P2L1";
             }
-            else if ("L1U01B01P03".Equals(DataManager.Instance?.jalnenixKeyString.part_Code))
+            else if ("L1U01B01P03".Equals(DataManager.Instance?.babilalaKeyString.part_Code))
             {
                 nameSignalEvent = "finish_stepN_P3L1";
             }

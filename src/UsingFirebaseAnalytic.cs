@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Firebase.Analytics;
 using UnityEngine;
 
@@ -98,4 +100,51 @@ public class UsingFirebaseAnalytic : MonoBehaviour
     {
         LogEvent("Unlock_Sticker", new Parameter("sticker_id", stickerId), new Parameter("source", source));
     }
+
+    // The game screen's part download: when it starts (the part already on the device, or a new
+    // download), how long it took, a cancel, and when its steps are built. The "...Jalnenix" ones
+    // go to the app's own tracking server with the start and end times.
+
+    private void LogEvent(string eventName, Dictionary<string, string> data)
+    {
+        LogEvent(eventName, data.Select(kv => new Parameter(kv.Key, kv.Value ?? "")).ToArray());
+    }
+
+    private void TrackOnServer(string eventName, Dictionary<string, string> data, string timeStart, string timeEnd)
+    {
+        var values = new Dictionary<string, string>(data) { ["trigger_event"] = eventName, ["timeStart"] = timeStart, ["timeEnd"] = timeEnd };
+        DataManager.Instance.TrackingForBabilalaServer(values);
+    }
+
+    public void TriggerEvents(string eventName, Dictionary<string, string> data) => LogEvent(eventName, data);
+    public void TriggerPartStartDownloaded(Dictionary<string, string> data) => LogEvent("Part_Start_Downloaded", data);
+    public void TriggerMathStartDownloaded(Dictionary<string, string> data) => LogEvent("Math_Start_Downloaded", data);
+    public void TriggerLiveClassStartDownloaded(Dictionary<string, string> data) => LogEvent("LiveClass_Start_Downloaded", data);
+    public void TriggerPartStartNewDownload(Dictionary<string, string> data) => LogEvent("Part_Start_NewDownload", data);
+    public void TriggerMathStartNewDownload(Dictionary<string, string> data) => LogEvent("Math_Start_NewDownload", data);
+    public void TriggerLiveClassStartNewDownload(Dictionary<string, string> data) => LogEvent("LiveClass_Start_NewDownload", data);
+    public void TriggerTimeOnlyDownloadPartFirebase(Dictionary<string, string> data) => LogEvent("Time_OnlyDownload_Part", data);
+    public void TriggerCancelDownloadPart(Dictionary<string, string> data) => LogEvent("Cancel_Download_Part", data);
+    public void TriggerTimeDownloadPartFirebase(Dictionary<string, string> data) => LogEvent("Time_Download_Part", data);
+    public void TriggerTimeDownloadMathFirebase(Dictionary<string, string> data) => LogEvent("Time_Download_Math", data);
+    public void TriggerTimeDownloadLiveClassFirebase(Dictionary<string, string> data) => LogEvent("Time_Download_LiveClass", data);
+    public void TriggerPartLoadDoneNewDownloaded(Dictionary<string, string> data) => LogEvent("Part_LoadDone_NewDownloaded", data);
+    public void TriggerMathLoadDoneNewdownloaded(Dictionary<string, string> data) => LogEvent("Math_LoadDone_NewDownloaded", data);
+    public void TriggerLiveClassLoadDoneNewdownloaded(Dictionary<string, string> data) => LogEvent("LiveClass_LoadDone_NewDownloaded", data);
+    public void TriggerTimeOnlyDownloadPartJalnenix(Dictionary<string, string> data, string timeStart, string timeEnd) => TrackOnServer("time_only_download_part", data, timeStart, timeEnd);
+    public void TriggerTimeDownloadPartJalnenix(Dictionary<string, string> data, string timeStart, string timeEnd) => TrackOnServer("time_download_part", data, timeStart, timeEnd);
+    public void TriggerTimeDownloadMathJalnenix(Dictionary<string, string> data, string timeStart, string timeEnd) => TrackOnServer("time_download_math", data, timeStart, timeEnd);
+    public void TriggerTimeDownloadLiveClassJalnenix(Dictionary<string, string> data, string timeStart, string timeEnd) => TrackOnServer("time_download_liveclass", data, timeStart, timeEnd);
+
+    /// <summary>A pack download failed: its URL, HTTP status and error.</summary>
+    public void DowloadFileError(string content, int code, string error)
+    {
+        LogEvent("Download_File_Error", new Parameter("content", content ?? ""), new Parameter("code", code), new Parameter("error", error ?? ""));
+    }
+
+    /// <summary>A step's pack could not be opened.</summary>
+    public void TrackingBundleError(string bundleId) => LogEvent("Bundle_Error", new Parameter("bundle", bundleId ?? ""));
+
+    /// <summary>A corrupt pack was deleted from the device.</summary>
+    public void TrackingDeleteBundle(string path) => LogEvent("Delete_Bundle", new Parameter("path", System.IO.Path.GetFileName(path ?? "")));
 }

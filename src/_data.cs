@@ -133,7 +133,11 @@ public class Parts
 [Serializable]
 public class Data
 {
-    public int scriptId;
+    /// <summary>
+    /// The AI talk script ids of the activity, one per round, ';'-separated (GetListGame copies the
+    /// activity's scriptAi number here as text).
+    /// </summary>
+    public string scriptId;
     public int partnerOwnership;
     public Levels levels;
     public List<QuestionsSing> questions;
@@ -145,6 +149,12 @@ public class Data
     public string pack_file_window;
     public string sub_video;
     public string video;
+    /// <summary>The step's platform, "TYPE.VARIANT"; TYPE picks the game (eGamePlatform).</summary>
+    public string platform_code;
+    /// <summary>The picture quiz's background image; empty for none.</summary>
+    public string image;
+    /// <summary>The picture quiz's rounds.</summary>
+    public List<Answer> answers;
 }
 
 [Serializable]
@@ -247,6 +257,12 @@ public class LessonAndPartIdentity : MonoBehaviour
     /// ApiGetListPartNgam replace it whole).
     /// </summary>
     public static List<PartResourcesStatus> partIdentityNgam = new List<PartResourcesStatus>();
+
+    /// <summary>
+    /// The steps whose packs DataGameMapper has put on the device, by step id; the game screen
+    /// clears it when it closes.
+    /// </summary>
+    public static Dictionary<string, bool> statusDownloadStep = new Dictionary<string, bool>();
 }
 
 [Serializable]

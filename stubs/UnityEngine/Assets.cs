@@ -113,6 +113,7 @@ namespace UnityEngine
         public RenderTexture(int w, int h, int depth) { width = w; height = h; }
         public static RenderTexture active { get; set; }
         public void Release() { }
+        public void DiscardContents() { }
     }
 
     public sealed class Sprite : Object
