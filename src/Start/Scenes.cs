@@ -35,6 +35,8 @@ namespace Start
             ["StickerUnit"] = StickerUnitScene,
             ["MHBLSafeArea"] = SafeArea,
             ["FillBar"] = FillBarScene,
+            ["Game"] = Game,
+            ["PartRating"] = PartRating,
         };
 
         public static IEnumerable<string> Names => builders.Keys;

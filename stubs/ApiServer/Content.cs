@@ -13,6 +13,8 @@ namespace ApiServer
         public List<CourseLevel> MathLevels { get; set; } = new();
         public List<MissionTemplate> MathMissions { get; set; } = new();
         public Dictionary<string, JsonElement> Words { get; set; } = new();
+        /// <summary>The AI talk's tutor lines by script id (the activities' scriptAi).</summary>
+        public Dictionary<string, List<string>> AiScripts { get; set; } = new();
         /// <summary>getConfig's keys and values, in file order.</summary>
         public Dictionary<string, string> Config { get; set; } = new();
         public JsonElement NotifyMKT { get; set; }

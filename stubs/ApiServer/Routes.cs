@@ -15,6 +15,7 @@ namespace ApiServer
             MapAccount(app);
             MapCatalog(app);
             MapTracking(app);
+            MapLesson(app);
         }
 
         static string H(HttpContext c, string name) => c.Request.Headers[name].ToString();

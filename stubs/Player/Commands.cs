@@ -115,7 +115,15 @@ namespace UnityStub
             var parts = path.Trim('/').Split('/');
             foreach (var root in Player.Roots().Where(r => r.name == parts[0]))
             {
-                var t = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
+                var t = root.transform;
+                foreach (var part in parts.Skip(1))
+                {
+                    if (t == null) break;
+                    // NAME#N: the N-th (from 0) of the children with that name
+                    var m = System.Text.RegularExpressions.Regex.Match(part, @"^(.*)#(\d+)$");
+                    t = !m.Success ? t.Find(part) : Enumerable.Range(0, t.childCount).Select(t.GetChild)
+                        .Where(c => c.name == m.Groups[1].Value).Skip(int.Parse(m.Groups[2].Value)).FirstOrDefault();
+                }
                 if (t != null) return t.gameObject;
             }
             throw new InvalidOperationException("no object at " + path);
@@ -142,8 +150,8 @@ namespace UnityStub
         // ---- call PATH Component.Method [args] ----
         // Component (or a type, with `-` as PATH) may be followed by fields or properties, e.g.
         // `call - LocalStickerProfile.Instance.DoUnlockSticker`; a field or property in the place of
-        // the method, with no argument, prints its value (read only), e.g. `call DataManager
-        // DataManager.babilalaKeyInt.numberStar`. An argument for a list or an object is JSON (strings
+        // the method, with no argument, prints its value, e.g. `call DataManager
+        // DataManager.babilalaKeyInt.numberStar`; a field with one argument is set to it. An argument for a list or an object is JSON (strings
         // in single quotes, as the line's double quotes group words), e.g. `[3,4]`; for a Sprite, a
         // blank sprite of that name.
         static void Call(List<string> words)
@@ -169,6 +177,12 @@ namespace UnityStub
             if (m == null && args.Count == 0 && Member(type, target, method, out var value))
             {
                 Say("[call] " + typeName + "." + method + " -> " + Show(value));
+                return;
+            }
+            if (m == null && args.Count == 1 && type.GetField(method, flags) is FieldInfo field)
+            {
+                field.SetValue(field.IsStatic ? null : target, Parse(args[0], field.FieldType));
+                Say("[call] " + typeName + "." + method + " = " + Show(field.GetValue(field.IsStatic ? null : target)));
                 return;
             }
             if (m == null) throw new InvalidOperationException("no method " + method + " on " + type.Name + " taking " + args.Count + " argument(s)");

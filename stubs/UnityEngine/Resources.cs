@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Resources, TextAsset and AssetBundle: Resources serves what the start
-// registered, else a blank placeholder; an AssetBundle opens a file that exists but holds no assets.
+// registered, else a blank placeholder; an AssetBundle reads a pack (a zip with a manifest of its assets).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -92,11 +92,23 @@ namespace UnityEngine
         public override string ToString() => text;
     }
 
+    /// <summary>
+    /// A pack: a zip whose manifest.json names its assets, {"assets":[{"name", "type", ...}]}. A
+    /// GameObject asset is an inactive prefab carrying the component class its "component" names
+    /// (full name); a Sprite, Texture2D, AudioClip or TextAsset is read from the zip's "file".
+    /// </summary>
     public class AssetBundle : Object
     {
         static readonly List<AssetBundle> loaded = new List<AssetBundle>();
 
-        /// <summary>A bundle for a file that exists (it holds no assets); null and a log line otherwise.</summary>
+        class Entry { public string name, type, component, file; }
+        class Manifest { public List<Entry> assets = new List<Entry>(); }
+
+        Dictionary<string, byte[]> files;
+        List<Entry> assets;
+        readonly Dictionary<string, Object> made = new Dictionary<string, Object>();
+
+        /// <summary>The pack of a file that exists and reads as a pack; null and a log line otherwise.</summary>
         public static AssetBundle LoadFromFile(string path) => LoadFromFile(path, 0, 0);
         public static AssetBundle LoadFromFile(string path, uint crc) => LoadFromFile(path, crc, 0);
         public static AssetBundle LoadFromFile(string path, uint crc, ulong offset)
@@ -106,7 +118,19 @@ namespace UnityEngine
                 Debug.LogError("Unable to open archive file: " + path);
                 return null;
             }
-            var b = new AssetBundle { name = Path.GetFileName(path) };
+            var b = new AssetBundle { name = Path.GetFileName(path), files = new Dictionary<string, byte[]>() };
+            try
+            {
+                using (var zip = System.IO.Compression.ZipFile.OpenRead(path))
+                    foreach (var e in zip.Entries)
+                        using (var s = e.Open()) { var m = new MemoryStream(); s.CopyTo(m); b.files[e.FullName] = m.ToArray(); }
+                b.assets = Newtonsoft.Json.JsonConvert.DeserializeObject<Manifest>(Encoding.UTF8.GetString(b.files["manifest.json"])).assets;
+            }
+            catch (Exception e) when (e is InvalidDataException || e is KeyNotFoundException || e is Newtonsoft.Json.JsonException || e is IOException)
+            {
+                Debug.LogError("Failed to read data for the AssetBundle '" + b.name + "'.");
+                return null;
+            }
             loaded.Add(b);
             return b;
         }
@@ -126,31 +150,73 @@ namespace UnityEngine
         }
 
         public bool isStreamedSceneAssetBundle => false;
-        public bool Contains(string name) => false;
-        public string[] GetAllAssetNames() => new string[0];
-        public Object LoadAsset(string name) => null;
-        public Object LoadAsset(string name, Type type) => null;
-        public T LoadAsset<T>(string name) where T : Object => null;
-        public Object[] LoadAllAssets() => new Object[0];
-        public Object[] LoadAllAssets(Type type) => new Object[0];
-        public T[] LoadAllAssets<T>() where T : Object => new T[0];
-        public AssetBundleRequest LoadAssetAsync(string name) => Request();
-        public AssetBundleRequest LoadAssetAsync(string name, Type type) => Request();
-        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => Request();
-        public AssetBundleRequest LoadAllAssetsAsync() => Request();
-        public AssetBundleRequest LoadAllAssetsAsync<T>() where T : Object => Request();
-
-        static AssetBundleRequest Request()
+        public bool Contains(string name) => assets.Any(a => a.name == name);
+        public string[] GetAllAssetNames() => assets.Select(a => a.name).ToArray();
+        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
+        public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
+        public Object LoadAsset(string name, Type type)
         {
-            var r = new AssetBundleRequest();
+            var entry = assets.FirstOrDefault(a => a.name == name && IsOf(a, type));
+            if (entry == null) return null;
+            if (!made.TryGetValue(name + "|" + entry.type, out var asset) || asset == null)
+                made[name + "|" + entry.type] = asset = Make(entry);
+            return asset;
+        }
+        public Object[] LoadAllAssets() => LoadAllAssets(typeof(Object));
+        public Object[] LoadAllAssets(Type type) => assets.Where(a => IsOf(a, type)).Select(a => LoadAsset(a.name, type)).Where(a => a != null).ToArray();
+        public T[] LoadAllAssets<T>() where T : Object => LoadAllAssets(typeof(T)).Cast<T>().ToArray();
+        public AssetBundleRequest LoadAssetAsync(string name) => Request(LoadAsset(name));
+        public AssetBundleRequest LoadAssetAsync(string name, Type type) => Request(LoadAsset(name, type));
+        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object => Request(LoadAsset(name, typeof(T)));
+        public AssetBundleRequest LoadAllAssetsAsync() => Request(null);
+        public AssetBundleRequest LoadAllAssetsAsync<T>() where T : Object => Request(null);
+
+        static Type TypeOf(Entry e) => e.type switch
+        {
+            "GameObject" => typeof(GameObject), "Sprite" => typeof(Sprite), "Texture2D" => typeof(Texture2D),
+            "AudioClip" => typeof(AudioClip), "TextAsset" => typeof(TextAsset), _ => null,
+        };
+
+        static bool IsOf(Entry e, Type type) => TypeOf(e) != null && type.IsAssignableFrom(TypeOf(e));
+
+        Object Make(Entry e)
+        {
+            switch (e.type)
+            {
+                case "GameObject":
+                    var go = new GameObject(e.name);
+                    go.SetActive(false);
+                    var component = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(e.component ?? "")).FirstOrDefault(t => t != null);
+                    if (component != null) go.AddComponent(component);
+                    else Debug.LogError("The pack " + name + " names a missing class: " + e.component);
+                    return go;
+                case "Sprite":
+                case "Texture2D":
+                    var tex = new Texture2D(2, 2) { name = e.name };
+                    tex.LoadImage(files[e.file]);
+                    if (e.type == "Texture2D") return tex;
+                    var sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+                    sprite.name = e.name;
+                    return sprite;
+                case "AudioClip":
+                    return UnityStub.AudioDecoder.Decode(files[e.file], AudioType.UNKNOWN, e.name);
+                default:
+                    return new TextAsset(Encoding.UTF8.GetString(files[e.file])) { name = e.name };
+            }
+        }
+
+        static AssetBundleRequest Request(Object asset)
+        {
+            var r = new AssetBundleRequest { loaded = asset };
             r.FinishOperation();
             return r;
         }
 
-        /// <summary>Unloads the bundle: the object compares equal to null afterwards.</summary>
+        /// <summary>Unloads the pack: the object compares equal to null afterwards, and its prefabs are destroyed.</summary>
         public void Unload(bool unloadAllLoadedObjects)
         {
             loaded.Remove(this);
+            foreach (var go in made.Values.OfType<GameObject>()) if (go) Destroy(go);
             destroyed = true;
         }
     }
