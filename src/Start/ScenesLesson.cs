@@ -40,10 +40,10 @@ namespace Start
 
             var prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
+            // the quit panel: the pause button (or Escape) again closes it; its quit button is the
+            // host's OnClickQuitGame
             var quit = UI("PanelQuit", prefabs.transform, typeof(Canvas));
             quit.tag = "PanelQuit";
-            ButtonTo("BtnContinue", quit.transform, () => pause.onClick.Invoke());
-            ButtonTo("BtnQuit", quit.transform, () => { host.OnUserQuitPart(); host.OnClickQuitGame(); });
             host.panelQuitPrefab = quit;
 
             host.GameType = new List<GameObject>(new GameObject[20]);

@@ -212,7 +212,7 @@ namespace Program.Tests
             Do("call APIRequest APIRequest.GetListPart 1001");
             Assert.Equal("[task] APIRequest.GetListGame done: true", Do("call APIRequest APIRequest.GetListGame 10011"));
             var status = LessonAndPartIdentity.partIdentity.Single(p => p.partIdentity == 10011);
-            Assert.Equal(new[] { 100111, 100112 }, status.listStepsId);
+            Assert.Equal(new[] { 100111, 100112, 100113 }, status.listStepsId);
             Assert.True(status.statusDoneDataPart);
             Assert.Equal("/video/en_l1_hello.mp4", Api.dicData["100111"].video);
             Assert.Equal("3", Api.dicData["100112"].scriptId);
