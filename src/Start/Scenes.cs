@@ -43,6 +43,8 @@ namespace Start
             ["MHBLBenefit"] = MHBLBenefit,
             ["RegisterMHBLMathFromPopup"] = RegisterMHBLMathPopupScene,
             ["BenefitPopup"] = BenefitPopupScene,
+            ["Game"] = Game,
+            ["PartRating"] = PartRating,
         };
 
         public static IEnumerable<string> Names => builders.Keys;

@@ -18,6 +18,7 @@ namespace ApiServer
             MapHome(app);
             MapStickers(app);
             MapOrders(app);
+            MapLesson(app);
         }
 
         static string H(HttpContext c, string name) => c.Request.Headers[name].ToString();
