@@ -150,6 +150,8 @@ namespace Program.Tests
             Assert.True(Logged("Tet2024_Show_NewDay_Popup"));
             Run("click Canvas2/TetEventPopupMenu/BtnOpen");
             WaitFor(() => SceneManager.GetActiveScene().name == Define.SCENE_TET_2024);
+            Player.Frames(1);
+            Assert.True(Obj("Canvas/ListLixiMenu").activeSelf);
             Assert.True(Logged("Tet2024_Click_NewDay_Popup"));
 
             OpenHome();
