@@ -251,6 +251,37 @@ public partial class APIRequest : MonoBehaviour
 
     #endregion
 
+    #region Categories
+
+    /// <summary>Fetches the category rows into dataCategories; on a failure it keeps what it held.</summary>
+    public async UniTask<bool> TaskGetCategories()
+    {
+        var result = await PostForMarketing<DataCategories>(LocalPathUtils.API_CATEGORY_LIST);
+        if (result == null) return false;
+        dataCategories = result;
+        return true;
+    }
+
+    /// <summary>Fetches a category row's full list into categoryDataList; on a failure it keeps what it held.</summary>
+    public async UniTask<bool> TaskGetCategoryDetail(int categoryId)
+    {
+        var result = await PostForMarketing<CategoryListByType>(LocalPathUtils.API_CATEGORY_LIST_BY_TYPE + "?categoryid=" + categoryId);
+        if (result == null) return false;
+        categoryDataList = result;
+        return true;
+    }
+
+    /// <summary>Fetches the category games into categoryListGame; on a failure it keeps what it held.</summary>
+    public async UniTask<bool> TaskGetCategoryGames()
+    {
+        var result = await PostForMarketing<CategoryListGame>(LocalPathUtils.API_CATEGORY_LIST_GAME_UNIT);
+        if (result == null) return false;
+        categoryListGame = result;
+        return true;
+    }
+
+    #endregion
+
     #region Stickers
 
     /// <summary>

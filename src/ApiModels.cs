@@ -459,19 +459,51 @@ public class MHBLData
 {
 }
 
+/// <summary>The category rows (category/list), each with its first items.</summary>
 [Serializable]
 public class DataCategories
 {
+    public List<CategoryInfo> data;
 }
 
+/// <summary>A category row's full list (category/detail).</summary>
 [Serializable]
 public class CategoryListByType
 {
+    public List<CategoryItemData> data;
 }
 
+/// <summary>The category games (category/unit/detail).</summary>
 [Serializable]
 public class CategoryListGame
 {
+    public List<CategoryItemData> data;
+}
+
+/// <summary>A category row: its id, name, kind (CTG_CATEGORIES_TYPE) and items.</summary>
+[Serializable]
+public class CategoryInfo
+{
+    public int id;
+    public string name;
+    public int type;
+    public List<CategoryItemData> items;
+}
+
+/// <summary>
+/// A category item or game: its tile's thumbnail, duration (seconds), status (1: learned), gift
+/// cover, and a game's platform.
+/// </summary>
+[Serializable]
+public class CategoryItemData
+{
+    public int id;
+    public string name;
+    public string thumb;
+    public int duration;
+    public int status;
+    public bool is_gift;
+    public int platform_id;
 }
 
 [Serializable]

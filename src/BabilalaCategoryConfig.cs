@@ -16,6 +16,8 @@ public class BabilalaCategoryConfig
     public int idVideoSelected = -1;
     public int countBackCategory;
     public int countLoadHome;
+    /// <summary>While set, the MHBL popup is not offered from the category screens.</summary>
+    public bool isIgnoreShowPopupMHBL;
 
     /// <summary>Remote "ActiveCategory": 1 when the category screens are on.</summary>
     public int valueActiveCategory;

@@ -220,7 +220,7 @@ public class CategoryDetailLoader : LoadingPanelController
     /// </summary>
     private void ShowMessageLostInternetConnection()
     {
-        GameObject packagePanel = Instantiate(HomeManager.instance.PanelPopUpPanelThongBao,
+        GameObject packagePanel = Instantiate(PanelPopUpPanelThongBao,
             GameObject.FindGameObjectWithTag("PopupRoot").transform);
         packagePanel.transform.SetAsLastSibling();
         PanelPopUpThongBaoUnLock panelPopUpPackage = packagePanel.GetComponent<PanelPopUpThongBaoUnLock>();

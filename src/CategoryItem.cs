@@ -155,9 +155,12 @@ public class CategoryItem : MonoBehaviour
 
     public void OnClickItemButton()
     {
-        // Stored as the selected video id for every tile type, including stories and gift-covered
-        // tiles.
-        DataManager.Instance.babilalaCategoryConfig.idVideoSelected = this.id;
+        // A story's tap is the selected story (the id the story's download reports), any other
+        // tile's the selected video.
+        if (ctgType == (int) CTG_CATEGORIES_TYPE.STORY)
+            DataManager.Instance.babilalaCategoryConfig.idStorySelected = this.id;
+        else
+            DataManager.Instance.babilalaCategoryConfig.idVideoSelected = this.id;
 
         if (isUsingPresentImage)
         {

@@ -29,6 +29,15 @@ public static class FlashSale
     /// </summary>
     public static bool isIgnoreLoadHomeFlashSale;
 
+    /// <summary>Whether a parent gate stands before the sale's registration (on unless set off).</summary>
+    public static bool IS_ON_PARENTGATE_FLASHSALE = true;
+
+    /// <summary>Opens the sale's registration screen.</summary>
+    public static void MoveMHBL()
+    {
+        Define.loadScene(Define.SCENE_MHBL_FLASH_SALE);
+    }
+
     /// <summary>The screen or reminder that brought the user to the sale, for tracking.</summary>
     public static FLASH_SALE_CHANNEL channel;
 

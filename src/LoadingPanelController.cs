@@ -12,6 +12,8 @@ public class LoadingPanelController : MonoBehaviour
     public PanelLoading panelLoading;
     public StatusManagerWhilePlayingGame gameplayController;
     public bool isStartGetResourcesGame;
+    /// <summary>The notice popup shown when the connection is lost.</summary>
+    public GameObject PanelPopUpPanelThongBao;
 
     protected DataGameMapper currentDownload;
     protected float timerNetworkError, timerLoading, timerLoad99;
@@ -50,6 +52,7 @@ public class LoadingPanelController : MonoBehaviour
         while (fakeProgress < 0.99f)
         {
             fakeProgress = Mathf.Min(0.99f, fakeProgress + (isSlow ? 0.01f : 0.05f));
+            panelLoading._slider.value = Mathf.Max(panelLoading._slider.value, fakeProgress);
             yield return new WaitForSeconds(0.5f);
         }
     }

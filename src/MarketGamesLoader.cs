@@ -291,7 +291,7 @@ public class MarketGamesLoader : MonoBehaviour
         // These checks hide the button regardless of _isShow. The first applies to a non-VIP user
         // on the newer profile who is already registered. The second applies when the math config
         // switches English off for math VIPs.
-        if (NonVipInstall.isNone() && !Define.isUserVip() && APIRequest.instance.profileUser.is_new_version_over2024 && NonVipInstall.IsRegisteredMHBL())
+        if (NonVipInstall.isNone() && !Define.isUserVip() && APIRequest.instance.profileUser.is_new_version_over2024 && APIRequest.instance.IsRegisteredMHBL())
         {
             btnMHBL.SetActive(false);
             return;

@@ -9,4 +9,7 @@ public class PanelLoading : MonoBehaviour
 {
     public Slider _slider;
     public Text textLoading;
+    /// <summary>The bar's fill image, the owl and the ship that fly between the two points.</summary>
+    public GameObject FillFake, Owl, PhiThuyen;
+    public Transform PointTo, PointFrom;
 }

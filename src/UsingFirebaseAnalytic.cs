@@ -147,4 +147,28 @@ public class UsingFirebaseAnalytic : MonoBehaviour
 
     /// <summary>A corrupt pack was deleted from the device.</summary>
     public void TrackingDeleteBundle(string path) => LogEvent("Delete_Bundle", new Parameter("path", System.IO.Path.GetFileName(path ?? "")));
+
+    // The supermarket lobby and the categories: the MHBL button's source, the taps on the
+    // category tiles and lists, and the category item's download (its Firebase events, and the
+    // "...Babilala" ones to the app's own tracking server with the start and end times).
+
+    /// <summary>Where the registration the user now opens comes from.</summary>
+    public void SetSourceRegisterResult(REGISTER_RESULT_SOURCE source) => LogEvent("Register_Source", new Parameter("source", source.ToString()));
+    public void SetSourceCategoryDetails(REGISTER_CATEGORY_DETAILS details) => LogEvent("Register_Category_Details", new Parameter("details", details.ToString()));
+    public void TrackingOnClickMHBLSupperMarketCategory() => LogEvent("SupperMarket_Click_MHBL");
+    public void BabilalaCategoryPlayVideo() => LogEvent("Category_Play_Video");
+    public void BabilalaCategoryPlayStory() => LogEvent("Category_Play_Story");
+    public void BabilalaCategoryPlayGame() => LogEvent("Category_Play_Game");
+    public void BabilalaCategoryVideoList() => LogEvent("Category_Video_List");
+    public void BabilalaCategoryStoryList() => LogEvent("Category_Story_List");
+    public void BabilalaCategoryTopicList() => LogEvent("Category_Topic_List");
+    public void TriggerStoryLoadDoneNewdownloaded(Dictionary<string, string> data) => LogEvent("Story_LoadDone_NewDownloaded", data);
+    public void TriggerGameLoadDoneNewdownloaded(Dictionary<string, string> data) => LogEvent("Game_LoadDone_NewDownloaded", data);
+    public void TriggerVideoLoadDoneNewdownloaded(Dictionary<string, string> data) => LogEvent("Video_LoadDone_NewDownloaded", data);
+    public void TriggerTimeDownloadStoryFirebase(Dictionary<string, string> data) => LogEvent("Time_Download_Story", data);
+    public void TriggerTimeDownloadGameFirebase(Dictionary<string, string> data) => LogEvent("Time_Download_Game", data);
+    public void TriggerTimeDownloadVideoFirebase(Dictionary<string, string> data) => LogEvent("Time_Download_Video", data);
+    public void TriggerTimeDownloadStoryBabilala(Dictionary<string, string> data, string timeStart, string timeEnd) => TrackOnServer("time_download_story", data, timeStart, timeEnd);
+    public void TriggerTimeDownloadGameBabilala(Dictionary<string, string> data, string timeStart, string timeEnd) => TrackOnServer("time_download_game", data, timeStart, timeEnd);
+    public void TriggerTimeDownloadVideoBabilala(Dictionary<string, string> data, string timeStart, string timeEnd) => TrackOnServer("time_download_video", data, timeStart, timeEnd);
 }

@@ -95,10 +95,9 @@ namespace LobbyGame
                     _countDownHideDelivery = 0;
                     _deliveryBtn.transform.Find("exclamationMark").gameObject.SetActive(false);
 
-                    // This refills the hide countdown, not the show one, so the show countdown
-                    // stays at zero and after the first cycle the mark never comes back until
-                    // EndGame resets the show timer.
-                    _countDownHideDelivery = _timeShowDelivery;
+                    // Refilling the show countdown starts the next cycle, so the mark comes back
+                    // _timeShowDelivery seconds later.
+                    _countDownShowDelivery = _timeShowDelivery;
                 }
             }
         }
@@ -113,7 +112,7 @@ namespace LobbyGame
             // This only shows a panel; the early return below is what actually blocks the start
             // when no free plays are left today.
             OnCheckPlayFree();
-            if (DataManager.Instance.jalnenixCategoryConfig.categoryGamePerDay == 0)
+            if (DataManager.Instance.babilalaCategoryConfig.categoryGamePerDay == 0)
             {
                 return;
             }
@@ -172,7 +171,7 @@ namespace LobbyGame
             if (!isVip)
             {
                 string lastPlayTime2 = PlayerPrefs.GetString(DataInfo.KEY_HAS_LEARNED_A_DAY);
-                if (DataManager.Instance.jalnenixCategoryConfig.categoryGamePerDay == 0)
+                if (DataManager.Instance.babilalaCategoryConfig.categoryGamePerDay == 0)
                 {
                     if (market != null)
                     {
@@ -184,7 +183,7 @@ namespace LobbyGame
             {
                 string lastPlayTime2 = PlayerPrefs.GetString(DataInfo.KEY_HAS_LEARNED_A_DAY);
                 string reopenApp = PlayerPrefs.GetString(DataInfo.KEY_SHOW_GIFT_DAILY_MATH_LESSON_CONTENT_LIMIT, DataInfo.NO);
-                if (DataManager.Instance.jalnenixCategoryConfig.categoryGamePerDay == 0)
+                if (DataManager.Instance.babilalaCategoryConfig.categoryGamePerDay == 0)
                 {
                     if (reopenApp.Equals(DataInfo.NO))
                     {
@@ -226,7 +225,7 @@ namespace LobbyGame
 
             // The daily play count is saved before the bundle loads, so a play is counted even if
             // loading returns null.
-            DataManager.Instance.jalnenixCategoryConfig.SaveNumGameCategory();
+            DataManager.Instance.babilalaCategoryConfig.SaveNumGameCategory();
             FindObjectOfType<MarketGamesLoader>().SetActiveNumPlay(false);
             StartCoroutine(PlayStartGameSound(index));
             bgMusic.Pause();

@@ -22,6 +22,9 @@ namespace ApiServer
         /// <summary>The sticker topics as the app reads them (id, name, icons, levelUnlock, stickers).</summary>
         public JsonElement StickerTopics { get; set; }
         public List<Account> Accounts { get; set; } = new();
+        /// <summary>The category rows (videos, stories, topics) with their items, and the category games.</summary>
+        public List<CategoryRow> Categories { get; set; } = new();
+        public List<CategoryEntry> CategoryGames { get; set; } = new();
 
         public static Content Load(string path)
         {
@@ -41,7 +44,8 @@ namespace ApiServer
             (from l in AllLevels from u in l.Units from s in u.Lessons from p in s.Parts where p.Id == id select (l, s, p)).FirstOrDefault();
 
         public Activity FindActivity(int id) =>
-            (from l in AllLevels from u in l.Units from s in u.Lessons from p in s.Parts from a in p.Activities where a.Id == id select a).FirstOrDefault();
+            (from l in AllLevels from u in l.Units from s in u.Lessons from p in s.Parts from a in p.Activities where a.Id == id select a).FirstOrDefault()
+            ?? Categories.SelectMany(r => r.Items).Concat(CategoryGames).Where(e => e.Id == id).Select(e => new Activity { Id = e.Id, Name = e.Name, JsonObj = e.JsonObj }).FirstOrDefault();
 
         public int ConfigInt(string key, int fallback) => Config.TryGetValue(key, out var v) && int.TryParse(v, out var n) ? n : fallback;
     }
