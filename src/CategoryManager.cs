@@ -92,11 +92,11 @@ public class CategoryManager : MonoBehaviour
             Destroy(child.gameObject);
         }
         fullListTitle.text = categoryTypeName;
+        panelFullList.SetActive(true);
         foreach (CategoryItemData data in APIRequest.instance.categoryDataList.data)
         {
             PlaceItem(data, categoryId, ctgType, categoryTypeName, fullListContent).isItemInAPIList = true;
         }
-        panelFullList.SetActive(true);
     }
 
     public void ShowPanelOutOfFreeCategory()

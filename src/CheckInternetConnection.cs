@@ -4,7 +4,7 @@ using UnityEngine.Networking;
 /// <summary>
 /// Whether the app's servers can be reached now. Asked every frame by the loading screens, so it
 /// answers from the last check and starts a new one (a HEAD request to the static file server)
-/// at most every two seconds.
+/// at most every five seconds.
 /// </summary>
 public static class CheckInternetConnection
 {
@@ -18,7 +18,7 @@ public static class CheckInternetConnection
         {
             return false;
         }
-        if (pending == null && Time.realtimeSinceStartup - lastCheck >= 2f)
+        if (pending == null && Time.realtimeSinceStartup - lastCheck >= 5f)
         {
             lastCheck = Time.realtimeSinceStartup;
             UnityWebRequest request = UnityWebRequest.Head(LocalPathUtils.domain + "/");

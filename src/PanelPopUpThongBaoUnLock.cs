@@ -12,6 +12,7 @@ public class PanelPopUpThongBaoUnLock : MonoBehaviour
     public void ShowPopupDisconnectNetwork()
     {
         gameObject.SetActive(true);
+        Debug.Log("notice: the connection is lost");
         textPopUp1.text = Lean.Localization.LeanLocalization.GetTranslationText("message/disconnectNetwork") ?? "";
     }
 

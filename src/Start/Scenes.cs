@@ -37,6 +37,9 @@ namespace Start
             ["FillBar"] = FillBarScene,
             ["Game"] = Game,
             ["PartRating"] = PartRating,
+            ["SupperMarketGame"] = SupperMarketGame,
+            ["Categories"] = Categories,
+            ["CategoryDetail"] = CategoryDetail,
         };
 
         public static IEnumerable<string> Names => builders.Keys;
