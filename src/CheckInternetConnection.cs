@@ -18,18 +18,19 @@ public static class CheckInternetConnection
         {
             return false;
         }
-        if (pending == null && Time.realtimeSinceStartup - lastCheck >= 5f)
+        if (pending != null && pending.isDone)
         {
-            lastCheck = Time.realtimeSinceStartup;
-            UnityWebRequest request = UnityWebRequest.Head(LocalPathUtils.domain + "/");
-            request.timeout = 5;
-            pending = request;
-            request.SendWebRequest().completed += _ =>
-            {
-                connected = !request.isNetworkError;
-                request.Dispose();
-                pending = null;
-            };
+            connected = !pending.isNetworkError;
+            pending.Dispose();
+            pending = null;
+        }
+        float now = Time.realtimeSinceStartup;
+        if (pending == null && (now - lastCheck >= 5f || now < lastCheck))
+        {
+            lastCheck = now;
+            pending = UnityWebRequest.Head(LocalPathUtils.domain + "/");
+            pending.timeout = 5;
+            pending.SendWebRequest();
         }
         return connected;
     }

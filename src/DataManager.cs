@@ -908,6 +908,9 @@ public class DataManager : MonoBehaviour
 
 	public void FetchDataPackageProduct(MainInfo mainInfo)
 	{
+		// The account's package days, which Define.isUserVip and isUserVipMath read.
+		babilalaKeyProfile.vipDay = mainInfo.days_vip;
+		babilalaKeyProfile.vipDayMath = mainInfo.days_vip_math;
 		if (mainInfo.data != null)
 		{
 			//english
