@@ -95,6 +95,14 @@ namespace Program.Tests
         public void Lobby_MhblButtonHiddenForVipAndItsClickOpensRegistrationOrTheSaleGate()
         {
             OpenLobby();
+            var profile = APIRequest.instance.profileUser;
+            profile.is_new_version_over2024 = true;
+            profile.days_register_mhbl = 3;
+            Run("call Canvas/Market MarketGamesLoader.CheckShowMHBL");
+            Assert.False(Obj("Canvas/Market/BtnMHBL").activeSelf);
+            profile.days_register_mhbl = 0;
+            Run("call Canvas/Market MarketGamesLoader.CheckShowMHBL");
+            Assert.True(Obj("Canvas/Market/BtnMHBL").activeSelf);
             Run("click Canvas/Market/BtnMHBL", "frames 2");
             Assert.Equal(Define.SCENE_MHBL_NORMAL_VER_2, Define.getNameScene());
 
