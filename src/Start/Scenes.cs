@@ -45,6 +45,9 @@ namespace Start
             ["BenefitPopup"] = BenefitPopupScene,
             ["Game"] = Game,
             ["PartRating"] = PartRating,
+            ["SupperMarketGame"] = SupperMarketGame,
+            ["Categories"] = Categories,
+            ["CategoryDetail"] = CategoryDetail,
         };
 
         public static IEnumerable<string> Names => builders.Keys;

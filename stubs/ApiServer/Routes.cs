@@ -19,6 +19,7 @@ namespace ApiServer
             MapStickers(app);
             MapOrders(app);
             MapLesson(app);
+            MapCategory(app);
         }
 
         static string H(HttpContext c, string name) => c.Request.Headers[name].ToString();
