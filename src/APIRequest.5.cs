@@ -797,4 +797,109 @@ public partial class APIRequest : MonoBehaviour
     }
 
     #endregion
+
+    #region Live class
+
+    /// <summary>
+    /// Fetches a live class's detail (its video, the current second, its games' seconds and its
+    /// offer) into dataGameLiveClass, before the class opens. On a failure dataGameLiveClass keeps
+    /// what it held and the callback gets false.
+    /// </summary>
+    public IEnumerator ApiGetGameLiveClass(int idTopic, Action<bool> callback)
+    {
+        DataGameLiveClass result = null;
+        yield return PostLiveClass<DataGameLiveClass>(LocalPathUtils.API_GET_LIVE_CLASS, idTopic, null).ToCoroutine(r => result = r);
+        if (result?.data?.info != null)
+        {
+            dataGameLiveClass = result;
+        }
+        callback?.Invoke(result?.data?.info != null);
+    }
+
+    /// <summary>Sends a reaction (flowers) of the profile to the live class.</summary>
+    public IEnumerator ApiPushReact(string token, bool isBuildAndroidNative_IOS, string profileid, int idTopic)
+    {
+        yield return PostLiveClass<ResponseMessage>(LocalPathUtils.API_PUSH_REACT, idTopic, new Dictionary<string, string>
+        {
+            { "token", token }, { "profileid", profileid }, { "isnative", isBuildAndroidNative_IOS ? "1" : "0" }
+        }).ToCoroutine();
+    }
+
+    /// <summary>
+    /// Sends the profile's score in a game of the live class, with the game's seconds. The callback
+    /// gets whether the server accepted it and its message.
+    /// </summary>
+    public IEnumerator ApiUpPointLiveClass(string profileid, string userId, string token, int idTopic, string gameId, string score, string time, Action<bool, string> callback)
+    {
+        ResponseMessage result = null;
+        yield return PostLiveClass<ResponseMessage>(LocalPathUtils.API_UP_POINT_LIVE_CLASS, idTopic, new Dictionary<string, string>
+        {
+            { "profileid", profileid }, { "userid", userId }, { "token", token }, { "gameid", gameId }, { "score", score }, { "time", time }
+        }).ToCoroutine(r => result = r);
+        callback?.Invoke(result != null && result.resultCode == 1, result?.message);
+    }
+
+    /// <summary>Fetches the top children of a game of the live class into rankingLiveClass.</summary>
+    public IEnumerator ApiGetRankingGameLiveClass(int idTopic, string gameId, string profileid, Action<bool> callback)
+    {
+        RankingLiveClass result = null;
+        yield return PostLiveClass<RankingLiveClass>(LocalPathUtils.API_GET_LIST_RANKING, idTopic, new Dictionary<string, string>
+        {
+            { "gameid", gameId }, { "profileid", profileid }
+        }).ToCoroutine(r => result = r);
+        if (result?.data != null)
+        {
+            rankingLiveClass = result;
+        }
+        callback?.Invoke(result?.data != null);
+    }
+
+    /// <summary>
+    /// Fetches the live class's reactions after the count fromNumber into reactInfo: the new count
+    /// and the names of those who reacted.
+    /// </summary>
+    public IEnumerator ApiGetReactInfo(int idTopic, string profileid, string fromNumber, Action<bool> callback)
+    {
+        ReactInfo result = null;
+        yield return PostLiveClass<ReactInfo>(LocalPathUtils.API_GET_REACT_INFO, idTopic, new Dictionary<string, string>
+        {
+            { "profileid", profileid }, { "number", fromNumber }
+        }).ToCoroutine(r => result = r);
+        if (result?.data?.list != null)
+        {
+            reactInfo = result;
+        }
+        callback?.Invoke(result?.data?.list != null);
+    }
+
+    /// <summary>Posts the class's id and the values as headers, and reads the answer as T; null on any failure.</summary>
+    private async UniTask<T> PostLiveClass<T>(string url, int idTopic, Dictionary<string, string> values) where T : class
+    {
+        using (UnityWebRequest www = UnityWebRequest.Post(url, new WWWForm()))
+        {
+            www.SetRequestHeader("id", idTopic.ToString());
+            if (values != null)
+            {
+                foreach (var kv in values)
+                {
+                    www.SetRequestHeader(kv.Key, kv.Value ?? "");
+                }
+            }
+            if (values == null || !values.ContainsKey("profileid")) www.SetRequestHeader("profileid", GetProfileIdString());
+            www.SetRequestHeader("lang", GetLanguageString());
+            www.timeout = 10;
+            if (!await Send(www, url)) return null;
+            try
+            {
+                return JsonConvert.DeserializeObject<T>(www.downloadHandler.text);
+            }
+            catch (JsonException e)
+            {
+                Debug.Log(e);
+                return null;
+            }
+        }
+    }
+
+    #endregion
 }

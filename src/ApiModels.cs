@@ -80,6 +80,8 @@ public class UserProfile
 {
     public int id;
     public int gender;
+    /// <summary>The child's avatar image URL (shown in the live class).</summary>
+    public string avatar;
 }
 
 [Serializable]
@@ -134,6 +136,8 @@ public class ProfileUser
     public int days_register_mhbl_math;
     /// <summary>Days since level 1 was completed; 0 when not completed.</summary>
     public int days_complete_l1;
+    /// <summary>Whether the special package (the live class's offer) is bought.</summary>
+    public bool is_buy_package_special;
     public TetEvent2024 event_stickers_tet;
     public TetEvent2024 event_stickers_tet_2025;
 }
@@ -424,9 +428,50 @@ public class DataGetUserSeting
 {
 }
 
+/// <summary>
+/// A live class's detail (liveClass/detail): its video and the seconds of its games.
+/// </summary>
 [Serializable]
 public class DataGameLiveClass
 {
+    public DataLiveClass data;
+}
+
+[Serializable]
+public class DataLiveClass
+{
+    public InfoLiveClass info;
+    /// <summary>The class's games, in the order of the part's steps.</summary>
+    public List<GameLiveClass> games;
+}
+
+[Serializable]
+public class InfoLiveClass
+{
+    public string name;
+    /// <summary>The class's part: its steps are the class's games.</summary>
+    public int idPart;
+    /// <summary>The video's main URL, and the backup tried when the main one fails.</summary>
+    public string videoPath;
+    public string videoPath2;
+    public string imagePath;
+    /// <summary>The class's current second (time since it started), where a child joins.</summary>
+    public string playingTime;
+    /// <summary>1 when the class has ended and plays as a replay.</summary>
+    public int isReplay;
+    /// <summary>The reactions (flowers) sent so far.</summary>
+    public int numReact;
+    /// <summary>1 when the class carries the package offer, shown at startTimeCommercial.</summary>
+    public int isCommercial;
+    public int startTimeCommercial;
+}
+
+[Serializable]
+public class GameLiveClass
+{
+    /// <summary>The second the game shows, and the second its ranking shows (ending its time).</summary>
+    public int appearanceTime;
+    public int rankingTime;
 }
 
 [Serializable]
@@ -434,14 +479,36 @@ public class DataListInfoLiveClass
 {
 }
 
+/// <summary>The top children of a live class's game (liveClass/gameRanking), best first.</summary>
 [Serializable]
 public class RankingLiveClass
 {
+    public List<RankingLiveClassItem> data;
 }
 
 [Serializable]
+public class RankingLiveClassItem
+{
+    public string name;
+    /// <summary>The child's avatar image URL; null when there is none.</summary>
+    public string image;
+    public int score;
+}
+
+/// <summary>The reactions of a live class after a count (liveClass/reactInfo).</summary>
+[Serializable]
 public class ReactInfo
 {
+    public ReactInfoData data;
+}
+
+[Serializable]
+public class ReactInfoData
+{
+    /// <summary>The count of reactions so far (the next request asks from it).</summary>
+    public int number;
+    /// <summary>The names of the children who reacted after the asked count.</summary>
+    public List<string> list;
 }
 
 [Serializable]

@@ -16,6 +16,11 @@ namespace MiniGameFrameWork
 
         public bool isPaused;
 
+        /// <summary>The seconds the game allows (a live class sets 10), and the second left when its
+        /// own countdown shows (a live class sets 999, so the live class's bar shows instead).</summary>
+        public float mLimitTime;
+        public float mStartShowCountdownTime;
+
         public void SetGameId(int id) => gameId = id;
         public void RegisterEndgame(GameEndCallback callback) => endCallback = callback.Invoke;
         public void RegisterUpPointHandler(UpPointHanler callback) => upPointCallback = callback.Invoke;

@@ -1,5 +1,14 @@
+using Firebase.Analytics;
+using UnityEngine;
+using UnityEngine.UI.ProceduralImage;
+
 namespace ReferralSocial
 {
+    // Issue 12 (the live class): where a referral share starts.
+    public enum SOURCE_REFERRAL_LIVECLASS { View_LiveClass, Screenshot_LiveClass }
+    public enum SOURCE_REFERRAL_ALL { Screenshot }
+    public enum SHARE_SOURCE { LIVECLASS }
+
     /// <summary>
     /// Sharing the app with other parents (referral). Its switches come from the server's getConfig
     /// list.
@@ -10,6 +19,31 @@ namespace ReferralSocial
 
         /// <summary>Whether the live class offers the screenshot to share.</summary>
         public static bool IS_ON_SHARE_LIVECLASS;
+
+        // Issue 12 (the live class): the share of a live-class screenshot.
+        /// <summary>Whether the open live class is live (not a replay).</summary>
+        public static bool isLiveClassLive;
+        /// <summary>Whether the open live class carries the summer package offer (no screenshot then).</summary>
+        public static bool isLiveClassPackageSummer2024;
+        /// <summary>Whether a share is in progress (the live class holds its clock meanwhile).</summary>
+        public static bool isStartingShare;
+        public static SOURCE_REFERRAL_LIVECLASS sourceLiveClass;
+        public static SOURCE_REFERRAL_ALL sourceAll;
+        public static SHARE_SOURCE sourceShare;
+
+        public static void Tracking_Referral_LiveClass_View() => FirebaseAnalytics.LogEvent("Referral_LiveClass_View", "source", sourceLiveClass.ToString());
+        public static void Tracking_Referral_LiveClass_Click() => FirebaseAnalytics.LogEvent("Referral_LiveClass_Click", "source", sourceLiveClass.ToString());
+        public static void Tracking_Referral_All_Click() => FirebaseAnalytics.LogEvent("Referral_All_Click", "source", sourceAll.ToString());
+
+        /// <summary>
+        /// Captures the screen into the image and shows the share suggestion (objReferral) with it.
+        /// </summary>
+        public static void TakeScreenshot(ProceduralImage image, GameObject objReferral)
+        {
+            var texture = new Texture2D(Screen.width, Screen.height);
+            image.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+            objReferral.SetActive(true);
+        }
 
         /// <summary>
         /// Reads the referral switches from the config APIRequest holds: "ON" in any case turns one

@@ -147,4 +147,14 @@ public class UsingFirebaseAnalytic : MonoBehaviour
 
     /// <summary>A corrupt pack was deleted from the device.</summary>
     public void TrackingDeleteBundle(string path) => LogEvent("Delete_Bundle", new Parameter("path", System.IO.Path.GetFileName(path ?? "")));
+
+    // Issue 12: the live class.
+    public void ClickConfirm_FromPopupErrorsLiveClass() => LogEvent("LiveClass_ClickConfirm_PopupError");
+    public void UpPointLiveClass(string score) => LogEvent("LiveClass_UpPoint", new Parameter("score", score ?? ""));
+    public void LiveClassVideoStuck() => LogEvent("LiveClass_Video_Stuck");
+    public void LiveClassVideoDie() => LogEvent("LiveClass_Video_Die");
+    /// <summary>A reload after a stall: its number, and 1 when the video played again (0 when not).</summary>
+    public void LiveClassVideoStuckThenRetry(int tryCount, int success01) =>
+        LogEvent("LiveClass_Video_Stuck_Retry", new Parameter("try", tryCount), new Parameter("success", success01));
+    public void ClickBackLessonFromLiveClass() => LogEvent("LiveClass_Click_Back");
 }
