@@ -933,7 +933,7 @@ public class LiveClassControler : MonoBehaviour
 
     private void UnloadSceneGameCompleted(AsyncOperation operation)
     {
-        var lobby = GameObject.FindGameObjectWithTag("PopupRoot").GetComponentInChildren<LiveClassController>(true);
+        var lobby = GameObject.FindGameObjectWithTag("PopupRoot")?.GetComponentInChildren<LiveClassController>(true);
         if (lobby)
         {
             lobby._IsShowBannerUpgradeVIPUser = true;

@@ -1499,6 +1499,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         if (_isLiveClass)
         {
             LiveClassController.scroreLiveClass = finalScore;
+            LiveClassController.timeLiveClass = time;
             return;
         }
         // The final score replaces the default 100 given to type-7 steps in PrepareUpPointObj.

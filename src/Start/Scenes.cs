@@ -35,6 +35,7 @@ namespace Start
             ["StickerUnit"] = StickerUnitScene,
             ["MHBLSafeArea"] = SafeArea,
             ["FillBar"] = FillBarScene,
+            ["HomeLiveClass"] = HomeLiveClass,
             ["Game"] = Game,
             ["PartRating"] = PartRating,
         };

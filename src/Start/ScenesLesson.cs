@@ -26,9 +26,8 @@ namespace Start
             var skip = ButtonTo("SkipVideoButton", host.transform, host.OnClickSkipVideoButton);
             skip.gameObject.SetActive(false);
             Set(host, "SkipVideoButton", skip.gameObject);
-            host.PanelLiveClass = UI("PanelLiveClass", host.transform).AddComponent<LiveClassControler>().gameObject;
-            host.PanelLiveClass.SetActive(false);
             host.canvas_2 = UI("Canvas2", canvas.transform, typeof(Canvas)).transform;
+            host.PanelLiveClass = LiveClassPanel(host);
             host.mDefaultCamera = new GameObject("Main Camera", typeof(Camera));
 
             var loading = UI("LoadingPanel", canvas.transform).AddComponent<LoadingPanelController>();

@@ -22,6 +22,8 @@ namespace ApiServer
         /// <summary>The sticker topics as the app reads them (id, name, icons, levelUnlock, stickers).</summary>
         public JsonElement StickerTopics { get; set; }
         public List<Account> Accounts { get; set; } = new();
+        /// <summary>The live classes (RoutesLiveClass.cs); a class's part sits in the level it names.</summary>
+        public List<LiveClass> LiveClasses { get; set; } = new();
 
         public static Content Load(string path)
         {
@@ -38,7 +40,8 @@ namespace ApiServer
             (from l in AllLevels from u in l.Units from s in u.Lessons where s.Id == id select (l, u, s)).FirstOrDefault();
 
         public (CourseLevel level, Lesson lesson, Part part) FindPart(int id) =>
-            (from l in AllLevels from u in l.Units from s in u.Lessons from p in s.Parts where p.Id == id select (l, s, p)).FirstOrDefault();
+            (from l in AllLevels from u in l.Units from s in u.Lessons from p in s.Parts where p.Id == id select (l, s, p))
+            .Concat(from c in LiveClasses where c.Part?.Id == id select (FindLevel(c.LevelId), (Lesson)null, c.Part)).FirstOrDefault();
 
         public Activity FindActivity(int id) =>
             (from l in AllLevels from u in l.Units from s in u.Lessons from p in s.Parts from a in p.Activities where a.Id == id select a).FirstOrDefault();

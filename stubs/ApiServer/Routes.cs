@@ -16,6 +16,7 @@ namespace ApiServer
             MapCatalog(app);
             MapTracking(app);
             MapLesson(app);
+            MapLiveClass(app);
         }
 
         static string H(HttpContext c, string name) => c.Request.Headers[name].ToString();

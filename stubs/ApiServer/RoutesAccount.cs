@@ -106,7 +106,7 @@ namespace ApiServer
                     days_vip_math = u.DaysVipMath,
                     data = new { LORRORIX = Paid("LORRORIX"), BABIMATHS = Paid("BABIMATHS") },
                 },
-                users = u.Profiles.Select(p => new { id = p.Id, gender = p.Gender, name = p.Name }),
+                users = u.Profiles.Select(p => new { id = p.Id, gender = p.Gender, name = p.Name, avatar = AvatarUrl }),
                 access_token = new[] { new { token = u.Tokens[0] } },
             };
         }

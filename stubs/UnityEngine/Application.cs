@@ -72,7 +72,8 @@ namespace UnityEngine
         public static string companyName => "Program";
         public static string unityVersion => "2021.3.0f1";
         public static SystemLanguage systemLanguage => SystemLanguage.Vietnamese;
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// <summary>The device's connection: a test or the player's call may set it (NotReachable: offline).</summary>
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; }
         public static ThreadPriority backgroundLoadingPriority { get; set; }

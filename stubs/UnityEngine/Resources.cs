@@ -95,13 +95,13 @@ namespace UnityEngine
     /// <summary>
     /// A pack: a zip whose manifest.json names its assets, {"assets":[{"name", "type", ...}]}. A
     /// GameObject asset is an inactive prefab carrying the component class its "component" names
-    /// (full name); a Sprite, Texture2D, AudioClip or TextAsset is read from the zip's "file".
+    /// (full name) and the empty children its "children" names; a Sprite, Texture2D, AudioClip or TextAsset is read from the zip's "file".
     /// </summary>
     public class AssetBundle : Object
     {
         static readonly List<AssetBundle> loaded = new List<AssetBundle>();
 
-        class Entry { public string name, type, component, file; }
+        class Entry { public string name, type, component, file; public List<string> children; }
         class Manifest { public List<Entry> assets = new List<Entry>(); }
 
         Dictionary<string, byte[]> files;
@@ -189,6 +189,7 @@ namespace UnityEngine
                     var component = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(e.component ?? "")).FirstOrDefault(t => t != null);
                     if (component != null) go.AddComponent(component);
                     else Debug.LogError("The pack " + name + " names a missing class: " + e.component);
+                    foreach (var child in e.children ?? new List<string>()) new GameObject(child).transform.SetParent(go.transform, false);
                     return go;
                 case "Sprite":
                 case "Texture2D":

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Video (VideoPlayer, VideoClip): a player with no picture that prepares
-// a URL, file or clip a few frames after being asked, and reaches the end 2 s of game time after
-// it starts playing.
+// a URL, file or clip a few frames after being asked (an http URL once it has been fetched: one that
+// fails prepares with an error), plays from `time` (settable), and reaches the end at its length
+// (an MP4's own duration, else 2 s).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -49,6 +50,9 @@ namespace UnityEngine.Video
             public double played;       // game seconds played before `since`
             public double since;        // game time the current stretch of playback began
             public string error;
+            public bool fetching;       // an http URL being fetched (Prepare waits for it)
+            public int fetchId;
+            public double duration;     // the fetched MP4's duration; 0 when unknown
             public EventHandler prepareCompleted, loopPointReached, started;
             public ErrorEventHandler errorReceived;
             public readonly Dictionary<ushort, (float volume, bool mute)> audio = new Dictionary<ushort, (float, bool)>();
@@ -67,7 +71,7 @@ namespace UnityEngine.Video
         public bool isPrepared => st.prepared;
         public bool isPlaying => st.playing && !st.paused;
         public bool isPaused => st.paused;
-        public double length => !st.prepared ? 0 : src == VideoSource.VideoClip && clipValue != null ? clipValue.length : PlaySeconds;
+        public double length => !st.prepared ? 0 : src == VideoSource.VideoClip && clipValue != null ? clipValue.length : st.duration > 0 ? st.duration : PlaySeconds;
         public double frameRate => src == VideoSource.VideoClip && clipValue != null ? clipValue.frameRate : FrameRate;
         public ulong frameCount => (ulong)(length * frameRate);
         public double time
@@ -90,6 +94,7 @@ namespace UnityEngine.Video
             st.preparing = true;
             st.readyAtFrame = Time.frameCount + PrepareFrames;
             if (st.error == null) Debug.Log("[video] prepare " + Name);
+            if (st.error == null && src == VideoSource.Url && urlValue.StartsWith("http", StringComparison.OrdinalIgnoreCase)) Fetch();
             Watch();
         }
 
@@ -115,8 +120,8 @@ namespace UnityEngine.Video
         /// <summary>Stops playback, goes back to the start and drops the prepared video.</summary>
         public void Stop()
         {
-            st.playing = st.paused = st.preparing = st.prepared = st.playWhenPrepared = false;
-            st.position = 0; st.played = 0;
+            st.playing = st.paused = st.preparing = st.prepared = st.playWhenPrepared = st.fetching = false;
+            st.position = 0; st.played = 0; st.fetchId++;
         }
 
         public void SetDirectAudioVolume(ushort trackIndex, float volume) => st.audio[trackIndex] = (Mathf.Clamp01(volume), GetDirectAudioMute(trackIndex));
@@ -137,6 +142,38 @@ namespace UnityEngine.Video
         void Unload()
         {
             if (st.prepared || st.preparing) { bool play = st.playing || st.playWhenPrepared; Stop(); st.playWhenPrepared = play; }
+        }
+
+        /// <summary>Fetches the URL: a failure becomes the preparation's error; an MP4 gives its duration.</summary>
+        void Fetch()
+        {
+            int id = ++st.fetchId;
+            st.fetching = true;
+            var www = Networking.UnityWebRequest.Get(urlValue);
+            www.SendWebRequest().completed += _ =>
+            {
+                if (id == st.fetchId)
+                {
+                    if (www.result != Networking.UnityWebRequest.Result.Success) st.error = "Cannot open " + urlValue + ": " + www.error;
+                    else st.duration = Mp4Seconds(www.downloadHandler.data);
+                    st.fetching = false;
+                }
+                www.Dispose();
+            };
+        }
+
+        /// <summary>The duration in an MP4's movie header (mvhd), or 0.</summary>
+        static double Mp4Seconds(byte[] b)
+        {
+            for (int i = 0; b != null && i + 32 <= b.Length; i++)
+            {
+                if (b[i] != 'm' || b[i + 1] != 'v' || b[i + 2] != 'h' || b[i + 3] != 'd') continue;
+                ulong Read(int at, int n) { ulong v = 0; for (int k = 0; k < n; k++) v = v << 8 | b[at + k]; return v; }
+                bool v1 = b[i + 4] == 1;
+                ulong scale = Read(i + (v1 ? 24 : 16), 4), units = Read(i + (v1 ? 28 : 20), v1 ? 8 : 4);
+                return scale == 0 ? 0 : (double)units / scale;
+            }
+            return 0;
         }
 
         /// <summary>Why the source can't be opened, or null.</summary>
@@ -183,7 +220,7 @@ namespace UnityEngine.Video
         {
             if (st.preparing)
             {
-                if (Time.frameCount < st.readyAtFrame) return true;
+                if (Time.frameCount < st.readyAtFrame || st.fetching) return true;
                 st.preparing = false;
                 if (st.error != null)
                 {
@@ -198,7 +235,7 @@ namespace UnityEngine.Video
                 if (st.playWhenPrepared && st.prepared && !st.playing && !st.paused) { st.playWhenPrepared = false; Play(); }
             }
             if (!isPlaying) return st.preparing;
-            if (st.played + (Time.timeAsDouble - st.since) < PlaySeconds) return true;
+            if (time < length) return true;
             Hold();
             Debug.Log("[video] end " + Name);
             if (isLooping) { st.position = 0; st.played = 0; }
