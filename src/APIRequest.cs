@@ -846,6 +846,7 @@ public partial class APIRequest : MonoBehaviour
                     DataManager.Instance.babilalaKeyProfile.userId = userInfo.info.id.ToString();
                     DataManager.Instance.babilalaKeyProfile.profileid = userInfo.users[0].id.ToString();
                     DataManager.Instance.babilalaKeyProfile.token = userInfo.access_token[0].token;
+                    DataManager.Instance.babilalaKeyProfile.vipDay = userInfo.info.days_vip;
                    
                     L1New.isOn = isOnNewFreeTrial;
                     

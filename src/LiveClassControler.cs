@@ -382,8 +382,8 @@ public class LiveClassControler : MonoBehaviour
         mIsVideoStuck = false;
         if (vp.time == mPreviousVidTime && !popupErrorInternet.activeSelf)
         {
-            OnVideoStucked();
             vp.Stop();
+            OnVideoStucked();
         }
         else
         {

@@ -35,8 +35,7 @@ namespace ApiServer
 
     public static partial class Routes
     {
-        static readonly DateTime serverStart = DateTime.UtcNow;
-        /// <summary>When each class started; a class not listed started with the server.</summary>
+        /// <summary>When each class started: at the first request for its detail, unless a test set it.</summary>
         static readonly ConcurrentDictionary<int, DateTime> liveClassStarts = new();
         /// <summary>Each class's reactions: the names of the children who sent them, with their profile, in order.</summary>
         static readonly ConcurrentDictionary<int, List<(int profile, string name)>> reactions = new();
@@ -52,7 +51,7 @@ namespace ApiServer
             {
                 var lc = ContentOf(c).LiveClasses.FirstOrDefault(x => x.Id == Int(c, "id"));
                 if (lc == null) return NotFound("Live class");
-                int second = (int)(DateTime.UtcNow - liveClassStarts.GetOrAdd(lc.Id, serverStart)).TotalSeconds;
+                int second = (int)(DateTime.UtcNow - liveClassStarts.GetOrAdd(lc.Id, _ => DateTime.UtcNow)).TotalSeconds;
                 bool replay = second >= lc.Duration;
                 return Results.Json(new
                 {
