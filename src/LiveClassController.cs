@@ -47,7 +47,7 @@ public class LiveClassController : MonoBehaviour
         {
             if (!ok)
             {
-                PopupManager.PopUpDialog("", "Không tải được lớp học. Vui lòng thử lại.", "OK", "", "", PopupManager.DialogType.OkDialog, null, null);
+                Debug.Log("LiveClass log: the class " + idTopic + " could not be loaded");
                 return;
             }
             var info = APIRequest.instance.dataGameLiveClass.data.info;
