@@ -54,11 +54,11 @@ namespace Program.Tests
         /// <summary>A new child opens the class, which started the given seconds ago; waits until its video plays.</summary>
         void Open(int id, int startedSecondsAgo = 0, bool signUp = true)
         {
-            ApiServer.Routes.SetLiveClassStart(id, DateTime.UtcNow.AddSeconds(-startedSecondsAgo));
             if (signUp) SignUp();
             Do("call APIRequest APIRequest.ApiProfileUser");
             Do("call APIRequest APIRequest.ApiGetListUnitAndLesson 24");
             Load("HomeLiveClass");
+            ApiServer.Routes.SetLiveClassStart(id, DateTime.UtcNow.AddSeconds(-startedSecondsAgo));
             Run("click Canvas/PopupRoot/LiveClass/Lobby/Class" + id);
             WaitFor(() => Video != null && Video.isPlaying, 60);
         }
