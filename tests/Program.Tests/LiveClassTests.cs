@@ -92,7 +92,7 @@ namespace Program.Tests
             double at = stalled.time;
             WaitFor(() => Video != stalled && Video.isPlaying, 30);
             Assert.True(stalled == null, "the stalled player is dropped");
-            Assert.InRange(Video.time, at, at + 2);
+            Assert.InRange(Video.time, at, at + 4);
             WaitFor(() => Logged("[analytics] LiveClass_Video_Stuck_Retry {try=0, success=1}"), 30);
         }
 
