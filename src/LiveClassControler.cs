@@ -382,8 +382,8 @@ public class LiveClassControler : MonoBehaviour
         mIsVideoStuck = false;
         if (vp.time == mPreviousVidTime && !popupErrorInternet.activeSelf)
         {
-            OnVideoStucked();
             vp.Stop();
+            OnVideoStucked();
         }
         else
         {
@@ -933,7 +933,7 @@ public class LiveClassControler : MonoBehaviour
 
     private void UnloadSceneGameCompleted(AsyncOperation operation)
     {
-        var lobby = GameObject.FindGameObjectWithTag("PopupRoot").GetComponentInChildren<LiveClassController>(true);
+        var lobby = GameObject.FindGameObjectWithTag("PopupRoot")?.GetComponentInChildren<LiveClassController>(true);
         if (lobby)
         {
             lobby._IsShowBannerUpgradeVIPUser = true;

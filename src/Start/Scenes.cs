@@ -43,6 +43,7 @@ namespace Start
             ["MHBLBenefit"] = MHBLBenefit,
             ["RegisterMHBLMathFromPopup"] = RegisterMHBLMathPopupScene,
             ["BenefitPopup"] = BenefitPopupScene,
+            ["HomeLiveClass"] = HomeLiveClass,
             ["Game"] = Game,
             ["PartRating"] = PartRating,
             ["SupperMarketGame"] = SupperMarketGame,

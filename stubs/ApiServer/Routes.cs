@@ -20,6 +20,7 @@ namespace ApiServer
             MapOrders(app);
             MapLesson(app);
             MapCategory(app);
+            MapLiveClass(app);
         }
 
         static string H(HttpContext c, string name) => c.Request.Headers[name].ToString();
