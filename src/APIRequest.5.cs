@@ -235,17 +235,7 @@ public partial class APIRequest : MonoBehaviour
             www.SetRequestHeader("version", Application.version);
             www.SetRequestHeader("lang", GetLanguageString());
             www.timeout = 10;
-            if (!await Send(www, url)) return null;
-
-            try
-            {
-                return JsonConvert.DeserializeObject<T>(www.downloadHandler.text);
-            }
-            catch (JsonException e)
-            {
-                Debug.Log(e);
-                return null;
-            }
+            return await SendAndRead<T>(www, url);
         }
     }
 
@@ -849,6 +839,21 @@ public partial class APIRequest : MonoBehaviour
         return true;
     }
 
+    /// <summary>Sends the request and reads the answer as T; null on any failure.</summary>
+    private static async UniTask<T> SendAndRead<T>(UnityWebRequest www, string url) where T : class
+    {
+        if (!await Send(www, url)) return null;
+        try
+        {
+            return JsonConvert.DeserializeObject<T>(www.downloadHandler.text);
+        }
+        catch (JsonException e)
+        {
+            Debug.Log(e);
+            return null;
+        }
+    }
+
     private ResponseMessage ReadResponseMessage(string json)
     {
         if (string.IsNullOrEmpty(json)) return null;
@@ -1018,16 +1023,7 @@ public partial class APIRequest : MonoBehaviour
             if (values == null || !values.ContainsKey("profileid")) www.SetRequestHeader("profileid", GetProfileIdString());
             www.SetRequestHeader("lang", GetLanguageString());
             www.timeout = 10;
-            if (!await Send(www, url)) return null;
-            try
-            {
-                return JsonConvert.DeserializeObject<T>(www.downloadHandler.text);
-            }
-            catch (JsonException e)
-            {
-                Debug.Log(e);
-                return null;
-            }
+            return await SendAndRead<T>(www, url);
         }
     }
 

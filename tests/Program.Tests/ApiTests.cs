@@ -31,17 +31,6 @@ namespace Program.Tests
         static int UserId => PlayerPrefs.GetInt(DataInfo.KEY_USER_ID, -1);
         static int ProfileId => PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID, -1);
 
-        /// <summary>Runs a `call` command and waits for its coroutine or task to end; returns what it printed last.</summary>
-        string Do(string command)
-        {
-            string label = Regex.Match(command, @"^call \S+ (\S+)").Groups[1].Value;
-            bool Ended(string l) => l.StartsWith("[coroutine] " + label + " done") || l.StartsWith("[task] " + label + " ");
-            int before;
-            lock (Logs) before = Logs.Count(Ended);
-            Run(command);
-            WaitFor(() => { lock (Logs) return Logs.Count(Ended) > before; });
-            lock (Logs) return Logs.LastOrDefault(l => l.StartsWith("[callback] " + label + "(") || l.StartsWith("[task] " + label + " "));
-        }
 
         string SignUp(string device) =>
             Do($"call APIRequest APIRequest.ApiCreateNewUser 2019-05-12 {device} 1 Pixel7 android Pixel7 Pixel7 8192 1080x2400 GLES3.2 Android14");

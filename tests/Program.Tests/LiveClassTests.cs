@@ -38,16 +38,6 @@ namespace Program.Tests
         static VideoPlayer Video => Maybe(Panel + "/VideoLiveClassParent")?.GetComponentsInChildren<VideoPlayer>().LastOrDefault();
         static LiveClassControler Live => Get<LiveClassControler>(Panel);
 
-        /// <summary>Runs a `call` command and waits for its coroutine or task to end.</summary>
-        void Do(string command)
-        {
-            string label = Regex.Match(command, @"^call \S+ (\S+)").Groups[1].Value;
-            bool Ended(string l) => l.StartsWith("[coroutine] " + label + " done") || l.StartsWith("[task] " + label + " ");
-            int before;
-            lock (Logs) before = Logs.Count(Ended);
-            Run(command);
-            WaitFor(() => { lock (Logs) return Logs.Count(Ended) > before; });
-        }
 
         void SignUp() => Do($"call APIRequest APIRequest.ApiCreateNewUser 2019-05-12 {APIRequest.instance.deviceID} 1 Pixel7 android Pixel7 Pixel7 8192 1080x2400 GLES3.2 Android14");
 

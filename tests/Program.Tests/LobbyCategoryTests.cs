@@ -31,14 +31,6 @@ namespace Program.Tests
 
         static BabilalaCategoryConfig Plays => DataManager.Instance.babilalaCategoryConfig;
 
-        void Do(string command)
-        {
-            string label = Regex.Match(command, @"^call \S+ (\S+)").Groups[1].Value;
-            int Ended() { lock (Logs) return Logs.Count(l => l.StartsWith("[coroutine] " + label + " done") || l.StartsWith("[task] " + label + " ")); }
-            int before = Ended();
-            Run(command);
-            WaitFor(() => Ended() > before);
-        }
 
         /// <summary>Logs in the seeded account after the server's store gave it these package days.</summary>
         void LoginWithPackages(int daysVip, int daysVipMath)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -51,6 +52,18 @@ namespace Program.Tests
         protected static T Get<T>(string path) => Commands.Find(path).GetComponent<T>();
         protected bool Logged(string text) { lock (Logs) return Logs.Any(l => l.Contains(text)); }
         protected void WaitFor(Func<bool> condition, float seconds = 20) => Assert.True(Player.RunUntil(condition, seconds), "timed out");
+
+        /// <summary>Runs a `call` command and waits for its coroutine or task to end; returns what it printed last.</summary>
+        protected string Do(string command)
+        {
+            string label = Regex.Match(command, @"^call \S+ (\S+)").Groups[1].Value;
+            bool Ended(string l) => l.StartsWith("[coroutine] " + label + " done") || l.StartsWith("[task] " + label + " ");
+            int before;
+            lock (Logs) before = Logs.Count(Ended);
+            Run(command);
+            WaitFor(() => { lock (Logs) return Logs.Count(Ended) > before; });
+            lock (Logs) return Logs.LastOrDefault(l => l.StartsWith("[callback] " + label + "(") || l.StartsWith("[task] " + label + " "));
+        }
 
         public virtual void Dispose()
         {

@@ -36,16 +36,6 @@ namespace Program.Tests
         static int UserId => PlayerPrefs.GetInt(DataInfo.KEY_USER_ID, -1);
         ApiServer.Profile Profile => store.FindProfile(PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID, -1));
 
-        /// <summary>Runs a `call` command and waits for its coroutine or task to end.</summary>
-        void Do(string command)
-        {
-            string label = Regex.Match(command, @"^call \S+ (\S+)").Groups[1].Value;
-            bool Ended(string l) => l.StartsWith("[coroutine] " + label + " done") || l.StartsWith("[task] " + label + " ");
-            int before;
-            lock (Logs) before = Logs.Count(Ended);
-            Run(command);
-            WaitFor(() => { lock (Logs) return Logs.Count(Ended) > before; });
-        }
 
         void LoginTuan()
         {
