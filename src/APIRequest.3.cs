@@ -355,7 +355,7 @@ public partial class APIRequest : MonoBehaviour
 
                         // Copies the activity's script id onto its data object. That object is the
                         // one just stored in dicData, so readers of dicData see the value too.
-                        game.jsonObj.scriptId = game.scriptAi.ToString();
+                        game.jsonObj.scriptId = game.scriptAi;
                         LessonAndPartIdentity.partIdentity[currentIndex].listStepsId.Add(game.id);
                     }
                     // Set only after every activity has been recorded. The maths skip check above

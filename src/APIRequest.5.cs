@@ -803,7 +803,7 @@ public partial class APIRequest : MonoBehaviour
                 dicData[game.id.ToString()] = game.jsonObj;
                 if (game.jsonObj != null)
                 {
-                    game.jsonObj.scriptId = game.scriptAi.ToString();
+                    game.jsonObj.scriptId = game.scriptAi;
                 }
                 status.listStepsId.Add(game.id);
             }

@@ -93,7 +93,8 @@ public class Games
     public string gameCode;
     public string name;
     public string type;
-    public int scriptAi;
+    /// <summary>The activity's AI talk script ids, one per round, ';'-separated.</summary>
+    public string scriptAi;
     public Data jsonObj;
     public string detail;
     public string description;
@@ -133,10 +134,7 @@ public class Parts
 [Serializable]
 public class Data
 {
-    /// <summary>
-    /// The AI talk script ids of the activity, one per round, ';'-separated (GetListGame copies the
-    /// activity's scriptAi number here as text).
-    /// </summary>
+    /// <summary>The AI talk script ids of the activity, one per round, ';'-separated (GetListGame copies the activity's scriptAi here).</summary>
     public string scriptId;
     public int partnerOwnership;
     public Levels levels;

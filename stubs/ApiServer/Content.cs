@@ -105,7 +105,7 @@ namespace ApiServer
         public string GameCode { get; set; }
         public string Name { get; set; }
         public string Type { get; set; }
-        public int ScriptAi { get; set; }
+        public string ScriptAi { get; set; }
         public string Detail { get; set; }
         public string Description { get; set; }
         public JsonElement JsonObj { get; set; }

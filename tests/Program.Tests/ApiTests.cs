@@ -204,7 +204,7 @@ namespace Program.Tests
             Assert.Equal(new[] { 100111, 100112, 100113 }, status.listStepsId);
             Assert.True(status.statusDoneDataPart);
             Assert.Equal("/video/en_l1_hello.mp4", Api.dicData["100111"].video);
-            Assert.Equal("3", Api.dicData["100112"].scriptId);
+            Assert.Equal("3;4", Api.dicData["100112"].scriptId);
 
             // The background load of the next lesson's part.
             Do("call APIRequest APIRequest.ApiGetListPartNgam 1002");
