@@ -18,6 +18,8 @@ public class TetEventOpenLixiMenu : MonoBehaviour
     {
         mUnlockedStickerID = id;
         Debug.Log("envelope opened: sticker " + id);
+        // The sticker won shows with its picture from the collection board.
+        mStickerImage.GetComponent<Image>().sprite = FindObjectOfType<Tet2024StickerListMenu>(true)?.GetSpriteByID(id);
         StartCoroutine(DoUnlock());
     }
 

@@ -166,6 +166,8 @@ namespace Program.Tests
             Assert.Equal("2", Get<TMPro.TextMeshProUGUI>("Canvas/ListLixiMenu/Text").text);
             WaitFor(() => Profile.Tet2025.Count == 1);
             Assert.InRange(Profile.Tet2025[0], 0, 17);
+            // the sticker won shows with its picture
+            Assert.Equal("tet_2025_" + Profile.Tet2025[0], Get<Image>("Canvas/OpenLixiMenu/StickerImage").sprite.name);
 
             Run("click Canvas/ListLixiMenu/BtnBack", "click Canvas/TetEventHomeMenu/BtnStickerList");
             Assert.Equal("01/19", Get<TMPro.TextMeshProUGUI>("Canvas/StickerListMenu/Count").text);
