@@ -114,9 +114,10 @@ public class HomeManager : MonoBehaviour
         CasePushNotificationCtrls.instance.GetTrackingData();
     }
 
-    /// <summary>The notice popup shows when the profile could not be loaded, and hides when it was.</summary>
+    /// <summary>The notice popup shows when the profile could not be loaded, and hides when it was; the second loader hides.</summary>
     public void CheckShowPopupPanelThongBao(bool isLoaded)
     {
+        Loadding2.SetActive(false);
         PanelThongBao.SetActive(!isLoaded);
     }
 
@@ -126,10 +127,11 @@ public class HomeManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the level list; a current level that is finished gives way to the next one to learn.
+    /// Hides the second loader and shows the level list; a current level that is finished gives way to the next one to learn.
     /// </summary>
     public void CallbackListLevel(bool isSuccess)
     {
+        Loadding2.SetActive(false);
         if (!isSuccess) return;
         if (DataManager.Instance.babilalaKeyBool.isLevelComplete)
         {

@@ -48,6 +48,7 @@ namespace Program.Tests
             Assert.Equal("Level 1\nLevel 2", Get<Text>("Canvas/PanelHome/TxtLevels").text);
             Assert.StartsWith("Animals (level 1)", Get<Text>("Canvas/PanelHome/TxtStickerTopics").text);
             Assert.False(Obj("Canvas/PanelThongBao").activeSelf);
+            Assert.False(Obj("Canvas/Loadding2").activeSelf);
             Assert.Equal("theme_tet_bg_home_long", Obj("Background").GetComponent<MeshRenderer>().material.mainTexture.name);
             WaitFor(() => MHBLClass.stateDownload == MHBLClass.MHBL_STATE_DOWNLOAD.SUCCESS);
             Assert.Equal("3", MHBLClass.versionForce);
@@ -69,6 +70,7 @@ namespace Program.Tests
                 Load("Home");
                 WaitFor(() => Obj("Canvas/PanelThongBao").activeSelf);
                 Assert.False(Obj("Canvas/PanelHome").activeSelf);
+                Assert.False(Obj("Canvas/Loadding2").activeSelf);
             }
             finally { Environment.SetEnvironmentVariable("API_HOST", host); }
         }
