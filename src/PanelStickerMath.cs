@@ -4,8 +4,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Screen controller of the math sticker topics: one TopicStickerMath tile per server math topic;
-/// an open tile shows its topic's detail, a locked one the free user's math age gate (the way to
-/// the math registration).
+/// an open tile shows its topic's detail, a locked one the register popup, whose register leads a
+/// free Math user to the age gate and any other user to the registration.
 /// </summary>
 public class PanelStickerMath : MonoBehaviour
 {
@@ -16,6 +16,7 @@ public class PanelStickerMath : MonoBehaviour
     [SerializeField] private Transform mCanvasPopup;
     [SerializeField] private GameObject mTopicDetail;
     [SerializeField] private GameObject mRegisterPopup;
+    [SerializeField] private GameObject mAgeGate;
 
     private readonly List<TopicStickerMath> topics = new List<TopicStickerMath>();
 
@@ -63,12 +64,17 @@ public class PanelStickerMath : MonoBehaviour
 
     public void ShowRegisterMHBLPopup()
     {
-        mRegisterPopup.SetActive(true);
+        Instantiate(mRegisterPopup, mCanvasPopup);
     }
 
-    /// <summary>Opens the registration; leaving it comes back to the Math screens.</summary>
+    /// <summary>A free user in the free Math flow gets the age gate; any other user the registration, and leaving it comes back to the Math screens.</summary>
     public void GoToMHBL()
     {
+        if (RemindLessonsForFreeUser.IsFreeUserMathNew())
+        {
+            mAgeGate.SetActive(true);
+            return;
+        }
         DataManager.Instance.babilalaState.channelMHBLFromAnother = CHANNEL_TO_MHBL_FROM_SCENE.MATH;
         MHBLClass.MoveMHBL();
     }

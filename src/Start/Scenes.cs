@@ -41,7 +41,6 @@ namespace Start
             ["Tet2024"] = Tet2024,
             ["MHBLNormalVer2"] = MHBLNormalVer2,
             ["MHBLBenefit"] = MHBLBenefit,
-            ["RegisterMHBLMathFromPopup"] = RegisterMHBLMathPopupScene,
             ["BenefitPopup"] = BenefitPopupScene,
             ["HomeLiveClass"] = HomeLiveClass,
             ["Game"] = Game,

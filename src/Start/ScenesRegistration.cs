@@ -240,18 +240,6 @@ namespace Start
             panel.mSucessPopup.SetActive(false);
         }
 
-        /// <summary>The Math sticker screen with the register popup its locked topic opens.</summary>
-        static void RegisterMHBLMathPopupScene()
-        {
-            var canvas = ScreenCanvas();
-            var stickers = UI("PanelStickerMath", canvas.transform).AddComponent<PanelStickerMath>();
-            var popup = UI("RegisterMHBLMathFromPopup", stickers.transform).AddComponent<RegisterMHBLMathFromPopup>();
-            Set(popup, "contentText", UI("Content", popup.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
-            Set(popup, "buttonText", UI("ButtonText", popup.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
-            ButtonTo("BtnRegister", popup.transform, popup.OnClickRegister);
-            ButtonTo("BtnClose", popup.transform, popup.OnClickClose);
-        }
-
         /// <summary>The Benefit popup as the categories screen opens it: its source set first.</summary>
         static void BenefitPopupScene()
         {

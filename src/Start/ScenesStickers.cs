@@ -109,7 +109,13 @@ namespace Start
             var gate = Hidden(UI("MathAgeGate", popups.transform)).AddComponent<StickerMathGateForFreeUser>();
             Set(gate, "ipfYear", UI("Year", gate.transform, typeof(Image), typeof(InputField)).GetComponent<InputField>());
             Set(gate, "txtYearConfirm", TextUI("YearConfirm", gate.transform));
-            Set(panel, "mRegisterPopup", gate.gameObject);
+            Set(panel, "mAgeGate", gate.gameObject);
+            // The register popup (a prefab): its buttons are wired in the editor, so a copy is
+            // driven with `call`.
+            var popup = UI("RegisterMHBLMathFromPopup", prefabs).AddComponent<RegisterMHBLMathFromPopup>();
+            Set(popup, "contentText", UI("Content", popup.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+            Set(popup, "buttonText", UI("ButtonText", popup.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>());
+            Set(panel, "mRegisterPopup", popup.gameObject);
             ButtonTo("BtnBack", panel.transform, panel.BackToHome);
         }
 

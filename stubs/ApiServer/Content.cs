@@ -144,6 +144,8 @@ namespace ApiServer
         public string Email { get; set; }
         public string Password { get; set; }
         public string Phone { get; set; }
+        /// <summary>Whether the account is in the free Math flow (is_flow_math_business).</summary>
+        public bool FlowMathBusiness { get; set; }
         public List<Child> Children { get; set; } = new();
     }
 

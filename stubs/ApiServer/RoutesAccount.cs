@@ -49,7 +49,7 @@ namespace ApiServer
             {
                 var u = StoreOf(c).Authorize(Int(c, "userid"), H(c, "token"), H(c, "deviceid"));
                 var p = u?.Profiles.FirstOrDefault(x => x.Id == Int(c, "profileid"));
-                return p == null ? Message(0, "Your session has expired. Please log in again.") : Results.Json(ProfileInfo(c, p));
+                return p == null ? Message(0, "Your session has expired. Please log in again.") : Results.Json(ProfileInfo(c, u, p));
             });
 
             // A part's score (APIRequest.TaskUpPointWhenSkip): ids and point in headers, the steps'
@@ -111,7 +111,7 @@ namespace ApiServer
             };
         }
 
-        static object ProfileInfo(HttpContext c, Profile p)
+        static object ProfileInfo(HttpContext c, User u, Profile p)
         {
             var content = ContentOf(c);
             var store = StoreOf(c);
@@ -143,7 +143,7 @@ namespace ApiServer
                 gender_info = new { gender = p.Gender, flow = p.Flow },
                 is_updated_gender = p.IsUpdatedGender,
                 is_new_version_over2024 = p.NewVersionOver2024,
-                is_flow_math_business = false,
+                is_flow_math_business = u.FlowMathBusiness,
                 // No registration (order) is ever paid here.
                 days_register_mhbl = 0,
                 days_register_mhbl_math = 0,

@@ -10,6 +10,8 @@ namespace ApiServer
         public int Id;
         public string Username, Email, Password, Phone;
         public bool PhoneVerified;
+        /// <summary>In the free Math flow: only an account of content.json says so; a new user is not.</summary>
+        public bool FlowMathBusiness;
         /// <summary>The device that made this account at sign-up (null for accounts made on the website).</summary>
         public string DeviceId;
         public string Birthday;
@@ -73,7 +75,7 @@ namespace ApiServer
             foreach (var a in content.Accounts)
             {
                 var u = NewUser();
-                u.Username = a.Username; u.Email = a.Email; u.Password = a.Password; u.Phone = a.Phone; u.PhoneVerified = true;
+                u.Username = a.Username; u.Email = a.Email; u.Password = a.Password; u.Phone = a.Phone; u.PhoneVerified = true; u.FlowMathBusiness = a.FlowMathBusiness;
                 foreach (var c in a.Children)
                     u.Profiles.Add(NewEventProfile(new Profile { Id = nextProfileId++, Name = c.Name, Gender = c.Gender, IsUpdatedGender = true, NewVersionOver2024 = true, Tet2024 = c.Tet2024.ToList() }));
             }

@@ -12,7 +12,7 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>
-    /// Registration: the landing page and its forms, the Math register popup, the Benefit panel
+    /// Registration: the landing page and its forms, the Benefit panel
     /// and popup, the free-user lesson reminders; each through the scenes the start builds, with
     /// a fresh account on the server replacement.
     /// </summary>
@@ -213,28 +213,6 @@ namespace Program.Tests
             WaitFor(() => Obj(f + "/PopupSuccess").activeSelf);
             Assert.Equal((Year - 30).ToString(), User.Orders.Last().YearOfBirth);
             Assert.Equal((Year - 30).ToString(), User.Parent.YearOfBirth);
-        }
-
-        [Fact]
-        public void MathPopup_NoticeForAFreeUser_UpgradeInTheFreeMathFlow_BothLeadToRegistration()
-        {
-            Load("RegisterMHBLMathFromPopup");
-            const string p = "Canvas/PanelStickerMath/RegisterMHBLMathFromPopup";
-            Assert.Equal("Xác nhận", Get<TMPro.TMP_Text>(p + "/ButtonText").text);
-            Run($"click {p}/BtnRegister");
-            Player.Frames(2);
-            Assert.Equal(Define.SCENE_MHBL_NORMAL_VER_2, Define.getNameScene());
-            Assert.Equal(CHANNEL_TO_MHBL_FROM_SCENE.MATH, DataManager.Instance.babilalaState.channelMHBLFromAnother);
-
-            RemindLessonsForFreeUser.isOn = true;
-            APIRequest.instance.profileUser.is_flow_math_business = true;
-            Load("RegisterMHBLMathFromPopup");
-            Assert.Equal("Đăng ký ngay", Get<TMPro.TMP_Text>(p + "/ButtonText").text);
-            Assert.True(Logged("FreeUser_Math_Popup_View {source=StickerMathFree}"));
-            Run($"click {p}/BtnRegister");
-            Player.Frames(2);
-            Assert.True(Logged("FreeUser_Math_Popup_Click {source=StickerMathFree}"));
-            Assert.Equal(Define.SCENE_MHBL_NORMAL_VER_2, Define.getNameScene());
         }
 
         [Fact]

@@ -13,7 +13,7 @@ using Xunit;
 namespace Program.Tests
 {
     /// <summary>
-    /// The sticker screen, its parent gate and Tet boards, the math sticker topics and age gate,
+    /// The sticker screen, its parent gate and Tet boards, the math sticker topics, register popup and age gate,
     /// and the Tet event scene, signed in against the server replacement.
     /// </summary>
     public class StickerTetTests : SceneTest, IClassFixture<ServerFixture>
@@ -198,6 +198,7 @@ namespace Program.Tests
         {
             content.Config[Define.KEY_TET_EVENT_CONFIG] = "OFF";
             base.Dispose();
+            CoreTests.Reinit(typeof(RemindLessonsForFreeUser));
         }
 
         [Fact]
@@ -217,22 +218,50 @@ namespace Program.Tests
             Assert.Equal(-1, Tet2024EventManager.OpenLixi());
         }
 
-        [Fact]
-        public void MathStickers_FirstTopicOpen_LockedOneAsksTheAgeGate()
+        const string MathPopup = "Canvas/CanvasPopup/RegisterMHBLMathFromPopup(Clone)";
+
+        /// <summary>The free Math switch on, the Math sticker screen open and its locked topic tapped: the register popup.</summary>
+        void OpenMathPopup()
         {
-            LoginTuan();
+            System.IO.File.WriteAllText(System.IO.Path.Combine(Application.persistentDataPath, "remote_config.json"), "{\"IS_ON_MATH_FREE\":\"ON\"}");
+            Run("call - RemindLessonsForFreeUser.GetConfigFirebase");
             LoadAndWait("MathSticker", () => Exists("Canvas/PanelStickerMath/Topics/Topic102"));
+            Run("click Canvas/PanelStickerMath/Topics/Topic102");
+            Player.Frames(1);
+        }
+
+        [Fact]
+        public void MathStickers_FirstTopicOpen_FreeMathUserRegistersThroughTheAgeGate()
+        {
+            Do("call APIRequest APIRequest.ApiLoginByUserNameAndPassword minhanh.parent Learn2024");
+            Do("call APIRequest APIRequest.ApiProfileUser");
+            OpenMathPopup();
             Assert.False(Obj("Canvas/PanelStickerMath/Topics/Topic101/Lock").activeSelf);
             Run("click Canvas/PanelStickerMath/Topics/Topic101");
             Assert.True(Obj("Canvas/PanelStickerMath/TopicDetail").activeSelf);
-            Run("click Canvas/PanelStickerMath/Topics/Topic102", "type Canvas/CanvasPopup/MathAgeGate/Year " + (DateTime.Now.Year - 5));
+            Assert.Equal("Đăng ký ngay", Get<TMPro.TMP_Text>(MathPopup + "/ButtonText").text);
+            Run($"call {MathPopup} RegisterMHBLMathFromPopup.OnClickRegister");
+            Assert.True(Logged("FreeUser_Math_Popup_Click {source=StickerMathFree}"));
+            Run("type Canvas/CanvasPopup/MathAgeGate/Year " + (DateTime.Now.Year - 5));
             WaitFor(() => SceneManager.GetActiveScene().name == Define.SCENE_MATH_MHBL_FREE_USER);
             Assert.Equal(5, RemindLessonsForFreeUser.verifyStep);
 
-            LoadAndWait("MathSticker", () => Exists("Canvas/PanelStickerMath/Topics/Topic102"));
-            Run("click Canvas/PanelStickerMath/Topics/Topic102", "type Canvas/CanvasPopup/MathAgeGate/Year " + (DateTime.Now.Year - 30));
+            OpenMathPopup();
+            Run($"call {MathPopup} RegisterMHBLMathFromPopup.OnClickRegister", "type Canvas/CanvasPopup/MathAgeGate/Year " + (DateTime.Now.Year - 30));
             WaitFor(() => SceneManager.GetActiveScene().name == Define.SCENE_MATH_MHBL_FREE_USER);
             Assert.Equal(6, RemindLessonsForFreeUser.verifyStep);
+        }
+
+        [Fact]
+        public void MathStickers_ANewUserGetsTheNotice_ItsButtonGoesToRegistration()
+        {
+            NewUser();
+            OpenMathPopup();
+            Assert.Equal("Xác nhận", Get<TMPro.TMP_Text>(MathPopup + "/ButtonText").text);
+            Run($"call {MathPopup} RegisterMHBLMathFromPopup.OnClickRegister");
+            Player.Frames(2);
+            Assert.Equal(Define.SCENE_MHBL_NORMAL_VER_2, Define.getNameScene());
+            Assert.Equal(CHANNEL_TO_MHBL_FROM_SCENE.MATH, DataManager.Instance.babilalaState.channelMHBLFromAnother);
         }
     }
 }
