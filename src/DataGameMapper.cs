@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
@@ -134,12 +135,12 @@ public class DataGameMapper
         return path;
     }
 
-    /// <summary>Puts the pack's sprites and audio, named "group/resourceName", into res.</summary>
+    /// <summary>Puts the pack's sprites and audio, named "group/resourceName", into res; a name may hold both.</summary>
     static void ReadPack(string path, GameResources res)
     {
         AssetBundle pack = AssetBundle.LoadFromFile(path);
         if (pack == null) return;
-        foreach (string name in pack.GetAllAssetNames())
+        foreach (string name in pack.GetAllAssetNames().Distinct())
         {
             int slash = name.IndexOf('/');
             if (slash < 0) continue;
@@ -147,7 +148,7 @@ public class DataGameMapper
             Sprite sprite = pack.LoadAsset<Sprite>(name);
             AudioClip audio = pack.LoadAsset<AudioClip>(name);
             if (sprite != null) Add(res.allSprite, group, new Sprite_Details { sprite = sprite, resourceName = resourceName });
-            else if (audio != null) Add(res.allAudio, group, new Audio_Details { audio = audio, resourceName = resourceName });
+            if (audio != null) Add(res.allAudio, group, new Audio_Details { audio = audio, resourceName = resourceName });
         }
         pack.Unload(false);
     }

@@ -63,6 +63,8 @@ namespace Program.Tests
             WaitFor(() => Logged("Hippo1: trigger isFalse"));
             WaitFor(() => Get<UnityEngine.UI.Button>($"{Quiz}/Phase1Panel/ItemRoot/Item(Clone)#0").enabled);
             Run($"click {Quiz}/Phase1Panel/ItemRoot/Item(Clone)#0");
+            // the pick's clip from the pack
+            WaitFor(() => Logged("[audio] play step1/0"));
             // the voice turn: a near-miss of "hello" is sent as "hello"; the talk runs to isFinal
             Listen(1);
             Run("say yellow");
