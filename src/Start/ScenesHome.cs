@@ -10,8 +10,9 @@ namespace Start
         /// <summary>
         /// The English home: HomeManager and Loadding, the home panel (words learned, levels, sticker
         /// topics, the gift, the unit icons, the bonus, the footer banner, the line alerts) over the
-        /// repeating background, the popup canvas with the Tet popup (hidden until the event shows
-        /// it), and the lucky wheel popup that the gift instantiates.
+        /// repeating background, the live class's lobby under the PopupRoot (as HomeLiveClass has it),
+        /// the popup canvas with the Tet popup (hidden until the event shows it), and the lucky wheel
+        /// popup that the gift instantiates.
         /// </summary>
         static void Home()
         {
@@ -60,6 +61,7 @@ namespace Start
             home.PanelThongBao = UI("PanelThongBao", canvas.transform, typeof(Image));
             UI("Text", home.PanelThongBao.transform, typeof(Text)).GetComponent<Text>().text = "The connection was lost. Please check the network and try again.";
             home.PanelThongBao.SetActive(false);
+            LiveClassLobby(canvas.transform);
 
             var tet = UI("TetEventPopupMenu", canvas2.transform).AddComponent<TetEventPopupMenu>();
             Set(tet, "title", UI("Title", tet.transform, typeof(TextMeshProUGUI)).GetComponent<TMP_Text>());

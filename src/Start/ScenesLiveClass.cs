@@ -12,10 +12,12 @@ namespace Start
         /// The live class's lobby (LiveClassController under the PopupRoot): a button per class of
         /// the server's content opens it (the Game scene then plays it on top).
         /// </summary>
-        static void HomeLiveClass()
+        static void HomeLiveClass() => LiveClassLobby(Canvas().transform);
+
+        /// <summary>The PopupRoot with the live class's lobby, its class buttons and its upgrade banner.</summary>
+        static void LiveClassLobby(Transform canvas)
         {
-            var canvas = Canvas();
-            var root = UI("PopupRoot", canvas.transform);
+            var root = UI("PopupRoot", canvas);
             root.tag = "PopupRoot";
             var lobby = UI("LiveClass", root.transform).AddComponent<LiveClassController>();
             lobby.panelLobby = UI("Lobby", lobby.transform);
@@ -42,6 +44,7 @@ namespace Start
             lc.ParentUI = UI("ParentUI", panel.transform);
             lc.AvataUser = UI("AvataUser", panel.transform, typeof(Image));
             lc.mLoadingTxt = UI("mLoadingTxt", panel.transform, typeof(TextMeshProUGUI));
+            lc.mLoadingTxt.SetActive(false);
             lc.Progress = UI("Progress", panel.transform);
             UI("Slider0", lc.Progress.transform, typeof(Slider));
             UI("Slider1", lc.Progress.transform, typeof(Slider));

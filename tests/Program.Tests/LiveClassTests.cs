@@ -62,6 +62,7 @@ namespace Program.Tests
             Assert.Equal("https://static.learnapp.example/video/liveclass_1.mp4", Video.url);
             Assert.InRange(Video.time, 8, 10);
             Assert.False(Obj("Canvas/PopupRoot/LiveClass/Lobby").activeSelf);
+            Assert.False(Obj(Panel + "/mLoadingTxt").activeSelf);
             Assert.Equal("Live class: Hello, friends!", Get<Text>(Panel + "/TitlePause/TextTitleLiveClass").text);
         }
 
@@ -116,7 +117,7 @@ namespace Program.Tests
             Player.Wait(5);
             Assert.False(Obj("Canvas/Game/GameRoot/MiniGame#0").activeSelf);
             WaitFor(() => Obj("Canvas/Game/GameRoot/MiniGame#1").activeSelf, 30);
-            Assert.InRange(Video.time, 20, 21);
+            Assert.InRange(Video.time, 24, 25);
         }
 
         [Fact]
@@ -177,12 +178,15 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void End_ShowsTheTrophyByTheAverage_ThenHome()
+        public void End_ShowsTheTrophyByTheAverage_ThenHomeWithTheBanner()
         {
-            Open(1, 12);
+            Open(1);
+            var game = Obj("Canvas/Game/GameRoot/MiniGame#0");
+            WaitFor(() => game.activeSelf, 30);
+            game.GetComponent<MiniGameFrameWork.EduMiniGame>().ReportFinalScore(85, 6);
             var game2 = Obj("Canvas/Game/GameRoot/MiniGame#1");
             WaitFor(() => game2.activeSelf, 30);
-            game2.GetComponent<MiniGameFrameWork.EduMiniGame>().ReportFinalScore(50, 6);
+            game2.GetComponent<MiniGameFrameWork.EduMiniGame>().ReportFinalScore(15, 6);
             WaitFor(() => Maybe(Panel + "/ParentUI/PanelFinalLiveClass(Clone)") != null, 60);
             var final = Get<PanelFinalLiveClass>(Panel + "/ParentUI/PanelFinalLiveClass(Clone)");
             Assert.Equal(new[] { false, true, false }, final.listCupFinal.Select(c => c.activeSelf));
@@ -190,6 +194,7 @@ namespace Program.Tests
             Assert.True(Benefit.BenefitClass.isShowBenefitOnHomeEnglish);
             Assert.Equal(Benefit.BenefitClass.BENEFIT_SOUCRE.LiveClass, Benefit.BenefitClass.source);
             WaitFor(() => Logged("scene Home loaded"), 30);
+            Assert.True(Obj("Canvas/PopupRoot/LiveClass/BannerUpgradeVIP").activeSelf);
         }
 
         [Fact]
