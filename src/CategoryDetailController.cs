@@ -74,6 +74,13 @@ public class CategoryDetailController : StatusManagerWhilePlayingGame
         {
             CategoryPointData.idStepCompleted.Add(idGame);
         }
+        foreach (CategoryItem tile in FindObjectsOfType<CategoryItem>())
+        {
+            if (tile.id == idGame)
+            {
+                tile.ChangeSpriteStatus();
+            }
+        }
         StartCoroutine(OnGameEnded());
     }
 
@@ -81,7 +88,7 @@ public class CategoryDetailController : StatusManagerWhilePlayingGame
     public virtual IEnumerator OnGameEnded()
     {
         yield return null;
-        Define.loadScene(Define.SCENE_CATEGORIES);
+        Define.unloadSceneAddtive(Define.SCENE_CATEGORY_DETAILS);
     }
 
     public void UseCancellationTokenSource()
@@ -93,6 +100,6 @@ public class CategoryDetailController : StatusManagerWhilePlayingGame
     public void UnloadCategoryDetail()
     {
         UseCancellationTokenSource();
-        Define.loadScene(Define.SCENE_CATEGORIES);
+        Define.unloadSceneAddtive(Define.SCENE_CATEGORY_DETAILS);
     }
 }

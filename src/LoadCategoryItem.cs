@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Opens a category item: fetches the item's exercise data (which file to download), sets the
-/// item's id and URL for CategoryDetailLoader, and opens the CategoryDetail scene.
+/// item's id and URL for CategoryDetailLoader, and opens the CategoryDetail scene over the
+/// categories.
 /// </summary>
 public class LoadCategoryItem : MonoBehaviour
 {
@@ -29,7 +30,7 @@ public class LoadCategoryItem : MonoBehaviour
             APIRequest.instance.CategoryExerciseID = exerciseId;
             APIRequest.instance.CategoryURL = url;
             DataManager.Instance.babilalaState.typeTabCategory = tab;
-            Define.loadScene(Define.SCENE_CATEGORY_DETAILS);
+            Define.loadSceneAddtive(Define.SCENE_CATEGORY_DETAILS);
         });
     }
 }

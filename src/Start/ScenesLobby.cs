@@ -166,7 +166,6 @@ namespace Start
             loader.gameplayController = host;
             loader.DetailController = host;
             host.loadingPanelController = loader;
-            UI("PopupRoot", canvas.transform).tag = "PopupRoot";
         }
     }
 }

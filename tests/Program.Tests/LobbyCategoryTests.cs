@@ -130,7 +130,7 @@ namespace Program.Tests
 
             OpenCategories();
             Run("click Canvas/Categories/Games/Game9201");
-            WaitFor(() => Define.getNameScene() == Define.SCENE_CATEGORY_DETAILS);
+            WaitFor(() => Has("Canvas/CategoryDetail"));
         }
 
         [Fact]
@@ -166,13 +166,13 @@ namespace Program.Tests
             WaitFor(() => Obj("Canvas/Categories/FullList").activeSelf && Obj("Canvas/Categories/FullList/Content").transform.childCount == 4);
 
             Run("click Canvas/Categories/Rows/Videos/Item9003");
-            WaitFor(() => Logged("[video] end") && Define.getNameScene() == Define.SCENE_CATEGORIES);
+            WaitFor(() => Logged("[video] end") && !Has("Canvas/CategoryDetail"));
             Assert.Equal(9003, DataManager.Instance.babilalaCategoryConfig.idVideoSelected);
             Assert.True(Logged("Video_LoadDone_NewDownloaded {PartId=9003}"));
+            Assert.Equal("status_learned", Get<CategoryItem>("Canvas/Categories/Rows/Videos/Item9003").imageStatus.sprite.name);
             int thumbs;
             lock (Logs) thumbs = Logs.Count(l => l.Contains("/images/category/"));
-            WaitFor(() => Has("Canvas/Categories/Rows/Videos/ShowFull"));
-            Assert.Equal("status_learned", Get<CategoryItem>("Canvas/Categories/Rows/Videos/Item9003").imageStatus.sprite.name);
+            OpenCategories();
             Assert.NotNull(Get<CategoryItem>("Canvas/Categories/Rows/Videos/Item9003").thumb.sprite);
             lock (Logs) Assert.Equal(thumbs, Logs.Count(l => l.Contains("/images/category/")));
         }
@@ -186,7 +186,7 @@ namespace Program.Tests
             Assert.Equal(9101, DataManager.Instance.babilalaCategoryConfig.idStorySelected);
             Assert.True(Logged("Story_LoadDone_NewDownloaded {PartId=9101}"));
             Run("call Canvas/CategoryDetail/GameRoot/StoryGameCtrl StoryGame.StoryCtrl.EndGame", "frames 2");
-            Assert.Equal(Define.SCENE_CATEGORIES, Define.getNameScene());
+            Assert.False(Has("Canvas/CategoryDetail"));
             Assert.Contains(9101, CategoryPointData.idStepCompleted);
         }
 
@@ -202,7 +202,7 @@ namespace Program.Tests
             Run("click Canvas/Categories/Games/Game9201");
             WaitFor(() => Has("Canvas/CategoryDetail/GameRoot/BigGame200"));
             Run("call Canvas/CategoryDetail/GameRoot/BigGame200 IBigGame.EndGame", "frames 2");
-            Assert.Equal(Define.SCENE_CATEGORIES, Define.getNameScene());
+            Assert.False(Has("Canvas/CategoryDetail"));
         }
 
         void OpenItemDetail(int id, string url)
@@ -210,13 +210,15 @@ namespace Program.Tests
             Do($"call APIRequest APIRequest.ApiGetGameInfo {id}");
             APIRequest.instance.CategoryExerciseID = id;
             APIRequest.instance.CategoryURL = url;
-            Load("CategoryDetail");
+            Define.loadSceneAddtive(Define.SCENE_CATEGORY_DETAILS);
+            Player.Frames(2);
         }
 
         [Fact]
         public void CategoryDetail_OfflineFor30SecondsShowsTheNoticeAndLeaves()
         {
             var host = Environment.GetEnvironmentVariable("API_HOST");
+            OpenCategories();
             Do("call APIRequest APIRequest.ApiGetGameInfo 9004");
             Environment.SetEnvironmentVariable("API_HOST", "http://127.0.0.1:9");
             try
@@ -224,7 +226,8 @@ namespace Program.Tests
                 OpenItemDetail(9004, "/video/en_l1_hello.mp4");
                 Run("wait 25");
                 Assert.False(Logged("notice: the connection is lost"));
-                WaitFor(() => Logged("notice: the connection is lost") && Define.getNameScene() == Define.SCENE_CATEGORIES, 10);
+                WaitFor(() => Logged("notice: the connection is lost") && !Has("Canvas/CategoryDetail"), 10);
+                Assert.True(Obj("Canvas/PopupRoot/PanelPopUpThongBao(Clone)").activeInHierarchy);
             }
             finally { Environment.SetEnvironmentVariable("API_HOST", host); }
         }
@@ -232,6 +235,7 @@ namespace Program.Tests
         [Fact]
         public void CategoryDetail_StuckAt99AsksToQuitOrWait()
         {
+            OpenCategories();
             OpenItemDetail(9001, "/video/missing.mp4");
             WaitFor(() => Get<Slider>("Canvas/Loader/PanelLoading/Slider").value >= 0.99f, 15);
             Run("wait 55");
@@ -244,7 +248,7 @@ namespace Program.Tests
 
             OpenItemDetail(9001, "/video/missing.mp4");
             Run("wait 72", "click Canvas/Canvas2/PopupDialog/Yes", "frames 2");
-            Assert.Equal(Define.SCENE_CATEGORIES, Define.getNameScene());
+            Assert.False(Has("Canvas/CategoryDetail"));
         }
     }
 }
