@@ -100,7 +100,11 @@ namespace Program.Tests
 
             Do($"call APIRequest APIRequest.ApiUpPointLiveClass {Other.Id} 0 x 1 900111 90 5");
             game.GetComponent<MiniGameFrameWork.EduMiniGame>().ReportFinalScore(80, 6);
-            WaitFor(() => Obj(Panel + "/TopScore").activeSelf, 30);
+            WaitFor(() => Maybe(Panel + "/ParentUI/PanelXepHang(Clone)") != null, 30);
+            // the ranking's names come over HTTP within the panel's 3.5 s: slower frames give it that time
+            Player.TimeStep = 0.002f;
+            try { WaitFor(() => Obj(Panel + "/TopScore").activeSelf, 30); }
+            finally { Player.TimeStep = 0.02f; }
             var ranking = Get<PanelXepHangLiveClass>(Panel + "/ParentUI/PanelXepHang(Clone)");
             Assert.Equal("Excellent", ranking.ImgKhen.sprite.name);
             Assert.All(ranking.ListSao, s => Assert.True(s.transform.GetChild(0).gameObject.activeSelf));
