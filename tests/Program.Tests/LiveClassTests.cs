@@ -102,9 +102,10 @@ namespace Program.Tests
             game.GetComponent<MiniGameFrameWork.EduMiniGame>().ReportFinalScore(80, 6);
             WaitFor(() => Maybe(Panel + "/ParentUI/PanelXepHang(Clone)") != null, 30);
             // the ranking's names come over HTTP within the panel's 3.5 s: slower frames give it that time
-            Player.TimeStep = 0.002f;
+            float step = Player.TimeStep;
+            Player.TimeStep = step / 10;
             try { WaitFor(() => Obj(Panel + "/TopScore").activeSelf, 30); }
-            finally { Player.TimeStep = 0.02f; }
+            finally { Player.TimeStep = step; }
             var ranking = Get<PanelXepHangLiveClass>(Panel + "/ParentUI/PanelXepHang(Clone)");
             Assert.Equal("Excellent", ranking.ImgKhen.sprite.name);
             Assert.All(ranking.ListSao, s => Assert.True(s.transform.GetChild(0).gameObject.activeSelf));
