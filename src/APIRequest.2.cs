@@ -7,15 +7,14 @@ using Cysharp.Threading.Tasks;
 public partial class APIRequest : MonoBehaviour
 {
     /// <summary>
-    /// The checks run in dictionary enumeration order, and every matching finished key overwrites
-    /// the stored value. The stored result is therefore the last match enumerated, not necessarily
-    /// the highest unlock.
+    /// The checks run in ascending key order (the level ids share one length), and every matching
+    /// finished key overwrites the stored value, so the highest unlock is stored.
     /// </summary>
     void GetMaxUnlockedLevel()
     {
         if (profileUser.data != null && profileUser.data.levelInfos.Count > 0)
         {
-            foreach (var levelInfos in profileUser.data.levelInfos)
+            foreach (var levelInfos in profileUser.data.levelInfos.OrderBy(x => x.Key, StringComparer.Ordinal))
             {
                 if (levelInfos.Key.Equals("24") && levelInfos.Value.isFinishedLevel)
                 {
@@ -327,9 +326,8 @@ public partial class APIRequest : MonoBehaviour
             if (genderVal >= 0 && genderVal < partImagesL1New.data.Count)
             {
                 string currentFlow = GetCurrentFlow();
-                // A null flow throws in ContainsKey on a Dictionary, so this line depends on
-                // GetCurrentFlow returning a value.
-                if (partImagesL1New.data[genderVal].ContainsKey(currentFlow)) //Must contains key Flow, like 'schl-01'
+                // A profile with no flow gets the empty list.
+                if (currentFlow != null && partImagesL1New.data[genderVal].ContainsKey(currentFlow)) //Must contains key Flow, like 'schl-01'
                 {
                     return partImagesL1New.data[genderVal][currentFlow];
                 }

@@ -170,6 +170,7 @@ public partial class APIRequest : MonoBehaviour
             if (Define.isNetworkError())
             {
                 callback(false);
+                yield break;
             }
             yield return www.SendWebRequest();
 

@@ -1054,10 +1054,9 @@ public partial class APIRequest : MonoBehaviour
                     var dayOffPopup = listConfig.Find(x => x.key.Equals("DAYS_NON_VIP_OFF_POPUP"));
                     if (dayOffPopup != null)
                     {
-                        // int.TryParse sets day to 0 on failure, so the 14 seed is never kept. An
-                        // empty or non-numeric value ends up stored as 0.
+                        // An empty or non-numeric value keeps the default of 14.
                         int day = 14;
-                        int.TryParse(dayOffPopup.value, out day);
+                        if (!int.TryParse(dayOffPopup.value, out day)) day = 14;
                         NonVipInstall.dayOffPopup = day;
                     }
                     // Only an empty value falls back to the range "18-100". Any other value is
@@ -1179,8 +1178,8 @@ public partial class APIRequest : MonoBehaviour
                     }
                     
                     // The value holds nested JSON. Nulls and unknown members are ignored, so a
-                    // partial object still loads. Malformed JSON is swallowed silently, and the
-                    // previous partImagesL1New is kept.
+                    // partial object still loads. Malformed JSON is logged, and the previous
+                    // partImagesL1New is kept.
                     if (("PART_IMAGES_L1NEW".Equals(c.key)) && !string.IsNullOrEmpty(c.value))
                     {
                         var json1 = c.value;
@@ -1196,6 +1195,7 @@ public partial class APIRequest : MonoBehaviour
                         }
                         catch (Exception e)
                         {
+                            Debug.LogError("Paser value failed: " + e);
                         }
                     }
 

@@ -261,8 +261,8 @@ public partial class APIRequest : MonoBehaviour
             {
                 dataHome = new DataHome();
                 string jsonResonse = www.downloadHandler.text;
-                // A literal "{}" body is treated as no data. dataHome stays a fresh empty object
-                // and the response is not deserialized.
+                // A literal "{}" body is treated as no data. dataHome stays a fresh empty object,
+                // the response is not deserialized and the callback gets false.
                 if (jsonResonse != "{}")
                 {
                     dataHome = JsonConvert.DeserializeObject<DataHome>(jsonResonse);
@@ -275,6 +275,10 @@ public partial class APIRequest : MonoBehaviour
                     });
                     dataHome.data = comparerList;
                     callback(true);
+                }
+                else
+                {
+                    callback(false);
                 }
             }
         }
@@ -428,12 +432,11 @@ public partial class APIRequest : MonoBehaviour
             www.SetRequestHeader("version", Application.version);
             www.SetRequestHeader("devicetype", deviceOS);
             www.SetRequestHeader("lang", GetLanguageString());
-            // The offline check invokes the callback with false but does not stop the request. The
-            // coroutine still sends and calls back again.
+            // Offline, the callback gets false once and no request is sent.
             if (Define.isNetworkError())
             {
                callback(false, idLevel);
-               
+               yield break;
             }
             yield return www.SendWebRequest();
             if (www.isNetworkError || www.isHttpError)
@@ -976,9 +979,10 @@ public partial class APIRequest : MonoBehaviour
                 iResponse = JsonConvert.DeserializeObject<ResponseLoginByUserNamePassword>(jsonResponse);
                 if (iResponse.resultCode == 1)
                 {
-                    // An empty isOfflineChannel means a normal login. All preferences are replaced
-                    // by the returned account and the callback code is 1.
-                    if (string.IsNullOrEmpty(iResponse.isOfflineChannel))
+                    // An isOfflineChannel other than 1 (empty for most accounts) means a normal
+                    // login. All preferences are replaced by the returned account and the callback
+                    // code is 1.
+                    if (!int.TryParse(iResponse.isOfflineChannel, out int offlineChannel) || offlineChannel != 1)
                     {
                         PlayerPrefs.DeleteAll();
 
@@ -992,9 +996,8 @@ public partial class APIRequest : MonoBehaviour
                     }
                     else
                     {
-                        // With the offline-channel flag set, only the token is stored and the code
-                        // is 2. User and profile ids are left as they were. A value other than 1
-                        // invokes no callback, and a non-numeric value makes int.Parse throw.
+                        // With the offline-channel flag at 1, only the token is stored and the code
+                        // is 2. User and profile ids are left as they were.
                         if (int.Parse(iResponse.isOfflineChannel) == 1)
                         {
                             PlayerPrefs.SetString(DataInfo.KEY_TOKEN, iResponse.token);
@@ -1047,7 +1050,7 @@ public partial class APIRequest : MonoBehaviour
                 iResponse = JsonConvert.DeserializeObject<ResponseLoginByUserNamePassword>(jsonResponse);
                 if (iResponse.resultCode == 1)
                 {
-                    if (string.IsNullOrEmpty(iResponse.isOfflineChannel))
+                    if (!int.TryParse(iResponse.isOfflineChannel, out int offlineChannel) || offlineChannel != 1)
                     {
                         PlayerPrefs.DeleteAll();
 
@@ -1061,8 +1064,7 @@ public partial class APIRequest : MonoBehaviour
                     }
                     else
                     {
-                        // Same offline-channel rule as username login: code 2, token only. A value
-                        // other than 1 gives no callback.
+                        // Same offline-channel rule as username login: code 2, token only.
                         if (int.Parse(iResponse.isOfflineChannel) == 1)
                         {
                             PlayerPrefs.SetString(DataInfo.KEY_TOKEN, iResponse.token);

@@ -206,7 +206,7 @@ public class Define
         }
         else if (isThailanVersion())
         {
-            teacherCallUrl = "tel: // +6600000000";
+            teacherCallUrl = "tel:+6600000000";
         }
         else
         {
@@ -295,6 +295,7 @@ public class Define
         {
             Debug.Log("Error: " + www.error);
         }
+        www.Dispose();
     }
     /// <summary>
     /// Creates the target folder if needed. Write errors are logged, not thrown, so callers cannot
@@ -560,7 +561,7 @@ public class Define
             {
                 // An unreadable stored date counts as one day ago, so the reset below still fires
                 // instead of the counters staying stuck.
-                dateLastVising = DateTime.Now.ToLocalTime().AddDays(-1);
+                dateLastVising = _date.AddDays(-1);
             }
             TimeSpan _timeDelay = _date - dateLastVising;
             // Measured from midnight of the stored day. Stored midnight yesterday with the clock
@@ -579,7 +580,7 @@ public class Define
                     DataManager.Instance.babilalaState.typeGiftCategoryEnglish = TYPE_GIFT_CATEGORY_ENGLISH.DAILY;
                     // The new date is written inside the reset, so the next reset needs another
                     // full day from this point.
-                    PlayerPrefs.SetString(DataInfo.KEY_TIME_LOGIN_CATEGORY, _date.ToString("MM/dd/yyyy"));
+                    PlayerPrefs.SetString(DataInfo.KEY_TIME_LOGIN_CATEGORY, _date.ToString(_format, System.Globalization.CultureInfo.InvariantCulture));
                     PlayerPrefs.SetString(DataInfo.KEY_SHOW_GIFT_DAILY, DataInfo.NO);
                     PlayerPrefs.SetInt(SpecialPackage.KEY_NUM_TOTAL_QUIT_PACKAGE_MHBL, 0);
                     PlayerPrefs.SetString(SpecialPackage.KEY_REGISTER_PACKAGE_MHBL_ONE_TIMES, DataInfo.NO);
@@ -608,7 +609,7 @@ public class Define
 
             DataManager.Instance.babilalaCategoryConfig.AddGamePerDay(DataManager.Instance.babilalaCategoryConfig.categoryGameLogin);
             DataManager.Instance.babilalaState.typeGiftCategoryEnglish = TYPE_GIFT_CATEGORY_ENGLISH.DAILY;
-            PlayerPrefs.SetString(DataInfo.KEY_TIME_LOGIN_CATEGORY, _date.ToString("MM/dd/yyyy"));
+            PlayerPrefs.SetString(DataInfo.KEY_TIME_LOGIN_CATEGORY, _date.ToString(_format, System.Globalization.CultureInfo.InvariantCulture));
             PlayerPrefs.SetString(DataInfo.KEY_SHOW_GIFT_DAILY, DataInfo.NO);
             PlayerPrefs.SetInt(SpecialPackage.KEY_NUM_TOTAL_QUIT_PACKAGE_MHBL, 0);
             PlayerPrefs.SetString(SpecialPackage.KEY_REGISTER_PACKAGE_MHBL_ONE_TIMES, DataInfo.NO);
@@ -632,7 +633,7 @@ public class Define
             DateTime dateLastVising;
             if (!DateTime.TryParseExact(PlayerPrefs.GetString(DataInfo.KEY_TIME_UNLOCK_PART_MATH), _format, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateLastVising))
             {
-                dateLastVising = DateTime.Now.ToLocalTime().AddDays(-1);
+                dateLastVising = _dateMath.AddDays(-1);
             }
             TimeSpan _timeDelay = _dateMath - dateLastVising;
             // Math needs a full day and a non-NO flag in one test, unlike the nested English
@@ -646,7 +647,7 @@ public class Define
                 // The free allowance is written both to prefs and to the live config, so the
                 // current session and later launches agree.
                 PlayerPrefs.SetInt(DataInfo.KEY_LENGTH_PART_FREE_USER_MATH, Define.MAX_GAME_PER_DAY_USER_FREE);
-                PlayerPrefs.SetString(DataInfo.KEY_TIME_UNLOCK_PART_MATH, _dateMath.ToString("MM/dd/yyyy"));
+                PlayerPrefs.SetString(DataInfo.KEY_TIME_UNLOCK_PART_MATH, _dateMath.ToString(_format, System.Globalization.CultureInfo.InvariantCulture));
                 DataManager.Instance.babilalaMathConfig.maxPartOnDayFreeUserMath = Define.MAX_GAME_PER_DAY_USER_FREE;
             }
         }
@@ -657,7 +658,7 @@ public class Define
             PlayerPrefs.SetString(DataInfo.KEY_SHOW_NOTICE_GIFT, DataInfo.NO);
             PlayerPrefs.SetString(DataInfo.KEY_SHOW_GIFT_DAILY_MATH_LESSON_CONTENT_LIMIT, DataInfo.NO);
             PlayerPrefs.SetInt(DataInfo.KEY_LENGTH_PART_FREE_USER_MATH, Define.MAX_GAME_PER_DAY_USER_FREE);
-            PlayerPrefs.SetString(DataInfo.KEY_TIME_UNLOCK_PART_MATH, _dateMath.ToString("MM/dd/yyyy"));
+            PlayerPrefs.SetString(DataInfo.KEY_TIME_UNLOCK_PART_MATH, _dateMath.ToString(_format, System.Globalization.CultureInfo.InvariantCulture));
             DataManager.Instance.babilalaMathConfig.maxPartOnDayFreeUserMath = Define.MAX_GAME_PER_DAY_USER_FREE;
         }
     }

@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.Text.RegularExpressions;
 using Microsoft.Extensions.DependencyInjection;
 using UnityEngine;
@@ -52,6 +56,39 @@ namespace Program.Tests
             finally { Environment.SetEnvironmentVariable("API_HOST", host); }
         }
 
+        /// <summary>Runs the action with every request answered by a loopback server with this JSON body.</summary>
+        void ServerAnswers(string body, Action action)
+        {
+            var port = new TcpListener(IPAddress.Loopback, 0);
+            port.Start();
+            string url = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port + "/";
+            port.Stop();
+            using var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            var serving = Task.Run(() =>
+            {
+                while (listener.IsListening)
+                {
+                    var context = listener.GetContext();
+                    var bytes = Encoding.UTF8.GetBytes(body);
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            });
+            var host = Environment.GetEnvironmentVariable("API_HOST");
+            Environment.SetEnvironmentVariable("API_HOST", url.TrimEnd('/'));
+            try { action(); }
+            finally
+            {
+                Environment.SetEnvironmentVariable("API_HOST", host);
+                listener.Stop();
+            }
+        }
+
+        int Callbacks(string label) { lock (Logs) return Logs.Count(l => l.StartsWith("[callback] APIRequest." + label + "(")); }
+
         [Fact]
         public void SignUpStoresTheIdsAndASecondDeviceGetsAnotherUser()
         {
@@ -82,6 +119,22 @@ namespace Program.Tests
             PlayerPrefs.DeleteAll();
             Assert.Contains("(1, \"Logged in.\"", Do("call APIRequest APIRequest.ApiLoginByEmailAndPassword minhanh.parent@mail.example Learn2024"));
             Assert.Equal(user.Tokens[0], PlayerPrefs.GetString(DataInfo.KEY_TOKEN));
+        }
+
+        [Fact]
+        public void ALoginWithTheOfflineChannelFlagAtZeroIsANormalLogin()
+        {
+            const string answer = "{\"resultCode\":1,\"message\":\"Logged in.\",\"isOfflineChannel\":\"0\",\"token\":\"t-70\",\"errorCode\":0,"
+                + "\"info\":{\"id\":70,\"days_vip\":0,\"days_vip_math\":0},\"users\":[{\"id\":71,\"gender\":1}],\"access_token\":[{\"token\":\"t-70\"}]}";
+            ServerAnswers(answer, () =>
+            {
+                Assert.Equal("[callback] APIRequest.ApiLoginByUserNameAndPassword(1, \"Logged in.\", \"minhanh.parent\", -1)", Login("minhanh.parent", "Learn2024"));
+                Assert.Equal((70, 71, "t-70"), (UserId, ProfileId, PlayerPrefs.GetString(DataInfo.KEY_TOKEN)));
+                PlayerPrefs.DeleteAll();
+                Assert.Equal("[callback] APIRequest.ApiLoginByEmailAndPassword(1, \"Logged in.\", \"minhanh.parent@mail.example\")",
+                    Do("call APIRequest APIRequest.ApiLoginByEmailAndPassword minhanh.parent@mail.example Learn2024"));
+                Assert.Equal((70, 71), (UserId, ProfileId));
+            });
         }
 
         [Fact]
@@ -142,6 +195,29 @@ namespace Program.Tests
             Assert.Equal(25, Define.GetLevelIdByLevel(2));
             Assert.Equal("[callback] APIRequest.ApiGetListLevel_MATH(true)", Do("call APIRequest APIRequest.ApiGetListLevel_MATH 5"));
             Assert.Equal(new[] { 31, 34 }, Api.dataLevelMath.data.Select(l => l.id));
+        }
+
+        [Fact]
+        public void AnEmptyLevelListAnswersFalse()
+        {
+            NewUser();
+            ServerAnswers("{}", () => Assert.Equal("[callback] APIRequest.ApiGetListLevel(false)", Do("call APIRequest APIRequest.ApiGetListLevel")));
+        }
+
+        [Fact]
+        public void OfflineTheMathUnitAndPartListsAnswerFalseOnce()
+        {
+            NewUser();
+            Application.internetReachability = NetworkReachability.NotReachable;
+            try
+            {
+                Assert.Equal("[callback] APIRequest.ApiGetListUnitAndLesson_MATH(false, \"31\")",
+                    Do($"call APIRequest APIRequest.ApiGetListUnitAndLesson_MATH 31 0 0 WindowsPlayer {Api.deviceID} {UserId}"));
+                Assert.Equal("[callback] APIRequest.GetListPartMath(false)", Do($"call APIRequest APIRequest.GetListPartMath 5001 0 0 WindowsPlayer {Api.deviceID} {UserId}"));
+                Player.Frames(5);
+                Assert.Equal((1, 1), (Callbacks("ApiGetListUnitAndLesson_MATH"), Callbacks("GetListPartMath")));
+            }
+            finally { Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork; }
         }
 
         [Fact]
@@ -231,6 +307,9 @@ namespace Program.Tests
             Assert.Equal("18-45", data.babilalaConfigAPI.rangeVerifyAgeForm3Normal);
             Assert.True(FlashSale.isFlashSaleON);
             Assert.Equal(new[] { "/images/l1new_boy_a.png", "/images/l1new_boy_b.png" }, Api.GetPartImagesL1New());
+            // A profile with no gender info (so no flow) gets no part images.
+            Api.profileUser.gender_info = null;
+            Assert.Empty(Api.GetPartImagesL1New());
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -137,6 +138,39 @@ namespace Program.Tests
             Dm.babilalaKeyProfile.vipDayMath = 10; // a Math VIP spends no free part
             Dm.SaveNumLessonFreeUser();
             Assert.Equal(2, Dm.babilalaMathConfig.maxPartOnDayFreeUserMath);
+        }
+
+        [Fact]
+        public void NewDay_DatesAreKeptInvariantUnderAnyCulture_AndAnUnreadableDateCountsAsYesterday()
+        {
+            Load("FillBar");
+            string today = DateTime.Today.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                // A Buddhist calendar (Thai) and another date separator (German).
+                foreach (var name in new[] { "th-TH", "de-DE" })
+                {
+                    CultureInfo.CurrentCulture = new CultureInfo(name);
+                    PlayerPrefs.DeleteKey(DataInfo.KEY_TIME_UNLOCK_PART_MATH);
+                    PlayerPrefs.DeleteKey(DataInfo.KEY_TIME_LOGIN_CATEGORY);
+                    Define.checkNewDay(); // first visit
+                    Assert.Equal((today, today), (PlayerPrefs.GetString(DataInfo.KEY_TIME_UNLOCK_PART_MATH), PlayerPrefs.GetString(DataInfo.KEY_TIME_LOGIN_CATEGORY)));
+                    Dm.SaveNumLessonFreeUser();
+                    int games = Dm.babilalaCategoryConfig.categoryGamePerDay;
+                    Define.checkNewDay(); // the same day: nothing given again
+                    Assert.Equal((1, games), (Dm.babilalaMathConfig.maxPartOnDayFreeUserMath, Dm.babilalaCategoryConfig.categoryGamePerDay));
+                }
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
+
+            // An unreadable stored date is a day old: the day's parts and games come back.
+            PlayerPrefs.SetString(DataInfo.KEY_TIME_UNLOCK_PART_MATH, "garbage");
+            PlayerPrefs.SetString(DataInfo.KEY_TIME_LOGIN_CATEGORY, "garbage");
+            int before = Dm.babilalaCategoryConfig.categoryGamePerDay;
+            Define.checkNewDay();
+            Assert.Equal((2, before + 1), (Dm.babilalaMathConfig.maxPartOnDayFreeUserMath, Dm.babilalaCategoryConfig.categoryGamePerDay));
+            Assert.Equal((today, today), (PlayerPrefs.GetString(DataInfo.KEY_TIME_UNLOCK_PART_MATH), PlayerPrefs.GetString(DataInfo.KEY_TIME_LOGIN_CATEGORY)));
         }
 
         [Fact]
