@@ -134,8 +134,9 @@ namespace UnityStub
             var start = UIInput.ScreenPosition(go);
             InputState.SetMouse(start);
             InputState.MouseDown();
-            Say(UIInput.Press(go, release: false));
+            // The press reaches the object in the frame that sees the pointer there, as in Unity.
             Player.Frames(1);
+            Say(UIInput.Press(go, release: false));
             const int steps = 5;
             for (int i = 1; i <= steps; i++)
             {
