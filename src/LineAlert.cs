@@ -25,8 +25,9 @@ public class LineAlert : MonoBehaviour
             // later laps take the Restart branch.
             TaskUtil.Delay(this, () => { objNext.StartRun(); }, 4);
         }
-        else
+        else if (mTween.IsComplete())
         {
+            // Only the lap's end restarts it; the ring's call to a line still moving leaves it.
             mTween.Restart();
         }
     }

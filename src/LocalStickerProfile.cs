@@ -195,8 +195,8 @@ public class LocalStickerProfile
                 }
                 else
                 {
-                    // Nothing new was picked, so mUnpinedSticker keeps its previous value and that
-                    // value is added to the list again below.
+                    // Nothing new was picked, so mUnpinedSticker keeps its previous value, which
+                    // is not added to the list again below.
                     keyTracking = "NoStickerLeft";
                 }
             }
@@ -208,14 +208,15 @@ public class LocalStickerProfile
         }
 
         UsingFirebaseAnalytic.instance.UnlockSticker(mUnpinedSticker, keyTracking);
-        mListUnlockedSticker.Add(mUnpinedSticker);
+        if (mUnpinedSticker != -1 && !IsStickerUnlocked(mUnpinedSticker))
+            mListUnlockedSticker.Add(mUnpinedSticker);
 
         SaveChooseSticker(-1);
     }
 
     /// <summary>
     /// Same order as DoUnlockSticker without a user choice or tracking; if no math sticker is left,
-    /// the previous mUnpinedSticker is added.
+    /// nothing is added.
     /// </summary>
     public void DoUnlockStickerMath()
     {
@@ -233,7 +234,8 @@ public class LocalStickerProfile
             mUnpinedSticker = stickerFromLession;
         }
 
-        mListUnlockedSticker.Add(mUnpinedSticker);
+        if (mUnpinedSticker != -1 && !IsStickerUnlocked(mUnpinedSticker))
+            mListUnlockedSticker.Add(mUnpinedSticker);
 
         SaveChooseSticker(-1);
     }

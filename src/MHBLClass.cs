@@ -180,8 +180,8 @@ public class MHBLClass
         config = l.Find(x => x.key.Equals("NORMAL_MHBL2_FORM3_WARNING_AGE"));
         if (config != null)
         {
-            // An empty value resets this field to "18-100". That is the same as its field default,
-            // but the empty-value resets further down do not always match their field defaults.
+            // An empty value resets this field to "18-100", the same as its field default, as the
+            // empty-value resets further down do.
             if (string.IsNullOrEmpty(config.value)) MHBLClass.NORMAL_MHBL2_FORM3_WARNING_AGE = "18-100";
             else MHBLClass.NORMAL_MHBL2_FORM3_WARNING_AGE = config.value;
         }
@@ -189,9 +189,7 @@ public class MHBLClass
         config = l.Find(x => x.key.Equals("NORMAL_MHBL2_FORM3_VERIFY_AGE"));
         if (config != null)
         {
-            // Here an empty value gives "21-45", while the field default is "21-50". The result
-            // therefore depends on whether the key is missing or present but empty.
-            if (string.IsNullOrEmpty(config.value)) MHBLClass.NORMAL_MHBL2_FORM3_VERIFY_AGE = "21-45";
+            if (string.IsNullOrEmpty(config.value)) MHBLClass.NORMAL_MHBL2_FORM3_VERIFY_AGE = "21-50";
             else MHBLClass.NORMAL_MHBL2_FORM3_VERIFY_AGE = config.value;
         }
 

@@ -227,12 +227,12 @@ public class Tet2024EventManager
         }
         else
         {
-            // Draws only ids not yet owned. If all of 0..17 are owned, the list is empty and
-            // indexing throws.
+            // Draws only ids not yet owned. Once all of 0..17 are owned, the envelope holds the
+            // special sticker 99.
             var ableToOpen = originalListID.Except(localProfile.dataEvent).ToList();
             var length = ableToOpen.Count;
             var randomIndex = UnityEngine.Random.Range(0, length);
-            resultID = ableToOpen[randomIndex];
+            resultID = length > 0 ? ableToOpen[randomIndex] : 99;
         }
         
         // The local count and list are updated before the server save, which is not awaited.

@@ -66,8 +66,12 @@ public class TetEventManager : MonoBehaviour
         musicSource.clip = null;
         bgMusic = null;
         musicSource = null;
-        // Clearing Instance allows the next scene load to register a new manager.
-        Instance = null;
+        // Clearing Instance allows the next scene load to register a new manager; a second
+        // manager that removed itself in Awake leaves the first one registered.
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 
     private void SetDeactiveAllPanelExceptOne(GameObject activeObj)

@@ -22,7 +22,7 @@ public class TetUnpinSticker : MonoBehaviour
     
     public GameObject mGuildingObj;
     
-    private void Start()
+    private void Awake()
     {
         mPinPanel = gameObject.transform.parent.gameObject;
         mDefaultPos = GetComponent<RectTransform>().anchoredPosition;
@@ -38,6 +38,11 @@ public class TetUnpinSticker : MonoBehaviour
         // The hint appears 3 s after enabling, unless OnPointerDown has already set
         // mIsGuildingShow.
         Invoke(nameof(ShowGuilding),3);
+    }
+
+    private void OnDisable()
+    {
+        mGuildingSequence?.Kill();
     }
 
     public void ActivePinFearture(TetStickerCtrl item)
@@ -81,6 +86,7 @@ public class TetUnpinSticker : MonoBehaviour
     {
         mIsGuildingShow = true;
         mGuildingObj.SetActive(false);
+        mGuildingSequence?.Kill();
         
         mIsMoving = true;
         if (_mainCanvas == null)

@@ -38,6 +38,8 @@ namespace Benefit
         void Start()
         {
             InitData();
+            // The main canvas's match as the panel found it, put back on leave.
+            previousMatch = FullScreen.instance.scalers[0].matchWidthOrHeight;
         }
 
         void InitData()
@@ -61,8 +63,8 @@ namespace Benefit
 
         private void OnDisable()
         {
-            // Restores orientation and canvas scaler matching on leave; portrait and previousMatch
-            // are never assigned here, so they restore their default values.
+            // Restores orientation and canvas scaler matching on leave; portrait is never assigned
+            // here, so it restores its default value.
             FullScreen.instance.ShowLandScapeLeft(!portrait);
             foreach (var item in FullScreen.instance.scalers)
             {

@@ -41,7 +41,7 @@ namespace MHBLNormalNew
         
         /// <summary>
         /// Fallback range for a parent, in years of age. It is applied first and then overwritten
-        /// by the remote config in InitDataByType.
+        /// by the remote config in InitDataByType when that reads as "from-to" with two numbers.
         /// </summary>
         int ageFromPH = 18;
         int ageToPH = 100;
@@ -86,13 +86,15 @@ namespace MHBLNormalNew
                 _ageFrom = ageFromPH;
                 _ageTo = ageToPH;
 
-                // The config value is read as "from-to", for example "18-100". If a part fails to
-                // parse, TryParse writes 0 over the fallback. If there is no "-", arrInput[1]
-                // throws IndexOutOfRangeException.
+                // The config value is read as "from-to", for example "18-100". Any other value
+                // keeps the fallback.
                 string ageInput = MHBLClass.NORMAL_MHBL_FORM3_VERIFY_AGE_VER3;
                 string[] arrInput = ageInput.Split("-");
-                int.TryParse(arrInput[0], out _ageFrom);
-                int.TryParse(arrInput[1], out _ageTo);
+                if (arrInput.Length == 2 && int.TryParse(arrInput[0], out int ageFrom) && int.TryParse(arrInput[1], out int ageTo))
+                {
+                    _ageFrom = ageFrom;
+                    _ageTo = ageTo;
+                }
             }
             else
             {
@@ -101,8 +103,11 @@ namespace MHBLNormalNew
                 
                 string ageInput = MHBLClass.NORMAL_MHBL_FORM3_VERIFY_AGE_VER3_KID;
                 string[] arrInput = ageInput.Split("-");
-                int.TryParse(arrInput[0], out _ageFrom);
-                int.TryParse(arrInput[1], out _ageTo);
+                if (arrInput.Length == 2 && int.TryParse(arrInput[0], out int ageFrom) && int.TryParse(arrInput[1], out int ageTo))
+                {
+                    _ageFrom = ageFrom;
+                    _ageTo = ageTo;
+                }
             }
             
             Debug.LogError("type: " + MHBLClass.typeForm2User.ToString() + "--age: " + _ageFrom.ToString() + " --: " + _ageTo.ToString());
@@ -415,8 +420,7 @@ namespace MHBLNormalNew
                     MHBLClass.Tracking_MHBL_Ver2_Form3_TE();
                 }
 
-                // The spinner stays up until UploadSucessCallBack hides it. On failure the
-                // callback does nothing, so it is not hidden there.
+                // The spinner stays up until UploadSucessCallBack hides it.
                 WaitingCycle.WaitingForResponse(null);
 
                 string name = PlayerPrefs.GetString(DataInfo.NAME_MHBL);
@@ -462,6 +466,18 @@ namespace MHBLNormalNew
                 PopupSuccess.SetActive(true);
                 
                 FinishForm3FromNotifyTracking();
+            }
+            else
+            {
+                // The confirm step stays open, so the user can send again.
+                WaitingCycle.HideCycle();
+                PopupManager.PopUpDialog("Thông báo", "Có lỗi xảy ra vui lòng thử lại sau!",
+                    "Đóng", "",
+                    "", PopupManager.DialogType.OkDialog,
+                    null,
+                    () => { },
+                    null,
+                    null);
             }
         }
 

@@ -35,18 +35,20 @@ namespace MHBLNormalNew
         /// value, not the visible text.
         /// </summary>
         private int ageFinal = 0;
+        private Coroutine checkAgeDelay;
         private System.Action<bool> onClickBackCallBack;
         private System.Action<bool> onClickBackCallBackClose;
 
         /// <summary>
         /// Tracking comes first so every open is logged, then the ranges are loaded, then the
-        /// keypad opens with its sound.
+        /// keypad opens empty with its sound.
         /// </summary>
         private void OnEnable()
         {
             TrackingView();
             ReadConfigAge();
             OpenParentAge();
+            ClearNumber();
         }
 
         void TrackingView()
@@ -56,8 +58,8 @@ namespace MHBLNormalNew
         }
 
         /// <summary>
-        /// Fallback ranges, in years of age, that ReadConfigAge overwrites. A config part that
-        /// fails to parse becomes 0.
+        /// Fallback ranges, in years of age, that ReadConfigAge overwrites. A config value that is
+        /// not "from-to" with two numbers leaves its range as it is.
         /// </summary>
         private int _warningAgeForm = 18;
         private int _warningAgeTo = 100;
@@ -68,15 +70,21 @@ namespace MHBLNormalNew
         void ReadConfigAge()
         {
             string ageInput = MHBLClass.NORMAL_MHBL2_FORM3_WARNING_AGE;
-            // The config value is read as "from-to". Without a "-", arrInput[1] throws.
+            // The config value is read as "from-to".
             string[] arrInput = ageInput.Split("-");
-            int.TryParse(arrInput[0], out _warningAgeForm);
-            int.TryParse(arrInput[1], out _warningAgeTo);
+            if (arrInput.Length == 2 && int.TryParse(arrInput[0], out int ageFrom) && int.TryParse(arrInput[1], out int ageTo))
+            {
+                _warningAgeForm = ageFrom;
+                _warningAgeTo = ageTo;
+            }
 
             ageInput = MHBLClass.NORMAL_MHBL2_FORM3_VERIFY_AGE;
             arrInput = ageInput.Split("-");
-            int.TryParse(arrInput[0], out _verifyAgeFrom);
-            int.TryParse(arrInput[1], out _verifyAgeTo);
+            if (arrInput.Length == 2 && int.TryParse(arrInput[0], out ageFrom) && int.TryParse(arrInput[1], out ageTo))
+            {
+                _verifyAgeFrom = ageFrom;
+                _verifyAgeTo = ageTo;
+            }
         }
 
         /// <summary>
@@ -144,10 +152,10 @@ namespace MHBLNormalNew
 
                 if (numInput == textAges.Count)
                 {
-                    // The check runs after 0.5 s so the last digit is drawn first. More presses in
-                    // that window are ignored because numInput is full. BlockInput is only set
-                    // inside the delay.
-                    TaskUtil.Delay(this, () =>
+                    // The check runs after 0.5 s so the last digit is drawn first. More digits in
+                    // that window are ignored because numInput is full; a delete cancels the check.
+                    // BlockInput is only set inside the delay.
+                    checkAgeDelay = TaskUtil.Delay(this, () =>
                     {
                         MHBLClass.mhbl2Form23 = MHBLClass.MHBL2_FORM23.Form3_finish;
                         MHBLClass.Tracking_Normal_MHBL2_Form23();
@@ -233,6 +241,7 @@ namespace MHBLNormalNew
 
         public void DeleteNumber()
         {
+            if (checkAgeDelay != null) StopCoroutine(checkAgeDelay);
             numInput--;
             numInput = numInput < 0 ? 0 : numInput;
             for (int i = 0; i < textAges.Count; i++)

@@ -248,7 +248,7 @@ namespace Program.Tests
                 Run("call - MHBLClass.ReadConfigCMS");
                 Assert.True(MHBLClass.IS_ON_MHBL2_FORM1_ADDRESS);
                 Assert.False(MHBLClass.IS_ON_MHBL2_FORM2_VER);
-                Assert.Equal(("21-45", "4-9", "18-100"), (MHBLClass.NORMAL_MHBL2_FORM3_VERIFY_AGE,
+                Assert.Equal(("21-50", "4-9", "18-100"), (MHBLClass.NORMAL_MHBL2_FORM3_VERIFY_AGE,
                     MHBLClass.NORMAL_MHBL_FORM3_VERIFY_AGE_VER3_KID, MHBLClass.NORMAL_MHBL2_FORM3_WARNING_AGE));
 
                 Run("call - MHBLClass.MoveMHBL");

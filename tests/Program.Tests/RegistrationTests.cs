@@ -4,6 +4,7 @@ using System.Linq;
 using Benefit;
 using Microsoft.Extensions.DependencyInjection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using UnityStub;
@@ -160,6 +161,14 @@ namespace Program.Tests
             Keys(f + "/ParentAge", Year - 36);
             Player.Wait(0.6f);
             Assert.Equal($"Bạn sinh năm {Year - 36} phải không ?", Get<Text>(f + "/AgeConfirm/Text").text);
+            // A refused request hides the spinner and says so; the confirm step stays to send again.
+            string token = PlayerPrefs.GetString(DataInfo.KEY_TOKEN);
+            PlayerPrefs.SetString(DataInfo.KEY_TOKEN, "expired");
+            Run($"click {f}/AgeConfirm/BtnConfirm");
+            WaitFor(() => GameObject.Find("PopupDialog") != null);
+            Assert.Null(GameObject.Find("WaitingCycle"));
+            Assert.True(Obj(f + "/AgeConfirm").activeSelf);
+            PlayerPrefs.SetString(DataInfo.KEY_TOKEN, token);
             Run($"click {f}/AgeConfirm/BtnConfirm");
             WaitFor(() => Obj(f + "/PopupSuccess").activeSelf);
             Assert.Equal((Year - 36).ToString(), User.Orders.Last().YearOfBirth);
@@ -191,6 +200,27 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Form2_AnAgeConfigThatIsNotARangeKeepsTheDefaultRange()
+        {
+            APIRequest.instance.dataConfig.data.configs.Add(new NodeConfig { key = "NORMAL_MHBL_FORM3_VERIFY_AGE_VER3", value = "18" });
+            APIRequest.instance.dataConfig.data.configs.Add(new NodeConfig { key = "NORMAL_MHBL_FORM3_VERIFY_AGE_VER3_KID", value = "3-x" });
+            Load("MHBLNormalVer2");
+            SendForm1();
+            const string f = Page + "/Form2Ver1";
+            Run($"click {f}/TypeUser/BtnParent");
+            Keys(f + "/ParentAge", Year - 36);
+            Player.Wait(0.6f);
+            Assert.True(Obj(f + "/AgeConfirm").activeSelf);
+
+            Run($"click {f}/ParentAge/BtnBack", $"click {f}/TypeUser/BtnStudent");
+            WaitFor(() => Obj(f + "/ParentAge").activeSelf);
+            Keys(f + "/ParentAge", Year - 6);
+            Player.Wait(0.6f);
+            Assert.False(Obj(f + "/Error").activeSelf);
+            Assert.Equal($"Bé sinh năm {Year - 6} phải không ?", Get<Text>(f + "/AgeConfirm/Text").text);
+        }
+
+        [Fact]
         public void Form3_InsideBothRangesSent_OutsideTheWarningRejectedAndCleared_ElseConfirmed()
         {
             Load("MHBLNormalVer2");
@@ -209,10 +239,14 @@ namespace Program.Tests
             Run($"click {f}/AgeConfirm/BtnCancel");
             Assert.True(Obj(f + "/ParentAge").activeSelf);
 
+            // The last digit taken back and typed again within the half second: one check, one send.
             Keys(f + "/ParentAge", Year - 30);
+            Run($"click {f}/ParentAge/KeyDelete", $"click {f}/ParentAge/Key{(Year - 30) % 10}");
             WaitFor(() => Obj(f + "/PopupSuccess").activeSelf);
             Assert.Equal((Year - 30).ToString(), User.Orders.Last().YearOfBirth);
             Assert.Equal((Year - 30).ToString(), User.Parent.YearOfBirth);
+            Player.Wait(1);
+            Assert.Equal(2, User.Orders.Count);
         }
 
         [Fact]
@@ -237,6 +271,18 @@ namespace Program.Tests
             Player.Wait(1);
             Assert.Equal(DataManager.Instance.getMathLevelCurrent(), Define.getNameScene());
             Assert.Equal(BABILALA_EDU_FOR.MATH, DataManager.Instance.babilalaState.BabilalaEdu);
+        }
+
+        [Fact]
+        public void BenefitPanel_LeavingPutsBackTheCanvasMatchItFound()
+        {
+            SceneManager.LoadScene("MHBLBenefit");
+            SceneManager.ProcessPending();
+            var scaler = Get<CanvasScaler>("Canvas");
+            scaler.matchWidthOrHeight = 0.5f; // as the scene's canvas has it
+            Player.Frames(1);
+            Run("call Canvas/BenefitPanel GameObject.SetActive false");
+            Assert.Equal(0.5f, scaler.matchWidthOrHeight);
         }
 
         [Fact]

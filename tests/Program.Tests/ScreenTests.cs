@@ -38,9 +38,13 @@ namespace Program.Tests
 
             var sticker = (RectTransform)Obj("Canvas/StickerListMenu/PinPanel/UnpinSticker").transform;
             var start = sticker.anchoredPosition;
+            Assert.Equal(new Vector2(-300, 0), start); // where the scene puts it
             Run("drag Canvas/StickerListMenu/PinPanel/UnpinSticker 200 50");
             Assert.False(guide.activeSelf);
             Assert.Equal(start + new Vector2(200, 50), sticker.anchoredPosition);
+            // Shown again, the sticker is back where it started.
+            Run("call Canvas/StickerListMenu GameObject.SetActive false", "call Canvas/StickerListMenu GameObject.SetActive true");
+            Assert.Equal(start, sticker.anchoredPosition);
         }
 
         [Fact]

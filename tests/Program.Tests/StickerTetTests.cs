@@ -216,6 +216,10 @@ namespace Program.Tests
             WaitFor(() => Profile.Tet2025.Count == 2);
             Assert.Equal(new[] { 17, 99 }, Profile.Tet2025);
             Assert.Equal(-1, Tet2024EventManager.OpenLixi());
+
+            // A plain draw with all of 0 to 17 owned gives the special sticker as well.
+            Tet2024EventManager.LocalProfile = new TetEvent2024 { dataEvent = Enumerable.Range(0, 18).ToList(), totalEventSticker = 1 };
+            Assert.Equal(99, Tet2024EventManager.OpenLixi());
         }
 
         const string MathPopup = "Canvas/CanvasPopup/RegisterMHBLMathFromPopup(Clone)";
