@@ -14,8 +14,8 @@ public class CategoryDetailLoader : LoadingPanelController
     {
         DownloadAsset(APIRequest.instance.CategoryExerciseID, APIRequest.instance.CategoryURL).Forget();
         
-        // Each timer below only ever counts up; the values set here are the starting points for
-        // the thresholds checked in Update.
+        // Each timer below counts up (the offline one starts again once its notice is shown); the
+        // values set here are the starting points for the thresholds checked in Update.
         timerNetworkError = 0;
         timerLoading = 0;
         timerLoad99 = 0;
@@ -34,11 +34,11 @@ public class CategoryDetailLoader : LoadingPanelController
             if (panelLoading.gameObject.activeSelf)
             {
                 timerNetworkError += Time.deltaTime;
-                // Stays true on every later frame once reached, so
-                // ShowMessageLostInternetConnection runs again each frame while the device is
-                // still offline.
+                // The count starts again once reached, so the notice is shown and the detail
+                // unloaded once, not on every frame while the unload runs.
                 if (timerNetworkError >= 30)
                 {
+                    timerNetworkError = 0;
                     ShowMessageLostInternetConnection();
                 }
             }
@@ -246,7 +246,7 @@ public class CategoryDetailLoader : LoadingPanelController
             }, delegate ()
             {
                 // Choosing to wait gives 120 more seconds; then the disconnect message is shown
-                // whether or not the download finished.
+                // if the item is still loading.
                 coroutineContinueWaiting = StartCoroutine(WaitMoreTimesToLoadResource());
             });
     }
@@ -254,6 +254,9 @@ public class CategoryDetailLoader : LoadingPanelController
     private IEnumerator WaitMoreTimesToLoadResource()
     {
         yield return new WaitForSeconds(120f);
-        ShowMessageLostInternetConnection();
+        if (isStartGetResourcesGame)
+        {
+            ShowMessageLostInternetConnection();
+        }
     }
 }

@@ -30,6 +30,17 @@ public class CategoryItem : MonoBehaviour
     public bool isItemInAPIList = true;
     public int ctgType = -1;
     public int ctgStatus = -1;
+    // The thumbnail's sprite made here, freed with its texture when the tile goes.
+    private Sprite loadedSprite;
+
+    private void OnDestroy()
+    {
+        if (loadedSprite)
+        {
+            Destroy(loadedSprite.texture);
+            Destroy(loadedSprite);
+        }
+    }
 
     public void FillData()
     {
@@ -87,12 +98,16 @@ public class CategoryItem : MonoBehaviour
         {
             www.disposeDownloadHandlerOnDispose = true;
             // The body is written straight to localPath, and the image is loaded from that file
-            // only on success.
+            // only on success; a failed request's file is deleted, so the next load asks again.
             www.downloadHandler = new DownloadHandlerFile(localPath);
             yield return www.SendWebRequest();
             if (!www.isNetworkError && !www.isHttpError && www.isDone)
             {
                 LoadImageLocal(localPath);
+            }
+            else if (File.Exists(localPath))
+            {
+                File.Delete(localPath);
             }
         }
     }
@@ -102,7 +117,7 @@ public class CategoryItem : MonoBehaviour
         Texture2D texture = new Texture2D(1, 1);
         texture.LoadImage(File.ReadAllBytes(localPath));
         Sprite sprite = texture.ToSprite();
-        thumb.sprite = sprite;
+        thumb.sprite = loadedSprite = sprite;
     }
 
     private void LoadPresentImage()
@@ -202,13 +217,13 @@ public class CategoryItem : MonoBehaviour
     {
         if (path.EndsWith(".png"))
         {
-            // Cuts 5 characters although the extension has only 4, so one character before the dot
-            // is also removed; for example "a/img1.png" with id 7 becomes "a/img7.png".
-            return (path.Substring(0, path.Length - 5) + id.ToString() + ".png");
+            // The whole name is kept and the id added after a "_", so another file or id gives
+            // another path; for example "a/img1.png" with id 7 becomes "a/img1_7.png".
+            return (path.Substring(0, path.Length - 4) + "_" + id.ToString() + ".png");
         }
         else if (path.EndsWith(".jpg"))
         {
-            return (path.Substring(0, path.Length - 5) + id.ToString() + ".jpg");
+            return (path.Substring(0, path.Length - 4) + "_" + id.ToString() + ".jpg");
         }
         return "";
     }

@@ -21,9 +21,20 @@ public class CategoryItemGameUnit : MonoBehaviour
     public string gameName = "";
     public ProceduralImage thumb;
     public TMP_Text title;
+    // The thumbnail's sprite made here, freed with its texture when the tile goes.
+    private Sprite loadedSprite;
     private void Start()
     {
         StartDownloadResources(urlImg);
+    }
+
+    private void OnDestroy()
+    {
+        if (loadedSprite)
+        {
+            Destroy(loadedSprite.texture);
+            Destroy(loadedSprite);
+        }
     }
 
     public void SetName(string _name)
@@ -84,7 +95,7 @@ public class CategoryItemGameUnit : MonoBehaviour
                 Sprite mySprite = Sprite.Create(myTexture as Texture2D, new Rect(0, 0, myTexture.width, myTexture.height), Vector2.one / 2);
                 // Saves re-encoded PNG bytes even when the path ends in .jpg.
                 Define.SaveImage(localPath, (myTexture as Texture2D).EncodeToPNG());
-                thumb.sprite = mySprite;
+                thumb.sprite = loadedSprite = mySprite;
             }
         }
     }
@@ -99,7 +110,7 @@ public class CategoryItemGameUnit : MonoBehaviour
                 // The pivot is at the bottom-left with 1 pixel per unit, unlike the centered
                 // sprite from a fresh download.
                 Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero, 1);
-                thumb.sprite = sprite;
+                thumb.sprite = loadedSprite = sprite;
             };
         }
     }
@@ -108,13 +119,13 @@ public class CategoryItemGameUnit : MonoBehaviour
     {
         if (path.EndsWith(".png"))
         {
-            // Same 5-character cut as in CategoryItem: "g/pic1.png" with id 3 becomes
-            // "g/pic3ab.png".
-            return (path.Substring(0, path.Length - 5) + id.ToString() + "ab.png");
+            // The whole name is kept, as in CategoryItem: "g/pic1.png" with id 3 becomes
+            // "g/pic1_3ab.png".
+            return (path.Substring(0, path.Length - 4) + "_" + id.ToString() + "ab.png");
         }
         else if (path.EndsWith(".jpg"))
         {
-            return (path.Substring(0, path.Length - 5) + id.ToString() + "ab.jpg");
+            return (path.Substring(0, path.Length - 4) + "_" + id.ToString() + "ab.jpg");
         }
         return "";
     }

@@ -8,14 +8,16 @@ public class LoadImageOnDemand : MonoBehaviour
 
     ProceduralImage proceduralImage;
     Image image;
+    // The sprite LoadImage made last, freed with its texture when it is dropped.
+    Sprite loadedSprite;
 
     private void OnEnable()
     {
     } 
     
     /// <summary>
-    /// Drops the sprite reference when the object is disabled. LoadImage must be called again to
-    /// show the image.
+    /// Drops the sprite when the object is disabled and frees it with its texture. LoadImage must
+    /// be called again to show the image.
     /// </summary>
     private void OnDisable()
     {
@@ -26,6 +28,11 @@ public class LoadImageOnDemand : MonoBehaviour
         else if(proceduralImage)
         {
             proceduralImage.sprite = null;
+        }
+        if (loadedSprite)
+        {
+            Destroy(loadedSprite.texture);
+            Destroy(loadedSprite);
         }
     }
 
@@ -41,14 +48,20 @@ public class LoadImageOnDemand : MonoBehaviour
             // copy after upload.
             var tex = new Texture2D(1, 1);
             tex.LoadImage(File.ReadAllBytes(path), true);
+            // A sprite from an earlier call is replaced, so it is freed with its texture.
+            if (loadedSprite)
+            {
+                Destroy(loadedSprite.texture);
+                Destroy(loadedSprite);
+            }
             // Image takes priority over ProceduralImage when both exist.
             if (TryGetComponent<Image>(out image))
             {
-                image.sprite = tex.ToSprite();
+                image.sprite = loadedSprite = tex.ToSprite();
             } 
             else if (TryGetComponent<ProceduralImage>(out proceduralImage))
             {
-                proceduralImage.sprite = tex.ToSprite();
+                proceduralImage.sprite = loadedSprite = tex.ToSprite();
             }
             
             Debug.Log("Load done");

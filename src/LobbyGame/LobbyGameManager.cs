@@ -229,8 +229,7 @@ namespace LobbyGame
             FindObjectOfType<MarketGamesLoader>().SetActiveNumPlay(false);
             StartCoroutine(PlayStartGameSound(index));
             bgMusic.Pause();
-            // If this returns null, the fade-out never plays and the lobby stays hidden behind the
-            // loader.
+            // If this returns null, the loader fades out and the music plays again over the lobby.
             ILorrorixGame game = await LorrorixGameLoader.Instance.LoadGame(_listBundlePaths[index], 1, eGamePlatform.G_PLATFORM_VIDEO_GAME, _GameRoot.transform);
             _currentGame = game;
             if (_currentGame)
@@ -254,6 +253,11 @@ namespace LobbyGame
                 await UniTask.Delay(350, PlayerLoopTiming.Update); //wait 350ms so that the game get fully loaded
                     OnStartGame();
                 _currentGame.BindEndGameCallback(EndGame);
+            }
+            else
+            {
+                DoMiniLoadingAnimation("fadeOut");
+                bgMusic.Play();
             }
         }
 

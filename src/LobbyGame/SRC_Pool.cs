@@ -27,6 +27,8 @@ namespace LobbyGame
 		static GameObject GetFreeObjectFromEntry(PoolEntry entry, GameObject prefab, GameObject parent = null)
 		{
 			GameObject gameObject = null;
+			// Objects destroyed since they were pooled (e.g. by a scene unload) leave the pool.
+			entry.list.RemoveAll(pooled => pooled == null);
 			using (List<GameObject>.Enumerator enumerator = entry.list.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
@@ -112,6 +114,7 @@ namespace LobbyGame
 		{
 			foreach (PoolEntry entry in entries)
 			{
+				entry.list.RemoveAll(pooled => pooled == null);
 				foreach (GameObject gameOject in entry.list)
 				{
 					gameOject.transform.SetParent(null);

@@ -48,11 +48,11 @@ namespace deliveryGame
         private void Awake()
         {
 
-            // A duplicate destroys only this component, not its object, and still adds its
-            // AudioSources below.
+            // A duplicate destroys only this component, not its object, and adds no AudioSources.
             if (Instance != null && Instance != this)
             {
                 Destroy(this);
+                return;
             }
             else
             {
@@ -70,9 +70,12 @@ namespace deliveryGame
 
         private void OnDestroy()
         {
-            // This destroys whichever component Instance points at, and the static reference is
-            // never cleared.
-            Destroy(Instance);
+            // Only the instance itself clears the static reference; a destroyed duplicate leaves
+            // the working instance alone.
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
 
         public void PlayCongratSound()

@@ -1,6 +1,10 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using LobbyGame;
 using Microsoft.Extensions.DependencyInjection;
 using TMPro;
@@ -149,6 +153,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Lobby_AGameThatFailsToLoadFadesTheLoaderOut()
+        {
+            OpenLobby();
+            Plays.AddGamePerDay(1);
+            Get<LobbyGameManager>("Canvas/Lobby")._listBundlePaths[0] = LocalPathUtils.domain + "/packs/missing.zip";
+            Run("click Canvas/Lobby/LobbyMenu/BtnGame0");
+            WaitFor(() => Logged("has no LorrorixGame"));
+            Run("frames 2");
+            Assert.True(Logged("[animator] MiniLoading: trigger fadeOut"));
+            Assert.True(Obj("Canvas/Lobby/LobbyMenu").activeSelf);
+        }
+
+        [Fact]
         public void Categories_TilesMarksGiftFullListAndAVideoPlayedBackToLearned()
         {
             OpenCategories();
@@ -175,6 +192,18 @@ namespace Program.Tests
             OpenCategories();
             Assert.NotNull(Get<CategoryItem>("Canvas/Categories/Rows/Videos/Item9003").thumb.sprite);
             lock (Logs) Assert.Equal(thumbs, Logs.Count(l => l.Contains("/images/category/")));
+        }
+
+        [Fact]
+        public void Categories_AThumbnailThatFailedIsAskedForAgainNextTime()
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                OpenCategories();
+                Get<CategoryItem>("Canvas/Categories/Rows/Videos/Item9003").urlImg = "/images/category/missing1.png";
+                Run("call Canvas/Categories/Rows/Videos/Item9003 CategoryItem.FillData", "wait 1");
+            }
+            lock (Logs) Assert.Equal(2, Logs.Count(l => l.Contains("/images/category/missing1.png")));
         }
 
         [Fact]
@@ -249,6 +278,88 @@ namespace Program.Tests
             OpenItemDetail(9001, "/video/missing.mp4");
             Run("wait 72", "click Canvas/Canvas2/PopupDialog/Yes", "frames 2");
             Assert.False(Has("Canvas/CategoryDetail"));
+        }
+
+        /// <summary>
+        /// Passes each request on to the server replacement, but holds the answer for one path
+        /// until Release: a download that takes as long as the test wants.
+        /// </summary>
+        sealed class SlowServer : IDisposable
+        {
+            readonly HttpListener listener = new HttpListener();
+            readonly HttpClient client = new HttpClient();
+            readonly TaskCompletionSource released = new TaskCompletionSource();
+            public readonly string Url;
+
+            public SlowServer(string server, string heldPath)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
+                probe.Stop();
+                listener.Prefixes.Add(Url);
+                listener.Start();
+                Task.Run(async () =>
+                {
+                    while (listener.IsListening)
+                    {
+                        var context = await listener.GetContextAsync();
+                        _ = Task.Run(async () =>
+                        {
+                            if (context.Request.Url.AbsolutePath == heldPath) await released.Task;
+                            var request = new HttpRequestMessage(new HttpMethod(context.Request.HttpMethod), server.TrimEnd('/') + context.Request.Url.PathAndQuery);
+                            if (context.Request.HasEntityBody)
+                            {
+                                request.Content = new StreamContent(context.Request.InputStream);
+                                if (context.Request.ContentType != null) request.Content.Headers.TryAddWithoutValidation("Content-Type", context.Request.ContentType);
+                            }
+                            foreach (string name in context.Request.Headers)
+                                if (name != "Host" && name != "Connection" && !name.StartsWith("Content-"))
+                                    request.Headers.TryAddWithoutValidation(name, context.Request.Headers[name]);
+                            var answer = await client.SendAsync(request);
+                            var body = await answer.Content.ReadAsByteArrayAsync();
+                            context.Response.StatusCode = (int)answer.StatusCode;
+                            context.Response.ContentType = answer.Content.Headers.ContentType?.ToString();
+                            await context.Response.OutputStream.WriteAsync(body);
+                            context.Response.Close();
+                        });
+                    }
+                });
+            }
+
+            public void Release() => released.TrySetResult();
+
+            public void Dispose()
+            {
+                Release();
+                listener.Close();
+                client.Dispose();
+            }
+        }
+
+        [Fact]
+        public void CategoryDetail_WaitChosenThenTheDownloadEndsKeepsTheItemOpen()
+        {
+            var host = Environment.GetEnvironmentVariable("API_HOST");
+            OpenCategories();
+            Do("call APIRequest APIRequest.ApiGetGameInfo 9101");
+            using var slow = new SlowServer(host, "/packs/category_story_cat.zip");
+            Environment.SetEnvironmentVariable("API_HOST", slow.Url);
+            try
+            {
+                APIRequest.instance.CategoryExerciseID = 9101;
+                APIRequest.instance.CategoryURL = "/packs/category_story_cat.zip";
+                Define.loadSceneAddtive(Define.SCENE_CATEGORY_DETAILS);
+                Player.Frames(2);
+                WaitFor(() => Get<Slider>("Canvas/Loader/PanelLoading/Slider").value >= 0.99f, 15);
+                Run("wait 61", "click Canvas/Canvas2/PopupDialog/No");
+                slow.Release();
+                WaitFor(() => Has("Canvas/CategoryDetail/GameRoot/StoryGameCtrl"));
+                Run("wait 120");
+                Assert.False(Logged("notice: the connection is lost"));
+                Assert.True(Has("Canvas/CategoryDetail/GameRoot/StoryGameCtrl"));
+            }
+            finally { Environment.SetEnvironmentVariable("API_HOST", host); }
         }
     }
 }

@@ -112,6 +112,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void DeliveryGame_ASecondAudioManagerLeavesTheFirstOneWorking()
+        {
+            Load("DeliveryGame");
+            var audio = AudioManager.Instance;
+            UnityEngine.Object.Instantiate(Obj("DeliveryGame/AudioManager"));
+            Player.Frames(2);
+            Assert.True(audio != null);
+            Assert.Same(audio, AudioManager.Instance);
+            audio.PlayCongratSound();
+            Assert.True(audio.sounds.Any(s => s.audioSource.isPlaying && s.name != "backgroundmusic"));
+        }
+
+        [Fact]
         public void Blocker_LanesMoveAndLayerTheBlocker()
         {
             Load("DeliveryGame");
@@ -154,6 +167,22 @@ namespace Program.Tests
             SRC_Pool.Flush();
             Assert.Empty(SRC_Pool.GetObjectList(prefab));
             Assert.True(a != null);
+        }
+
+        [Fact]
+        public void Pool_GivesANewObjectWhenItsFreeOneWasDestroyed()
+        {
+            Load("SRC_Pool");
+            var prefab = Obj("Pool/Prefab");
+            var a = SRC_Pool.GetFreeObject(prefab, Obj("Pool/Parent"));
+            a.SetActive(false);
+            UnityEngine.Object.Destroy(a);
+            Player.Frames(1);
+
+            var b = SRC_Pool.GetFreeObject(prefab);
+            Assert.True(b != null && b.activeSelf);
+            Assert.Equal(new[] { b }, SRC_Pool.GetObjectList(prefab));
+            SRC_Pool.Flush();
         }
     }
 }

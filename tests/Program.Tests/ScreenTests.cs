@@ -55,6 +55,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void LoadImageOnDemand_FreesTheTextureOfEachImageItDrops()
+        {
+            Load("LoadImageOnDemand");
+            var image = Get<Image>("Canvas/Photo");
+            Run("call Canvas/Photo LoadImageOnDemand.LoadImage");
+            var first = image.sprite;
+            Run("call Canvas/Photo GameObject.SetActive false", "frames 1");
+            Assert.True(first.texture == null);
+
+            Run("call Canvas/Photo GameObject.SetActive true", "call Canvas/Photo LoadImageOnDemand.LoadImage");
+            var second = image.sprite;
+            Run("call Canvas/Photo LoadImageOnDemand.LoadImage", "frames 1");
+            Assert.True(second.texture == null);
+            Assert.True(image.sprite.texture != null);
+        }
+
+        [Fact]
         public void StickerUnit_ShowsGirlsByDefaultAndBoysForGenderOne()
         {
             Load("StickerUnit");
