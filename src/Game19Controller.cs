@@ -439,11 +439,11 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
             }
             else
             {
-                // After a wrong pick every choice except the wrong one is re-enabled, so the same
-                // wrong choice cannot be clicked again this round.
+                // After a wrong pick only the choices still pulsing (not yet picked this round)
+                // are re-enabled, so no wrong choice can be clicked again this round.
                 for (int i = 0; i < items.Count; i++)
                 {
-                    if (i != result)
+                    if (activeTweens[i] != null)
                         items[i].GetComponent<Button>().enabled = true;
                 }
             }
@@ -1270,6 +1270,13 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
         if (!mHasFinalResult && hresult >= 0 && mErrorResultReceivedCounter > 0 &&
             mErrorResultReceivedCounter % 2 == 0)
         {
+            mHasFinalResult = true;
+            if (mTimeoutCoroutine != null)
+            {
+                StopCoroutine(mTimeoutCoroutine);
+                mTimeoutCoroutine = null;
+            }
+
             HandleFinalResult(content);
         }
     }

@@ -47,8 +47,9 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     protected bool _startInstantiateGames;
 
     /// <summary>
-    /// Setting this to true starts CreateListPartGame and immediately resets the flag. Each true
-    /// assignment starts another build, so setting it twice instantiates the games twice.
+    /// Setting this to true starts CreateListPartGame, and the flag stays true once the build has
+    /// started. Each true assignment starts another build, so setting it twice instantiates the
+    /// games twice.
     /// </summary>
     public bool _StartInstantiateGames
     {
@@ -58,7 +59,6 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             this._startInstantiateGames = value;
             if (this._startInstantiateGames)
             {
-                this._startInstantiateGames = false;
                 StartCoroutine(CreateListPartGame());
             }
         }
@@ -511,9 +511,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         {
             return;
         }
-        // A quit counts as a cancelled download only if games have not started being built. The
-        // flag is reset right after the build starts, so it is normally false here. The cancel
-        // event can therefore fire after loading too.
+        // A quit counts as a cancelled download only if games have not started being built.
         if (!_startInstantiateGames)
         {
             string _timeDownloadRange = "";
@@ -749,9 +747,13 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 mGamePlaceholder = GameObject.Instantiate(gameObj, parent.transform) as GameObject;
                 mGamePlaceholder.gameObject.name = "MiniGame";
                 mGamePlaceholder.gameObject.SetActive(false);
-                // The bundle is kept open only when the MiniGame asset was found. In any other
-                // case it is not added to listAssetBundle, so UnloadAllBundle never unloads it.
+                // The bundle is kept open only when the MiniGame asset was found; otherwise it is
+                // unloaded here, so the same file can be loaded again later.
                 listAssetBundle.Add(myLoadedAssetBundle);
+            }
+            else
+            {
+                myLoadedAssetBundle.Unload(true);
             }
         }
         else
@@ -961,8 +963,8 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     {
         if (platformID == eGamePlatform.G_PLATFORM_STORY_LVL3)
         {
-            // This synchronous load blocks the frame. The caller adds the returned object to
-            // listGame even when it is null.
+            // This synchronous load blocks the frame. The caller leaves a null result out of
+            // listGame, as it does a mini-game that failed to load.
             AssetBundle _assetBundle = AssetBundle.LoadFromFile(bundleData);
             if (_assetBundle == null)
             {
@@ -1031,7 +1033,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 else if (_platformType == 101)
                 {
                     GameObject _gameObject = LoadStoryLvl3Game((eGamePlatform)_platformType, _currentPartData.listStepsId[i], bundleData, gameRoot);
-                    listGame.Add(_gameObject);
+                    if (_gameObject != null)
+                    {
+                        listGame.Add(_gameObject);
+                    }
                     continue;
                 }
                 else if (_platformType >= 200)
@@ -1173,9 +1178,6 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     StopCoroutine(autoChangeStatePauseBtn);
                 }
 
-                // listGame[0] can be null when a story-level-3 load failed. The null check guards
-                // only SetActive. CompareTag on the next lines would still throw
-                // NullReferenceException.
                 if (listGame[0] != null)
                 {
                     listGame[0].SetActive(true);
@@ -1281,7 +1283,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             }
             // idStep and timeStartStep start the first step's timing. NextStep repeats this for
             // each later step.
-            DataManager.Instance.babilalaKeyInt.idStep = _currentPartData.listStepsId[0];
+            if (_currentPartData.listStepsId.Count > 0)
+            {
+                DataManager.Instance.babilalaKeyInt.idStep = _currentPartData.listStepsId[0];
+            }
             DataManager.Instance.babilalaDate.timeStartStep = DateTime.Now;
             loadingPanelController = null;
         }
@@ -1635,9 +1640,11 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             OnPartEnded(); // game done
             return;
         }
-        // This records the id of the step that just ended, not the one now shown. 1181 records the
-        // first step's id.
-        DataManager.Instance.babilalaKeyInt.idStep = idGame;
+        // This records the id of the step now shown, the one after idGame in the part's steps, as
+        // CreateListPartGame records the first step's id.
+        List<int> _stepsId = LessonAndPartIdentity.partIdentity.Find(x => x.partIdentity == DataManager.Instance.getIdPart()).listStepsId;
+        int _stepIndex = _stepsId.IndexOf(idGame);
+        DataManager.Instance.babilalaKeyInt.idStep = _stepIndex >= 0 && _stepIndex < _stepsId.Count - 1 ? _stepsId[_stepIndex + 1] : idGame;
         DataManager.Instance.babilalaDate.timeStartStep = DateTime.Now;
     }
 
@@ -1692,10 +1699,9 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     {
         if (listGame != null)
         {
-            if (listGame.Count > 0)
+            // After the last step serialStep equals Count, and there is no step to play.
+            if (serialStep < listGame.Count)
             {
-                // listGame[serialStep] is indexed without a bound check. After the last step
-                // serialStep equals Count, which throws ArgumentOutOfRangeException.
                 if (listGame[serialStep].CompareTag("Video"))
                 {
                     if (listGame[serialStep].activeSelf)
@@ -1711,7 +1717,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     {
         if (listGame != null)
         {
-            if (listGame.Count > 0)
+            if (serialStep < listGame.Count)
             {
                 if (listGame[serialStep].CompareTag("Video"))
                 {
@@ -1743,8 +1749,6 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             {
                 StartCoroutine(APIRequest.instance.ApiSaveLogReport(DataManager.Instance.babilalaKeyProfile.userId, DataManager.Instance.babilalaKeyProfile.deviceId, DataManager.Instance.babilalaKeyInt.idLesson.ToString(), DataManager.Instance.getIdPart().ToString(), DataManager.Instance.babilalaKeyInt.idStep.ToString(), "15"));
             }
-            // The bound check here prevents the index error that PauseCurrentVideo does not guard
-            // against.
             if (serialStep < listGame.Count)
             {
                 MiniGameFrameWork.EduMiniGame _game = listGame[serialStep].GetComponent<MiniGameFrameWork.EduMiniGame>();
@@ -1868,8 +1872,6 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         {
             foreach (GameObject _game in listGame)
             {
-                // listGame can hold a null entry from a failed story-level-3 load, and
-                // _game.transform throws on it.
                 _game.transform.localScale = Vector3.zero;
             }
             for (int i = 0; i < listAssetBundle.Count; i++)

@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using System.Text.Json;
+using Microsoft.Extensions.DependencyInjection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityStub;
@@ -16,8 +18,11 @@ namespace Program.Tests
     {
         const string Quiz = "Canvas/Game/GameRoot/Game19(Clone)";
 
+        readonly ApiServer.Content content;
+
         public LessonTests(ServerFixture server)
         {
+            content = server.App.Services.GetRequiredService<ApiServer.Content>();
             LessonAndPartIdentity.partIdentity.Clear();
             LessonAndPartIdentity.partIdentityNgam.Clear();
             GameDataPool.resources.Clear();
@@ -90,6 +95,58 @@ namespace Program.Tests
             // (100 + 75 + 20) / 3 = 65: two stars
             Assert.Equal(2, DataManager.Instance.babilalaKeyInt.numberStar);
             Assert.True(DataManager.Instance.babilalaKeyBool.isFromSceneGame);
+        }
+
+        [Fact]
+        public void Quiz_AWrongPickStaysOff_AndASecondRecognizerErrorSendsTheWordOnce()
+        {
+            ChoosePart(10011, "L1U01B01P01");
+            Load("Game");
+            WaitFor(() => Logged("play quesAudioFirst/1"), 60);
+            string item = $"{Quiz}/Phase1Panel/ItemRoot/Item(Clone)";
+            // two different wrong picks: neither can be picked again, so the right one is the last try
+            Run($"click {item}#2");
+            WaitFor(() => Get<UnityEngine.UI.Button>(item + "#0").enabled);
+            Run($"click {item}#1");
+            WaitFor(() => Get<UnityEngine.UI.Button>(item + "#0").enabled);
+            Assert.False(Get<UnityEngine.UI.Button>(item + "#2").enabled);
+            Assert.False(Get<UnityEngine.UI.Button>(item + "#1").enabled);
+            Run($"click {item}#0");
+
+            // the voice turn: the recognizer fails twice, so the word counts as heard and is sent once
+            Listen(1);
+            Run($"call {Quiz} Game19Controller.DictationError \"no speech\" 1", $"call {Quiz} Game19Controller.DictationError \"no speech\" 1");
+            int Sent(string word) { lock (Logs) return Logs.Count(l => l.Contains("threadId: ") && l.EndsWith("message: " + word)); }
+            Assert.Equal(1, Sent("hello"));
+            // past the turn's 10 s limit: nothing more is sent
+            Player.Wait(12);
+            Assert.Equal(0, Sent("."));
+            Assert.Equal(1, Sent("hello"));
+        }
+
+        [Fact]
+        public void StoryStepThatFailsToLoad_IsSkipped_AndThePartGoesOn()
+        {
+            var part = content.FindPart(10012).part;
+            var story = new ApiServer.Activity
+            {
+                Id = 100120, GameCode = "STORY", Name = "Story", Type = "story", ScriptAi = "0",
+                JsonObj = JsonDocument.Parse("{\"platform_code\":\"101.0\",\"pack_file_window\":\"/packs/en_l1_say_win.zip\"}").RootElement
+            };
+            part.Activities.Insert(0, story);
+            try
+            {
+                ChoosePart(10012, "L1U01B01P02");
+                Load("Game");
+                var game = Obj("Canvas/Game/GameRoot");
+                WaitFor(() => game.transform.Find("MiniGame")?.gameObject.activeSelf == true, 60);
+                Run("call Canvas/Game/GameRoot/MiniGame EduMiniGame.EndGame");
+                WaitFor(() => SceneManager.GetActiveScene().name == "PartRating");
+            }
+            finally
+            {
+                part.Activities.Remove(story);
+            }
         }
 
         [Fact]
