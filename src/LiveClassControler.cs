@@ -441,14 +441,15 @@ public class LiveClassControler : MonoBehaviour
             }
 
             // Both indices are recomputed from the new position, pointing one past the last entry
-            // already passed and clamped to the last index.
+            // already passed; past the last entry they equal the list's count, so nothing is shown
+            // again.
             var count = listAppearanceTime.Count - 1;
             for (var i = count; i >= 0; i--)
             {
                 if (videoTime + totalTimeDelta > listAppearanceTime[i])
                 {
                     mStepGameIndex = i + 1;
-                    mStepGameIndex = Mathf.Clamp(mStepGameIndex, 0, count);
+                    mStepGameIndex = Mathf.Clamp(mStepGameIndex, 0, count + 1);
                     break;
                 }
             }
@@ -459,7 +460,7 @@ public class LiveClassControler : MonoBehaviour
                 if (videoTime + totalTimeDelta > listRankingTime[i])
                 {
                     mStepRankIndex = i + 1;
-                    mStepRankIndex = Mathf.Clamp(mStepRankIndex, 0, count2);
+                    mStepRankIndex = Mathf.Clamp(mStepRankIndex, 0, count2 + 1);
                     break;
                 }
             }
@@ -808,6 +809,11 @@ public class LiveClassControler : MonoBehaviour
         {
             UsingFirebaseAnalytic.instance.LiveClassVideoStuckThenRetry(mNumOfTryReloadWhilePlaying, 0);
             vp.Stop();
+            // The failed player is dropped and the stalled one, still on screen, becomes the one
+            // that the next retry replaces.
+            Destroy(VideoLiveClass);
+            VideoLiveClass = oldLiveClassObj;
+            vp = VideoLiveClass.transform.GetChild(0).GetComponent<VideoPlayer>();
             OnVideoStucked();
         }
         else

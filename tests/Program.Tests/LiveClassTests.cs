@@ -147,6 +147,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void Resume_InTheLastGameOrAfterTheLastRanking_ShowsNeitherAgain()
+        {
+            Open(1);
+            var game2 = Obj("Canvas/Game/GameRoot/MiniGame#1");
+            WaitFor(() => game2.activeSelf, 60);
+            game2.GetComponent<MiniGameFrameWork.EduMiniGame>().ReportFinalScore(85, 6);
+            // back from the background within the last game: its score stays for its ranking
+            Run("pause", "resume");
+            WaitFor(() => Maybe(Panel + "/ParentUI/PanelXepHang(Clone)#1/Step2")?.activeSelf == true, 30);
+            Assert.Equal("Excellent", Get<PanelXepHangLiveClass>(Panel + "/ParentUI/PanelXepHang(Clone)#1").ImgKhen.sprite.name);
+            // back from the background after the last ranking: no ranking opens again
+            Run("pause", "resume");
+            Player.Wait(3);
+            Assert.Equal(2, Obj(Panel + "/ParentUI").GetComponentsInChildren<PanelXepHangLiveClass>(true).Length);
+        }
+
+        [Fact]
         public void Flowers_SendAReaction_AndTheOthersArriveByName()
         {
             Open(1);
