@@ -47,9 +47,8 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     protected bool _startInstantiateGames;
 
     /// <summary>
-    /// Setting this to true starts CreateListPartGame, and the flag stays true once the build has
-    /// started. Each true assignment starts another build, so setting it twice instantiates the
-    /// games twice.
+    /// Setting this to true starts CreateListPartGame and immediately resets the flag. Each true
+    /// assignment starts another build, so setting it twice instantiates the games twice.
     /// </summary>
     public bool _StartInstantiateGames
     {
@@ -59,6 +58,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             this._startInstantiateGames = value;
             if (this._startInstantiateGames)
             {
+                this._startInstantiateGames = false;
                 StartCoroutine(CreateListPartGame());
             }
         }
@@ -511,7 +511,9 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         {
             return;
         }
-        // A quit counts as a cancelled download only if games have not started being built.
+        // A quit counts as a cancelled download only if games have not started being built. The
+        // flag is reset right after the build starts, so it is normally false here. The cancel
+        // event can therefore fire after loading too.
         if (!_startInstantiateGames)
         {
             string _timeDownloadRange = "";
