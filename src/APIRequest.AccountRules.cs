@@ -89,8 +89,7 @@ public partial class APIRequest : MonoBehaviour
         }
 
         // Fallback used when there is no home data or no boundary was found.
-        IsFinishedLevel resultReturn = new IsFinishedLevel { level = 1, idLv = 24, isFinished = false };
-        return resultReturn;
+        return new IsFinishedLevel { level = 1, idLv = 24, isFinished = false };
     }
 
     /// <summary>
@@ -102,14 +101,12 @@ public partial class APIRequest : MonoBehaviour
         List<IsFinishedLevel> arrLv = new List<IsFinishedLevel>();
         if (dataLevelMath == null)
         {
-            IsFinishedLevel resultReturn = new IsFinishedLevel { level = 1, idLv = 31, isFinished = false }; ;
-            return resultReturn;
+            return new IsFinishedLevel { level = 1, idLv = 31, isFinished = false };
         }
 
         if (profileUser.data == null)
         {
-            IsFinishedLevel resultReturn = new IsFinishedLevel { level = 1, idLv = 31, isFinished = false };
-            return resultReturn;
+            return new IsFinishedLevel { level = 1, idLv = 31, isFinished = false };
         }
 
         // A null levelInfosMath leaves arrLv empty, which leads to the default result instead of
@@ -154,8 +151,7 @@ public partial class APIRequest : MonoBehaviour
             }
         }
 
-        IsFinishedLevel resultDefault = new IsFinishedLevel { level = 1, idLv = 31, isFinished = false };
-        return resultDefault;
+        return new IsFinishedLevel { level = 1, idLv = 31, isFinished = false };
     }
 
     /// <summary>
