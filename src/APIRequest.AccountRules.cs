@@ -362,15 +362,15 @@ public partial class APIRequest : MonoBehaviour
         }
 
         //Is exist profile in server
-        int gLevelId = Define.GetLevelIdByLevel(1);
-        if (gLevelId > 0)
+        int levelId = Define.GetLevelIdByLevel(1);
+        if (levelId > 0)
         {
-            string glevelId = gLevelId.ToString();
-            if (profileUser.data.levelInfos.ContainsKey(glevelId))
+            string levelKey = levelId.ToString();
+            if (profileUser.data.levelInfos.ContainsKey(levelKey))
             {
                 // Fewer than two lesson scores in level 1 still counts as being in the first
                 // lesson.
-                return profileUser.data.levelInfos[glevelId].lessonPoints.Count < 2;
+                return profileUser.data.levelInfos[levelKey].lessonPoints.Count < 2;
             }
         }
 
@@ -388,10 +388,10 @@ public partial class APIRequest : MonoBehaviour
             int levelId = Define.GetLevelIdByLevel(1);
             if (levelId > 0)
             {
-                string gLevelId = levelId.ToString();
-                if (profileUser.data.levelInfos.ContainsKey(gLevelId))
+                string levelKey = levelId.ToString();
+                if (profileUser.data.levelInfos.ContainsKey(levelKey))
                 {
-                    return profileUser.data.levelInfos[gLevelId].partPoints.Count;
+                    return profileUser.data.levelInfos[levelKey].partPoints.Count;
                 }
             }
         }
@@ -411,10 +411,10 @@ public partial class APIRequest : MonoBehaviour
             int levelId = Define.GetLevelIdByLevel(1);
             if (levelId > 0)
             {
-                string gLevelId = levelId.ToString();
-                if (profileUser.data.levelInfos.ContainsKey(gLevelId))
+                string levelKey = levelId.ToString();
+                if (profileUser.data.levelInfos.ContainsKey(levelKey))
                 {
-                    return profileUser.data.levelInfos[gLevelId].lessonFinished.Count > 0; //ex: "lessonFinished":["8"]
+                    return profileUser.data.levelInfos[levelKey].lessonFinished.Count > 0; //ex: "lessonFinished":["8"]
                 }
             }
         }
@@ -432,10 +432,10 @@ public partial class APIRequest : MonoBehaviour
             int levelId = Define.GetLevelIdByLevel(1);
             if (levelId > 0)
             {
-                string gLevelId = levelId.ToString();
-                if (profileUser.data.levelInfos.ContainsKey(gLevelId))
+                string levelKey = levelId.ToString();
+                if (profileUser.data.levelInfos.ContainsKey(levelKey))
                 {
-                    return profileUser.data.levelInfos[gLevelId].partPoints.ContainsKey(partID);
+                    return profileUser.data.levelInfos[levelKey].partPoints.ContainsKey(partID);
                 }
             }
         }
@@ -462,13 +462,13 @@ public partial class APIRequest : MonoBehaviour
         }
 
         //Is exist profile in server
-        int gLevelId = Define.getLevelIdByLevelMath(1);
-        if (gLevelId > 0)
+        int levelId = Define.getLevelIdByLevelMath(1);
+        if (levelId > 0)
         {
-            string glevelId = gLevelId.ToString();
-            if (profileUser.data.levelInfosMath.ContainsKey(glevelId))
+            string levelKey = levelId.ToString();
+            if (profileUser.data.levelInfosMath.ContainsKey(levelKey))
             {
-                return profileUser.data.levelInfosMath[glevelId].lessonPoints.Count < 2;
+                return profileUser.data.levelInfosMath[levelKey].lessonPoints.Count < 2;
             }
         }
 
@@ -479,13 +479,13 @@ public partial class APIRequest : MonoBehaviour
     {
         if (IsNewMathProfile()) { return false; }
 
-        int gLevelId = Define.getLevelIdByLevelMath(1);
-        if (gLevelId > 0)
+        int levelId = Define.getLevelIdByLevelMath(1);
+        if (levelId > 0)
         {
-            string glevelId = gLevelId.ToString();
-            if (profileUser.data.levelInfosMath.ContainsKey(glevelId))
+            string levelKey = levelId.ToString();
+            if (profileUser.data.levelInfosMath.ContainsKey(levelKey))
             {
-                return profileUser.data.levelInfosMath[glevelId].lessonFinished.Count > 0;
+                return profileUser.data.levelInfosMath[levelKey].lessonFinished.Count > 0;
             }
         }
 
@@ -982,15 +982,15 @@ public partial class APIRequest : MonoBehaviour
         }
         else
         {
-            int gLevelId = Define.GetLevelIdByLevel(1);
-            if (gLevelId > 0)
+            int levelId = Define.GetLevelIdByLevel(1);
+            if (levelId > 0)
             {
-                string glevelId = gLevelId.ToString();
-                if (profileUser.data.levelInfos.ContainsKey(glevelId))
+                string levelKey = levelId.ToString();
+                if (profileUser.data.levelInfos.ContainsKey(levelKey))
                 {
                     // Only lessons in level 1 are checked, whatever level the lesson id belongs
                     // to.
-                    return profileUser.data.levelInfos[glevelId].lessonFinished.Exists((x) => lessonId.Equals(x)); //ex: "lessonFinished":["8"]
+                    return profileUser.data.levelInfos[levelKey].lessonFinished.Exists((x) => lessonId.Equals(x)); //ex: "lessonFinished":["8"]
                 }
             }
         }
