@@ -1112,7 +1112,7 @@ public partial class APIRequest : MonoBehaviour
         if (profileUser != null && profileUser.event_stickers_tet != null &&
             profileUser.event_stickers_tet.dataEvent != null &&
             profileUser.event_stickers_tet.dataEvent.Count > 0 &&
-            profileUser.event_stickers_tet.dataEvent.Distinct().ToList().Count >= 19)
+            profileUser.event_stickers_tet.dataEvent.Distinct().ToList().Count >= Tet2024EventManager.kMaxSize)
         {
             return true;
         }
@@ -1125,7 +1125,7 @@ public partial class APIRequest : MonoBehaviour
         if (profileUser != null && profileUser.event_stickers_tet_2025 != null &&
             profileUser.event_stickers_tet_2025.dataEvent != null &&
             profileUser.event_stickers_tet_2025.dataEvent.Count > 0 &&
-            profileUser.event_stickers_tet_2025.dataEvent.Distinct().ToList().Count >= 19)
+            profileUser.event_stickers_tet_2025.dataEvent.Distinct().ToList().Count >= Tet2024EventManager.kMaxSize)
         {
             return true;
         }

@@ -142,7 +142,7 @@ public partial class APIRequest : MonoBehaviour
                     // as its next scene. Otherwise the splash scene loads directly.
                     if (Screen.orientation == ScreenOrientation.LandscapeLeft)
                     {
-                        ShowLoadingController.nextScene = "SplashScene";
+                        ShowLoadingController.nextScene = Define.SCENE_SPLASH;
                         Define.loadScene(Define.SCENE_SHOW_LOADING_MAIN);
                     }
                     else Define.loadScene(Define.SCENE_SPLASH);
