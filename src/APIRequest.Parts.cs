@@ -99,19 +99,19 @@ public partial class APIRequest : MonoBehaviour
                             currentPartCode = dataPart.parts[i].partCode,
                         };
 
-                        // isExist is set to false when the part id is already in the shared list.
+                        // isNew is set to false when the part id is already in the shared list.
                         // The entry is added only when no match is found, so each part id appears
                         // at most once.
-                        bool isExist = true;
+                        bool isNew = true;
                         for (int j = 0; j < LessonAndPartIdentity.partIdentity.Count; j++)
                         {
                             if (LessonAndPartIdentity.partIdentity[j].partIdentity == newPartResourcesStatus.partIdentity)
                             {
-                                isExist = false;
+                                isNew = false;
                                 break;
                             }
                         }
-                        if (isExist)
+                        if (isNew)
                         {
                             LessonAndPartIdentity.partIdentity.Add(newPartResourcesStatus);
                         }
@@ -198,16 +198,16 @@ public partial class APIRequest : MonoBehaviour
                             listStepsId = new List<int>()
                         };
 
-                        bool isExist = true;
+                        bool isNew = true;
                         for (int j = 0; j < LessonAndPartIdentity.partIdentity.Count; j++)
                         {
                             if (LessonAndPartIdentity.partIdentity[j].partIdentity == newPartResourcesStatus.partIdentity)
                             {
-                                isExist = false;
+                                isNew = false;
                                 break;
                             }
                         }
-                        if (isExist)
+                        if (isNew)
                         {
                             LessonAndPartIdentity.partIdentity.Add(newPartResourcesStatus);
                         }
