@@ -317,13 +317,13 @@ public partial class APIRequest : MonoBehaviour
                     {
                         try
                         {
-                            string[] partClassifyStrs = c.value.Split(',', StringSplitOptions.None);
-                            for (int i = 0; i < partClassifyStrs.Length; i++)
+                            string[] errorKeys = c.value.Split(',', StringSplitOptions.None);
+                            for (int i = 0; i < errorKeys.Length; i++)
                             {
-                                if (!string.IsNullOrEmpty(partClassifyStrs[i]))
+                                if (!string.IsNullOrEmpty(errorKeys[i]))
                                 {
                                     DataManager.Instance.babilalaConfigAPI.listErrorKeyVideo.Add(
-                                        partClassifyStrs[i].Trim());
+                                        errorKeys[i].Trim());
                                 }
                             }
                         }
@@ -1182,7 +1182,7 @@ public partial class APIRequest : MonoBehaviour
                     // partImagesL1New is kept.
                     if (("PART_IMAGES_L1NEW".Equals(c.key)) && !string.IsNullOrEmpty(c.value))
                     {
-                        var json1 = c.value;
+                        var partImagesJson = c.value;
                         var settings = new JsonSerializerSettings
                         {
                             NullValueHandling = NullValueHandling.Ignore,
@@ -1191,7 +1191,7 @@ public partial class APIRequest : MonoBehaviour
                         try
                         {
                             this.partImagesL1New =
-                                JsonConvert.DeserializeObject<PartImagesL1New>(json1, settings);
+                                JsonConvert.DeserializeObject<PartImagesL1New>(partImagesJson, settings);
                         }
                         catch (Exception e)
                         {
