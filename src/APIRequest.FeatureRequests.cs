@@ -339,7 +339,7 @@ public partial class APIRequest : MonoBehaviour
     /// Saves a setting of the profile: the key and value in headers, the JSON as the body. The
     /// callback gets whether the server kept it.
     /// </summary>
-    public IEnumerator ApiUpdateUserSetting(string key, string value1, string json, Action<bool> callback)
+    public IEnumerator ApiUpdateUserSetting(string key, string value, string json, Action<bool> callback)
     {
         using (UnityWebRequest www = new UnityWebRequest(LocalPathUtils.API_UPDATE_USER_SETTING, "POST"))
         {
@@ -351,7 +351,7 @@ public partial class APIRequest : MonoBehaviour
             www.SetRequestHeader("userid", GetUserIdString());
             www.SetRequestHeader("deviceid", deviceID);
             www.SetRequestHeader("key", key);
-            www.SetRequestHeader("value", value1);
+            www.SetRequestHeader("value", value);
             www.SetRequestHeader("lang", GetLanguageString());
             www.timeout = 10;
             bool ok = false;

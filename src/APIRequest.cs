@@ -777,7 +777,7 @@ public partial class APIRequest : MonoBehaviour
     /// Device details arrive as parameters and are sent as headers. The deviceModel and other
     /// parameters shadow the fields of the same name.
     /// </summary>
-    public IEnumerator ApiCreateNewUser(string birthday, string deviceid, int level, string devideName, string os, string deviceName, string deviceModel, string ramdevice, string screenSize, string openGL_ES_Versions, string osSystem, Action<bool> callback)
+    public IEnumerator ApiCreateNewUser(string birthday, string deviceid, int level, string modelName, string os, string deviceName, string deviceModel, string ramdevice, string screenSize, string openGL_ES_Versions, string osSystem, Action<bool> callback)
     {
         WWWForm form = new WWWForm();
         
@@ -798,7 +798,7 @@ public partial class APIRequest : MonoBehaviour
             www.SetRequestHeader("deviceid", deviceid);
             www.SetRequestHeader("level", level.ToString());
 
-            www.SetRequestHeader("modelName", devideName);
+            www.SetRequestHeader("modelName", modelName);
             www.SetRequestHeader("os", os);
             www.SetRequestHeader("deviceName", deviceName);
             www.SetRequestHeader("deviceModel", deviceModel);
