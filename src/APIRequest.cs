@@ -142,7 +142,7 @@ public partial class APIRequest : MonoBehaviour
                     // as its next scene. Otherwise the splash scene loads directly.
                     if (Screen.orientation == ScreenOrientation.LandscapeLeft)
                     {
-                        ShowLoadingController.nextScene = "SplashScene";
+                        ShowLoadingController.nextScene = Define.SCENE_SPLASH;
                         Define.loadScene(Define.SCENE_SHOW_LOADING_MAIN);
                     }
                     else Define.loadScene(Define.SCENE_SPLASH);
@@ -777,7 +777,7 @@ public partial class APIRequest : MonoBehaviour
     /// Device details arrive as parameters and are sent as headers. The deviceModel and other
     /// parameters shadow the fields of the same name.
     /// </summary>
-    public IEnumerator ApiCreateNewUser(string birthday, string deviceid, int level, string devideName, string os, string deviceName, string deviceModel, string ramdevice, string screenSize, string openGL_ES_Versions, string osSystem, Action<bool> callback)
+    public IEnumerator ApiCreateNewUser(string birthday, string deviceid, int level, string modelName, string os, string deviceName, string deviceModel, string ramdevice, string screenSize, string openGL_ES_Versions, string osSystem, Action<bool> callback)
     {
         WWWForm form = new WWWForm();
         
@@ -798,7 +798,7 @@ public partial class APIRequest : MonoBehaviour
             www.SetRequestHeader("deviceid", deviceid);
             www.SetRequestHeader("level", level.ToString());
 
-            www.SetRequestHeader("modelName", devideName);
+            www.SetRequestHeader("modelName", modelName);
             www.SetRequestHeader("os", os);
             www.SetRequestHeader("deviceName", deviceName);
             www.SetRequestHeader("deviceModel", deviceModel);

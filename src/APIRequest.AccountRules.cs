@@ -89,8 +89,7 @@ public partial class APIRequest : MonoBehaviour
         }
 
         // Fallback used when there is no home data or no boundary was found.
-        IsFinishedLevel resultReturn = new IsFinishedLevel { level = 1, idLv = 24, isFinished = false };
-        return resultReturn;
+        return new IsFinishedLevel { level = 1, idLv = 24, isFinished = false };
     }
 
     /// <summary>
@@ -102,14 +101,12 @@ public partial class APIRequest : MonoBehaviour
         List<IsFinishedLevel> arrLv = new List<IsFinishedLevel>();
         if (dataLevelMath == null)
         {
-            IsFinishedLevel resultReturn = new IsFinishedLevel { level = 1, idLv = 31, isFinished = false }; ;
-            return resultReturn;
+            return new IsFinishedLevel { level = 1, idLv = 31, isFinished = false };
         }
 
         if (profileUser.data == null)
         {
-            IsFinishedLevel resultReturn = new IsFinishedLevel { level = 1, idLv = 31, isFinished = false };
-            return resultReturn;
+            return new IsFinishedLevel { level = 1, idLv = 31, isFinished = false };
         }
 
         // A null levelInfosMath leaves arrLv empty, which leads to the default result instead of
@@ -154,8 +151,7 @@ public partial class APIRequest : MonoBehaviour
             }
         }
 
-        IsFinishedLevel resultDefault = new IsFinishedLevel { level = 1, idLv = 31, isFinished = false };
-        return resultDefault;
+        return new IsFinishedLevel { level = 1, idLv = 31, isFinished = false };
     }
 
     /// <summary>
@@ -366,15 +362,15 @@ public partial class APIRequest : MonoBehaviour
         }
 
         //Is exist profile in server
-        int gLevelId = Define.GetLevelIdByLevel(1);
-        if (gLevelId > 0)
+        int levelId = Define.GetLevelIdByLevel(1);
+        if (levelId > 0)
         {
-            string glevelId = gLevelId.ToString();
-            if (profileUser.data.levelInfos.ContainsKey(glevelId))
+            string levelKey = levelId.ToString();
+            if (profileUser.data.levelInfos.ContainsKey(levelKey))
             {
                 // Fewer than two lesson scores in level 1 still counts as being in the first
                 // lesson.
-                return profileUser.data.levelInfos[glevelId].lessonPoints.Count < 2;
+                return profileUser.data.levelInfos[levelKey].lessonPoints.Count < 2;
             }
         }
 
@@ -392,10 +388,10 @@ public partial class APIRequest : MonoBehaviour
             int levelId = Define.GetLevelIdByLevel(1);
             if (levelId > 0)
             {
-                string gLevelId = levelId.ToString();
-                if (profileUser.data.levelInfos.ContainsKey(gLevelId))
+                string levelKey = levelId.ToString();
+                if (profileUser.data.levelInfos.ContainsKey(levelKey))
                 {
-                    return profileUser.data.levelInfos[gLevelId].partPoints.Count;
+                    return profileUser.data.levelInfos[levelKey].partPoints.Count;
                 }
             }
         }
@@ -415,10 +411,10 @@ public partial class APIRequest : MonoBehaviour
             int levelId = Define.GetLevelIdByLevel(1);
             if (levelId > 0)
             {
-                string gLevelId = levelId.ToString();
-                if (profileUser.data.levelInfos.ContainsKey(gLevelId))
+                string levelKey = levelId.ToString();
+                if (profileUser.data.levelInfos.ContainsKey(levelKey))
                 {
-                    return profileUser.data.levelInfos[gLevelId].lessonFinished.Count > 0; //ex: "lessonFinished":["8"]
+                    return profileUser.data.levelInfos[levelKey].lessonFinished.Count > 0; //ex: "lessonFinished":["8"]
                 }
             }
         }
@@ -436,10 +432,10 @@ public partial class APIRequest : MonoBehaviour
             int levelId = Define.GetLevelIdByLevel(1);
             if (levelId > 0)
             {
-                string gLevelId = levelId.ToString();
-                if (profileUser.data.levelInfos.ContainsKey(gLevelId))
+                string levelKey = levelId.ToString();
+                if (profileUser.data.levelInfos.ContainsKey(levelKey))
                 {
-                    return profileUser.data.levelInfos[gLevelId].partPoints.ContainsKey(partID);
+                    return profileUser.data.levelInfos[levelKey].partPoints.ContainsKey(partID);
                 }
             }
         }
@@ -466,13 +462,13 @@ public partial class APIRequest : MonoBehaviour
         }
 
         //Is exist profile in server
-        int gLevelId = Define.getLevelIdByLevelMath(1);
-        if (gLevelId > 0)
+        int levelId = Define.getLevelIdByLevelMath(1);
+        if (levelId > 0)
         {
-            string glevelId = gLevelId.ToString();
-            if (profileUser.data.levelInfosMath.ContainsKey(glevelId))
+            string levelKey = levelId.ToString();
+            if (profileUser.data.levelInfosMath.ContainsKey(levelKey))
             {
-                return profileUser.data.levelInfosMath[glevelId].lessonPoints.Count < 2;
+                return profileUser.data.levelInfosMath[levelKey].lessonPoints.Count < 2;
             }
         }
 
@@ -483,13 +479,13 @@ public partial class APIRequest : MonoBehaviour
     {
         if (IsNewMathProfile()) { return false; }
 
-        int gLevelId = Define.getLevelIdByLevelMath(1);
-        if (gLevelId > 0)
+        int levelId = Define.getLevelIdByLevelMath(1);
+        if (levelId > 0)
         {
-            string glevelId = gLevelId.ToString();
-            if (profileUser.data.levelInfosMath.ContainsKey(glevelId))
+            string levelKey = levelId.ToString();
+            if (profileUser.data.levelInfosMath.ContainsKey(levelKey))
             {
-                return profileUser.data.levelInfosMath[glevelId].lessonFinished.Count > 0;
+                return profileUser.data.levelInfosMath[levelKey].lessonFinished.Count > 0;
             }
         }
 
@@ -986,15 +982,15 @@ public partial class APIRequest : MonoBehaviour
         }
         else
         {
-            int gLevelId = Define.GetLevelIdByLevel(1);
-            if (gLevelId > 0)
+            int levelId = Define.GetLevelIdByLevel(1);
+            if (levelId > 0)
             {
-                string glevelId = gLevelId.ToString();
-                if (profileUser.data.levelInfos.ContainsKey(glevelId))
+                string levelKey = levelId.ToString();
+                if (profileUser.data.levelInfos.ContainsKey(levelKey))
                 {
                     // Only lessons in level 1 are checked, whatever level the lesson id belongs
                     // to.
-                    return profileUser.data.levelInfos[glevelId].lessonFinished.Exists((x) => lessonId.Equals(x)); //ex: "lessonFinished":["8"]
+                    return profileUser.data.levelInfos[levelKey].lessonFinished.Exists((x) => lessonId.Equals(x)); //ex: "lessonFinished":["8"]
                 }
             }
         }
@@ -1116,7 +1112,7 @@ public partial class APIRequest : MonoBehaviour
         if (profileUser != null && profileUser.event_stickers_tet != null &&
             profileUser.event_stickers_tet.dataEvent != null &&
             profileUser.event_stickers_tet.dataEvent.Count > 0 &&
-            profileUser.event_stickers_tet.dataEvent.Distinct().ToList().Count >= 19)
+            profileUser.event_stickers_tet.dataEvent.Distinct().ToList().Count >= Tet2024EventManager.kMaxSize)
         {
             return true;
         }
@@ -1129,7 +1125,7 @@ public partial class APIRequest : MonoBehaviour
         if (profileUser != null && profileUser.event_stickers_tet_2025 != null &&
             profileUser.event_stickers_tet_2025.dataEvent != null &&
             profileUser.event_stickers_tet_2025.dataEvent.Count > 0 &&
-            profileUser.event_stickers_tet_2025.dataEvent.Distinct().ToList().Count >= 19)
+            profileUser.event_stickers_tet_2025.dataEvent.Distinct().ToList().Count >= Tet2024EventManager.kMaxSize)
         {
             return true;
         }
