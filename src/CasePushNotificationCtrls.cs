@@ -162,24 +162,24 @@ public class CasePushNotificationCtrls : MonoBehaviour
     /// </summary>
     private void InitGameNotificationChanel()
     {
-        var l1 = new GameNotificationChannel(LocalChannel_US8, "Local Notification 8", "Flash sale D1");
-        var l2 = new GameNotificationChannel(LocalChannel_US9, "Local Notification 9", "Flash sale D3");
-        var l3 = new GameNotificationChannel(LocalChannel_US10, "Local Notification 10", "Flash sale D5");
-        var l4 = new GameNotificationChannel(LocalChannel_US11, "Local Notification 11", "Flash sale D6");
-        var l5 = new GameNotificationChannel(LocalChannel_US12, "Local Notification 12", "Flash sale D7");
+        var flashSaleD1 = new GameNotificationChannel(LocalChannel_US8, "Local Notification 8", "Flash sale D1");
+        var flashSaleD3 = new GameNotificationChannel(LocalChannel_US9, "Local Notification 9", "Flash sale D3");
+        var flashSaleD5 = new GameNotificationChannel(LocalChannel_US10, "Local Notification 10", "Flash sale D5");
+        var flashSaleD6 = new GameNotificationChannel(LocalChannel_US11, "Local Notification 11", "Flash sale D6");
+        var flashSaleD7 = new GameNotificationChannel(LocalChannel_US12, "Local Notification 12", "Flash sale D7");
         
-        var l6 = new GameNotificationChannel(LocalChannel_Tet2024_US1, "Local Notification Tet2024 1", "Tet 2024 D0");
-        var l7 = new GameNotificationChannel(LocalChannel_Tet2024_US2, "Local Notification Tet2024 2", "Tet 2024 D3");
-        var l8 = new GameNotificationChannel(LocalChannel_Tet2024_US3, "Local Notification Tet2024 3", "Tet 2024 D7");
-        var l9 = new GameNotificationChannel(LocalChannel_Tet2024_US4, "Local Notification Tet2024 4", "Tet 2024 D10");
-        var l10 = new GameNotificationChannel(LocalChannel_Tet2024_US5, "Local Notification Tet2024 5", "Tet 2024 D11");
-        var l11 = new GameNotificationChannel(LocalChannel_Tet2024_US6, "Local Notification Tet2024 6", "Tet 2024 D3 Active");
+        var tetD0 = new GameNotificationChannel(LocalChannel_Tet2024_US1, "Local Notification Tet2024 1", "Tet 2024 D0");
+        var tetD3 = new GameNotificationChannel(LocalChannel_Tet2024_US2, "Local Notification Tet2024 2", "Tet 2024 D3");
+        var tetD7 = new GameNotificationChannel(LocalChannel_Tet2024_US3, "Local Notification Tet2024 3", "Tet 2024 D7");
+        var tetD10 = new GameNotificationChannel(LocalChannel_Tet2024_US4, "Local Notification Tet2024 4", "Tet 2024 D10");
+        var tetD11 = new GameNotificationChannel(LocalChannel_Tet2024_US5, "Local Notification Tet2024 5", "Tet 2024 D11");
+        var tetD3Active = new GameNotificationChannel(LocalChannel_Tet2024_US6, "Local Notification Tet2024 6", "Tet 2024 D3 Active");
         
-        var k6 = new GameNotificationChannel("firebase_channel_1", "Firebase Notification Channel 1", "Your channel description",
+        var firebaseChannel = new GameNotificationChannel("firebase_channel_1", "Firebase Notification Channel 1", "Your channel description",
             GameNotificationChannel.NotificationStyle.Default, true, false, true, true,
             GameNotificationChannel.PrivacyMode.Public, null);
 
-        manager.Initialize(new GameNotificationChannel[] { l1, l2, l3, l4, l5, k6, l6, l7, l8, l9, l10, l11});
+        manager.Initialize(new GameNotificationChannel[] { flashSaleD1, flashSaleD3, flashSaleD5, flashSaleD6, flashSaleD7, firebaseChannel, tetD0, tetD3, tetD7, tetD10, tetD11, tetD3Active});
     }
 
     /// <summary>
@@ -213,8 +213,8 @@ public class CasePushNotificationCtrls : MonoBehaviour
     /// </summary>
     private NotificationDetails getNotificationDetails(UserNotification userNotification)
     {
-        int ramdom = UnityEngine.Random.Range(0, userNotification.notificationDetails.Count);
-        NotificationDetails result = userNotification.notificationDetails[ramdom];
+        int randomIndex = UnityEngine.Random.Range(0, userNotification.notificationDetails.Count);
+        NotificationDetails result = userNotification.notificationDetails[randomIndex];
 
         if (result.content.Length > 100)
         {
@@ -419,10 +419,10 @@ public class CasePushNotificationCtrls : MonoBehaviour
         {
             if (dataContentL1.StartsWith("flash_sale_"))
             {
-                var array = dataContentL1.Split('_');
-                if (array[2] != null)
+                var payloadParts = dataContentL1.Split('_');
+                if (payloadParts[2] != null)
                 {
-                    numberNotiFlashSale = int.Parse(array[2]);
+                    numberNotiFlashSale = int.Parse(payloadParts[2]);
                     switch (numberNotiFlashSale)
                     {
                         case 8:
