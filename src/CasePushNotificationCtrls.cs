@@ -266,8 +266,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
         notification.Title = notificationDetails.title;
         notification.Subtitle = notificationDetails.subTitle;
         notification.Body = notificationDetails.content;
-        var time1 = dateTime;
-        notification.DeliveryTime = time1;
+        notification.DeliveryTime = dateTime;
         notification.ShouldAutoCancel = true;
          
         var scheduledNotification = manager.ScheduleNotification(notification);
@@ -279,7 +278,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
         userNoti.idInList = id;
         userNoti.title = notificationDetails.title;
         userNoti.content = notificationDetails.content;
-        userNoti.timeSent = $"{time1}";
+        userNoti.timeSent = $"{dateTime}";
         userNoti.eventTracking = notification.Data;
         userNoti.type = type;
         userNoti.subTitle = notificationDetails.subTitle;
