@@ -102,7 +102,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
         // "OFF". A missing switch counts as on.
         if (!string.IsNullOrEmpty(contentNotifyTet2025))
         {
-            NodeConfig isOnEventTet2024 = APIRequest.instance.dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals("IS_ON_EVENT_TET2025"));
+            NodeConfig isOnEventTet2024 = APIRequest.instance.dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals(Define.KEY_TET_EVENT_CONFIG));
 
             if (isOnEventTet2024 != null && isOnEventTet2024.value.Equals("OFF"))
             {
@@ -661,7 +661,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
     /// </summary>
     public void CancelNotificationTet2024()
     {
-        NodeConfig isOnEventTet2024 = APIRequest.instance.dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals("IS_ON_EVENT_TET2025"));
+        NodeConfig isOnEventTet2024 = APIRequest.instance.dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals(Define.KEY_TET_EVENT_CONFIG));
 
         if (isOnEventTet2024 != null && isOnEventTet2024.value.Equals("OFF"))
         {
@@ -691,7 +691,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
         
         if (Define.isUserVip())
         {
-            NodeConfig isOnEventTet2024 = APIRequest.instance.dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals("IS_ON_EVENT_TET2025"));
+            NodeConfig isOnEventTet2024 = APIRequest.instance.dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals(Define.KEY_TET_EVENT_CONFIG));
 
             if (isOnEventTet2024 != null && isOnEventTet2024.value.Equals("OFF"))
             {
