@@ -833,8 +833,8 @@ public class DataManager : MonoBehaviour
 	{
 		// A missing key yields the default pair. Only data carrying a non-empty "trigger_event" is
 		// sent to the server.
-		var frt = data.FirstOrDefault(x => x.Key == "trigger_event");
-		if (!frt.Equals(default(KeyValuePair<string, string>)) && !string.IsNullOrEmpty(frt.Value.ToString()))
+		var triggerEvent = data.FirstOrDefault(x => x.Key == "trigger_event");
+		if (!triggerEvent.Equals(default(KeyValuePair<string, string>)) && !string.IsNullOrEmpty(triggerEvent.Value.ToString()))
 		{
 			StartCoroutine(APIRequest.instance.ApiSaveTrackingJalnenix(data, CallAPISaveTracking));
 		}
