@@ -410,7 +410,7 @@ public class DataManager : MonoBehaviour
 		}
 		else
 		{
-			babilalaRemoteConfig.typeVideoCall = (TYPE_VIDEO_CALL)
+			babilalaRemoteConfig.typeVideoCall =
 				(FirebaseRemoteConfig.DefaultInstance.GetValue("IsUsingAVProVideoCall").BooleanValue
 					? TYPE_VIDEO_CALL.AVPRO
 					: TYPE_VIDEO_CALL.VIDEO_PLAYER_UNITY);
