@@ -354,7 +354,7 @@ public class Define
         {
             return;
         }
-        string save = Application.persistentDataPath + urlImg;
+        string savePath = Application.persistentDataPath + urlImg;
         if (!urlImg.Contains("https://"))
         {
             urlImg = LocalPathUtils.domain + urlImg;
@@ -365,13 +365,13 @@ public class Define
             // under one path whatever query it carries.
             try
             {
-                string[] strs = urlImg.Split('?');
-                if (strs.Length > 0)
+                string[] urlParts = urlImg.Split('?');
+                if (urlParts.Length > 0)
                 {
-                    string text = LocalPathUtils.domain;
-                    string url = strs[0];
-                    url = url.Replace(text, "");
-                    save = Application.persistentDataPath + url;
+                    string domain = LocalPathUtils.domain;
+                    string url = urlParts[0];
+                    url = url.Replace(domain, "");
+                    savePath = Application.persistentDataPath + url;
                 }
             }
             catch (Exception)
@@ -381,15 +381,15 @@ public class Define
         }
         // A file already in the cache is never downloaded again. Changing an image on the server
         // needs a different path.
-        if (!System.IO.File.Exists(save))
+        if (!System.IO.File.Exists(savePath))
         {
-            DownloadImage(urlImg, save, obj);
+            DownloadImage(urlImg, savePath, obj);
         }
         else
         {
             if (obj != null)
             {
-                byte[] img = System.IO.File.ReadAllBytes(save);
+                byte[] img = System.IO.File.ReadAllBytes(savePath);
                 Texture2D texture = new Texture2D(8, 8);
                 texture.LoadImage(img);
                 // Cached images get a bottom-left pivot and 1 pixel per unit. Fresh downloads use
@@ -703,42 +703,42 @@ public class Define
     }
     public static void AboutBabilala()
     {
-        string teacherCallUrl;
+        string url;
         if (isVietNamVersion())
         {
-            teacherCallUrl = "https://learning-site.example/cau-truc-chuong-trinh-app-babilala" + EndPointBabilalaNew();
+            url = "https://learning-site.example/cau-truc-chuong-trinh-app-babilala" + EndPointBabilalaNew();
         }
         else if (isIndoVersion())
         {
-            teacherCallUrl = "https://partner-site.example/";
+            url = "https://partner-site.example/";
         }
         else
         {
-            teacherCallUrl = "https://learning-site.example/about-us" + EndPointBabilalaNew();
+            url = "https://learning-site.example/about-us" + EndPointBabilalaNew();
         }
-        if (!string.IsNullOrEmpty(teacherCallUrl))
+        if (!string.IsNullOrEmpty(url))
         {
-            OpenURLController.OpenURLByPlatform(teacherCallUrl);
+            OpenURLController.OpenURLByPlatform(url);
         }
     }
     public static void CauHoiThuongGap()
     {
-        string teacherCallUrl;
+        string url;
         if (isVietNamVersion())
         {
-            teacherCallUrl = "https://learning-site.example/cau-hoi-thuong-gap-babilala" + EndPointBabilalaNew();
+            url = "https://learning-site.example/cau-hoi-thuong-gap-babilala" + EndPointBabilalaNew();
         }
         else if (isIndoVersion())
         {
-            teacherCallUrl = "http://partner-site.example/guide";
+            url = "http://partner-site.example/guide";
         }
         else
         {
-            teacherCallUrl = "https://learning-site.example/faqs" + EndPointBabilalaNew();
+            url = "https://learning-site.example/faqs" + EndPointBabilalaNew();
         }
-        if (!string.IsNullOrEmpty(teacherCallUrl))
+        if (!string.IsNullOrEmpty(url))
         {
-            OpenURLController.OpenURLByPlatform(teacherCallUrl);
+            OpenURLController.OpenURLByPlatform(url);
         }
     }
     public static void GoStoreAndroid()
@@ -785,70 +785,70 @@ public class Define
     /// </summary>
     public static void KetQuaHocTap()
     {
-        string teacherCallUrl;
+        string url;
         if (isVietNamVersion())
         {
-            teacherCallUrl = string.Format("https://app.learning-site.example/weeklyReport.html?profileid={0}&lang=vi", APIRequest.instance.userInfo.users[0].id) + EndPointBabilalaExist();
+            url = string.Format("https://app.learning-site.example/weeklyReport.html?profileid={0}&lang=vi", APIRequest.instance.userInfo.users[0].id) + EndPointBabilalaExist();
         }
         else if (isIndoVersion())
         {
-            teacherCallUrl = string.Format("https://app.partner-site.example/weeklyReport.html?profileid={0}&lang=id", APIRequest.instance.userInfo.users[0].id);
+            url = string.Format("https://app.partner-site.example/weeklyReport.html?profileid={0}&lang=id", APIRequest.instance.userInfo.users[0].id);
         }
         else
         {
-            teacherCallUrl = string.Format("https://app.learning-site.example/weeklyReport.html?profileid={0}&lang=en", APIRequest.instance.userInfo.users[0].id) + EndPointBabilalaExist();
+            url = string.Format("https://app.learning-site.example/weeklyReport.html?profileid={0}&lang=en", APIRequest.instance.userInfo.users[0].id) + EndPointBabilalaExist();
         }
-        if (!string.IsNullOrEmpty(teacherCallUrl))
+        if (!string.IsNullOrEmpty(url))
         {
-            OpenURLController.OpenURLByPlatform(teacherCallUrl);
+            OpenURLController.OpenURLByPlatform(url);
         }
     }
     public static void ClickTerm()
     {
-        string teacherCallUrl = string.Empty;
+        string url = string.Empty;
         if (isVietNamVersion())
         {
-            teacherCallUrl = "https://learning-site.example/chinh-sach-dieu-khoan-dich-vu-babilala" + EndPointBabilalaNew();
+            url = "https://learning-site.example/chinh-sach-dieu-khoan-dich-vu-babilala" + EndPointBabilalaNew();
         }
         else
         {
-            teacherCallUrl = "https://learning-site.example/term-of-use" + EndPointBabilalaNew();
+            url = "https://learning-site.example/term-of-use" + EndPointBabilalaNew();
         }
-        if (!string.IsNullOrEmpty(teacherCallUrl))
+        if (!string.IsNullOrEmpty(url))
         {
-            OpenURLController.OpenURLByPlatform(teacherCallUrl);
+            OpenURLController.OpenURLByPlatform(url);
         }
     }
     public static void ClickPolicy()
     {
-        string teacherCallUrl = string.Empty;
+        string url = string.Empty;
         if (isVietNamVersion())
         {
-            teacherCallUrl = "https://learning-site.example/chinh-sach-bao-mat-thong-tin-babilala" + EndPointBabilalaNew();
+            url = "https://learning-site.example/chinh-sach-bao-mat-thong-tin-babilala" + EndPointBabilalaNew();
         }
         else
         {
-            teacherCallUrl = "https://learning-site.example/privacy" + EndPointBabilalaNew();
+            url = "https://learning-site.example/privacy" + EndPointBabilalaNew();
         }
-        if (!string.IsNullOrEmpty(teacherCallUrl))
+        if (!string.IsNullOrEmpty(url))
         {
-            OpenURLController.OpenURLByPlatform(teacherCallUrl);
+            OpenURLController.OpenURLByPlatform(url);
         }
     }
     public static void ClickDeleteAcccount()
     {
-        string teacherCallUrl = string.Empty;
+        string url = string.Empty;
         if (isVietNamVersion())
         {
-            teacherCallUrl = "https://learning-site.example/rui-ro-tai-khoan";
+            url = "https://learning-site.example/rui-ro-tai-khoan";
         }
         else
         {
-            teacherCallUrl = "https://learning-site.example/risks-of-cancelling-account";
+            url = "https://learning-site.example/risks-of-cancelling-account";
         }
-        if (!string.IsNullOrEmpty(teacherCallUrl))
+        if (!string.IsNullOrEmpty(url))
         {
-            OpenURLController.OpenURLByPlatform(teacherCallUrl);
+            OpenURLController.OpenURLByPlatform(url);
         }
     }
     public static string EndPointBabilalaNew()
