@@ -158,10 +158,10 @@ public class MHBLClass
     {
         // List.Find returns the first match, so if a key appears twice only its first entry is
         // used. A key that is missing leaves the field default below unchanged.
-        List<NodeConfig> l = APIRequest.instance.dataConfig.data.configs;
+        List<NodeConfig> configs = APIRequest.instance.dataConfig.data.configs;
 
         //-------- KEY: IS_ON_MHBL2_FORM1_ADDRESS
-        NodeConfig config = l.Find(x => x.key.Equals("IS_ON_MHBL2_FORM1_ADDRESS"));
+        NodeConfig config = configs.Find(x => x.key.Equals("IS_ON_MHBL2_FORM1_ADDRESS"));
         if (config != null)
         {
             // An empty value turns the switch off. Any other value turns it on only when it is
@@ -170,14 +170,14 @@ public class MHBLClass
             else MHBLClass.IS_ON_MHBL2_FORM1_ADDRESS = config.value.ToUpper().Equals("ON");
         }
 
-        config = l.Find(x => x.key.Equals("IS_ON_MHBL2_FORM2"));
+        config = configs.Find(x => x.key.Equals("IS_ON_MHBL2_FORM2"));
         if (config != null)
         {
             if (string.IsNullOrEmpty(config.value)) MHBLClass.IS_ON_MHBL2_FORM2_VER = false;
             else MHBLClass.IS_ON_MHBL2_FORM2_VER = config.value.ToUpper().Equals("ON");
         }
 
-        config = l.Find(x => x.key.Equals("NORMAL_MHBL2_FORM3_WARNING_AGE"));
+        config = configs.Find(x => x.key.Equals("NORMAL_MHBL2_FORM3_WARNING_AGE"));
         if (config != null)
         {
             // An empty value resets this field to "18-100", the same as its field default, as the
@@ -186,21 +186,21 @@ public class MHBLClass
             else MHBLClass.NORMAL_MHBL2_FORM3_WARNING_AGE = config.value;
         }
 
-        config = l.Find(x => x.key.Equals("NORMAL_MHBL2_FORM3_VERIFY_AGE"));
+        config = configs.Find(x => x.key.Equals("NORMAL_MHBL2_FORM3_VERIFY_AGE"));
         if (config != null)
         {
             if (string.IsNullOrEmpty(config.value)) MHBLClass.NORMAL_MHBL2_FORM3_VERIFY_AGE = "21-50";
             else MHBLClass.NORMAL_MHBL2_FORM3_VERIFY_AGE = config.value;
         }
 
-        config = l.Find(x => x.key.Equals("IS_ON_MHBL_NORMAL_FORM23_VER3"));
+        config = configs.Find(x => x.key.Equals("IS_ON_MHBL_NORMAL_FORM23_VER3"));
         if (config != null)
         {
             if (string.IsNullOrEmpty(config.value)) MHBLClass.IS_ON_MHBL_NORMAL_FORM23_VER3 = false;
             else MHBLClass.IS_ON_MHBL_NORMAL_FORM23_VER3 = config.value.ToUpper().Equals("ON");
         }
 
-        config = l.Find(x => x.key.Equals("NORMAL_MHBL_FORM3_VERIFY_AGE_VER3"));
+        config = configs.Find(x => x.key.Equals("NORMAL_MHBL_FORM3_VERIFY_AGE_VER3"));
         if (config != null)
         {
             if (string.IsNullOrEmpty(config.value)) MHBLClass.NORMAL_MHBL_FORM3_VERIFY_AGE_VER3 = "18-100";
@@ -208,14 +208,14 @@ public class MHBLClass
         }
                 
 
-        config = l.Find(x => x.key.Equals("IS_MHBL_NORMAL_FORM2_TE_VER3"));
+        config = configs.Find(x => x.key.Equals("IS_MHBL_NORMAL_FORM2_TE_VER3"));
         if (config != null)
         {
             if (string.IsNullOrEmpty(config.value)) MHBLClass.IS_MHBL_NORMAL_FORM2_TE_VER3 = false;
             else MHBLClass.IS_MHBL_NORMAL_FORM2_TE_VER3 = config.value.ToUpper().Equals("ON");
         }
 
-        config = l.Find(x => x.key.Equals("NORMAL_MHBL_FORM3_VERIFY_AGE_VER3_KID"));
+        config = configs.Find(x => x.key.Equals("NORMAL_MHBL_FORM3_VERIFY_AGE_VER3_KID"));
         if (config != null)
         {
             // Age ranges are kept as "min-max" text such as "3-8". Whatever reads them has to
