@@ -382,15 +382,15 @@ public class UsingFirebaseAuth : MonoBehaviour
         }
     }
 
-    void AfterSendFirebaseToken(bool res, string res2)
+    void AfterSendFirebaseToken(bool isSuccess, string message)
     {
-        if(res)
+        if(isSuccess)
         {
-            Debug.Log(res2);
+            Debug.Log(message);
         }
         else
         {
-            Debug.Log(res2);
+            Debug.Log(message);
         }
     }
 
