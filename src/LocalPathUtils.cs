@@ -279,9 +279,9 @@ public class LocalPathUtils
     /// Returns "&lt;persistentDataPath&gt;/&lt;id&gt;.png", a file directly in the app's data
     /// folder. The folder is not created here.
     /// </summary>
-    public static string GetTempImagePathForProfile(string frofileId)
+    public static string GetTempImagePathForProfile(string profileId)
     {
-        return string.Format("{0}/{1}.png", Application.persistentDataPath, frofileId);
+        return string.Format("{0}/{1}.png", Application.persistentDataPath, profileId);
     }
 
     /// <summary>
