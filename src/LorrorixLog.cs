@@ -1,6 +1,4 @@
 using UnityEngine;
-#if !UNITY_ANDROID
-#endif
 
 public class LorrorixLog
 {
