@@ -256,12 +256,12 @@ public class CasePushNotificationCtrls : MonoBehaviour
     /// isFirst is set and no record has the same id.
     /// </summary>
     public void SendNotification(IGameNotification notification, NotificationDetails notificationDetails, string title, string data
-        , int countNotify, string group, int id, TYPE_NOTIFICATION type, DateTime dateTime, bool isFirst)
+        , int notifyId, string group, int id, TYPE_NOTIFICATION type, DateTime dateTime, bool isFirst)
     {
         notification.Group = group;
         // A US_8 reminder is scheduled as 800, the id the cancel methods use. With id 1 its history
         // record gets 802 (800 + 1 + 1).
-        notification.Id = countNotify;
+        notification.Id = notifyId;
         notification.Data = data;
         notification.Title = notificationDetails.title;
         notification.Subtitle = notificationDetails.subTitle;
@@ -274,7 +274,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
         scheduledNotification.Reschedule = true;
 
         UserNotificationSent userNoti = new UserNotificationSent();
-        userNoti.id = countNotify + (id + 1);
+        userNoti.id = notifyId + (id + 1);
         userNoti.idInList = id;
         userNoti.title = notificationDetails.title;
         userNoti.content = notificationDetails.content;
@@ -491,7 +491,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
                     var notification = manager.CreateNotification();
                     if (notification == null) return;
                     
-                    var countNotifiByType = GetCountNotifiByType(type);
+                    var notifyId = GetNotifyIdByType(type);
                     double pastDeltaDay = daysConfig - daysFinishL1;
 
                     // Today's date is moved forward by the day difference, and then the clock time
@@ -509,7 +509,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
                     NotificationDetails notiDetail = getNotificationDetails(uNoti);
                     string data = GetDataNotifyByType(type);
                     string channelId = GetNotifyChannelByType(type);
-                    SendNotification(notification, notiDetail, notiDetail.title, data, countNotifiByType, channelId,
+                    SendNotification(notification, notiDetail, notiDetail.title, data, notifyId, channelId,
                         1, type, timeSend, isFirst: true);
                     SaveInfoNotification();
                     SaveInfoNotificationSent();
@@ -523,7 +523,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
     /// <summary>
     /// These bases must match the ids used in FetchDataFromConfig and CancelNotificationFlashSale.
     /// </summary>
-    private int GetCountNotifiByType(TYPE_NOTIFICATION type)
+    private int GetNotifyIdByType(TYPE_NOTIFICATION type)
     {
         switch (type)
         {
@@ -723,7 +723,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
                     break;
             }
                     
-            var countNotifiByType = GetCountNotifiByTypeTet2024(type);
+            var notifyId = GetNotifyIdByTypeTet2024(type);
 
             
             
@@ -770,7 +770,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
             string channelIdTet = GetTetNotifyChannelByType(type);
             
             // The payload number is the enum value plus one.
-            SendNotification(notification, notiDetail, notiDetail.title, $"tet2024_us_{(int)type + 1}", countNotifiByType, channelIdTet,
+            SendNotification(notification, notiDetail, notiDetail.title, $"tet2024_us_{(int)type + 1}", notifyId, channelIdTet,
                 1, type, clockDay, isFirst: true);
         }
         await UniTask.Delay(500);
@@ -779,7 +779,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
     /// <summary>
     /// These bases must match the ids used in FetchDataFromConfig and CancelNotificationTet2024.
     /// </summary>
-    private int GetCountNotifiByTypeTet2024(TYPE_NOTIFICATION type)
+    private int GetNotifyIdByTypeTet2024(TYPE_NOTIFICATION type)
     {
         switch (type)
         {
