@@ -102,7 +102,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
         // "OFF". A missing switch counts as on.
         if (!string.IsNullOrEmpty(contentNotifyTet2025))
         {
-            NodeConfig isOnEventTet2024 = APIRequest.instance.dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals("IS_ON_EVENT_TET2025"));
+            NodeConfig isOnEventTet2024 = APIRequest.instance.dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals(Define.KEY_TET_EVENT_CONFIG));
 
             if (isOnEventTet2024 != null && isOnEventTet2024.value.Equals("OFF"))
             {
@@ -162,24 +162,24 @@ public class CasePushNotificationCtrls : MonoBehaviour
     /// </summary>
     private void InitGameNotificationChanel()
     {
-        var l1 = new GameNotificationChannel(LocalChannel_US8, "Local Notification 8", "Flash sale D1");
-        var l2 = new GameNotificationChannel(LocalChannel_US9, "Local Notification 9", "Flash sale D3");
-        var l3 = new GameNotificationChannel(LocalChannel_US10, "Local Notification 10", "Flash sale D5");
-        var l4 = new GameNotificationChannel(LocalChannel_US11, "Local Notification 11", "Flash sale D6");
-        var l5 = new GameNotificationChannel(LocalChannel_US12, "Local Notification 12", "Flash sale D7");
+        var flashSaleD1 = new GameNotificationChannel(LocalChannel_US8, "Local Notification 8", "Flash sale D1");
+        var flashSaleD3 = new GameNotificationChannel(LocalChannel_US9, "Local Notification 9", "Flash sale D3");
+        var flashSaleD5 = new GameNotificationChannel(LocalChannel_US10, "Local Notification 10", "Flash sale D5");
+        var flashSaleD6 = new GameNotificationChannel(LocalChannel_US11, "Local Notification 11", "Flash sale D6");
+        var flashSaleD7 = new GameNotificationChannel(LocalChannel_US12, "Local Notification 12", "Flash sale D7");
         
-        var l6 = new GameNotificationChannel(LocalChannel_Tet2024_US1, "Local Notification Tet2024 1", "Tet 2024 D0");
-        var l7 = new GameNotificationChannel(LocalChannel_Tet2024_US2, "Local Notification Tet2024 2", "Tet 2024 D3");
-        var l8 = new GameNotificationChannel(LocalChannel_Tet2024_US3, "Local Notification Tet2024 3", "Tet 2024 D7");
-        var l9 = new GameNotificationChannel(LocalChannel_Tet2024_US4, "Local Notification Tet2024 4", "Tet 2024 D10");
-        var l10 = new GameNotificationChannel(LocalChannel_Tet2024_US5, "Local Notification Tet2024 5", "Tet 2024 D11");
-        var l11 = new GameNotificationChannel(LocalChannel_Tet2024_US6, "Local Notification Tet2024 6", "Tet 2024 D3 Active");
+        var tetD0 = new GameNotificationChannel(LocalChannel_Tet2024_US1, "Local Notification Tet2024 1", "Tet 2024 D0");
+        var tetD3 = new GameNotificationChannel(LocalChannel_Tet2024_US2, "Local Notification Tet2024 2", "Tet 2024 D3");
+        var tetD7 = new GameNotificationChannel(LocalChannel_Tet2024_US3, "Local Notification Tet2024 3", "Tet 2024 D7");
+        var tetD10 = new GameNotificationChannel(LocalChannel_Tet2024_US4, "Local Notification Tet2024 4", "Tet 2024 D10");
+        var tetD11 = new GameNotificationChannel(LocalChannel_Tet2024_US5, "Local Notification Tet2024 5", "Tet 2024 D11");
+        var tetD3Active = new GameNotificationChannel(LocalChannel_Tet2024_US6, "Local Notification Tet2024 6", "Tet 2024 D3 Active");
         
-        var k6 = new GameNotificationChannel("firebase_channel_1", "Firebase Notification Channel 1", "Your channel description",
+        var firebaseChannel = new GameNotificationChannel("firebase_channel_1", "Firebase Notification Channel 1", "Your channel description",
             GameNotificationChannel.NotificationStyle.Default, true, false, true, true,
             GameNotificationChannel.PrivacyMode.Public, null);
 
-        manager.Initialize(new GameNotificationChannel[] { l1, l2, l3, l4, l5, k6, l6, l7, l8, l9, l10, l11});
+        manager.Initialize(new GameNotificationChannel[] { flashSaleD1, flashSaleD3, flashSaleD5, flashSaleD6, flashSaleD7, firebaseChannel, tetD0, tetD3, tetD7, tetD10, tetD11, tetD3Active});
     }
 
     /// <summary>
@@ -213,8 +213,8 @@ public class CasePushNotificationCtrls : MonoBehaviour
     /// </summary>
     private NotificationDetails getNotificationDetails(UserNotification userNotification)
     {
-        int ramdom = UnityEngine.Random.Range(0, userNotification.notificationDetails.Count);
-        NotificationDetails result = userNotification.notificationDetails[ramdom];
+        int randomIndex = UnityEngine.Random.Range(0, userNotification.notificationDetails.Count);
+        NotificationDetails result = userNotification.notificationDetails[randomIndex];
 
         if (result.content.Length > 100)
         {
@@ -256,18 +256,17 @@ public class CasePushNotificationCtrls : MonoBehaviour
     /// isFirst is set and no record has the same id.
     /// </summary>
     public void SendNotification(IGameNotification notification, NotificationDetails notificationDetails, string title, string data
-        , int countNotify, string group, int id, TYPE_NOTIFICATION type, DateTime dateTime, bool isFirst)
+        , int notifyId, string group, int id, TYPE_NOTIFICATION type, DateTime dateTime, bool isFirst)
     {
         notification.Group = group;
         // A US_8 reminder is scheduled as 800, the id the cancel methods use. With id 1 its history
         // record gets 802 (800 + 1 + 1).
-        notification.Id = countNotify;
+        notification.Id = notifyId;
         notification.Data = data;
         notification.Title = notificationDetails.title;
         notification.Subtitle = notificationDetails.subTitle;
         notification.Body = notificationDetails.content;
-        var time1 = dateTime;
-        notification.DeliveryTime = time1;
+        notification.DeliveryTime = dateTime;
         notification.ShouldAutoCancel = true;
          
         var scheduledNotification = manager.ScheduleNotification(notification);
@@ -275,11 +274,11 @@ public class CasePushNotificationCtrls : MonoBehaviour
         scheduledNotification.Reschedule = true;
 
         UserNotificationSent userNoti = new UserNotificationSent();
-        userNoti.id = countNotify + (id + 1);
+        userNoti.id = notifyId + (id + 1);
         userNoti.idInList = id;
         userNoti.title = notificationDetails.title;
         userNoti.content = notificationDetails.content;
-        userNoti.timeSent = $"{time1}";
+        userNoti.timeSent = $"{dateTime}";
         userNoti.eventTracking = notification.Data;
         userNoti.type = type;
         userNoti.subTitle = notificationDetails.subTitle;
@@ -419,10 +418,10 @@ public class CasePushNotificationCtrls : MonoBehaviour
         {
             if (dataContentL1.StartsWith("flash_sale_"))
             {
-                var array = dataContentL1.Split('_');
-                if (array[2] != null)
+                var payloadParts = dataContentL1.Split('_');
+                if (payloadParts[2] != null)
                 {
-                    numberNotiFlashSale = int.Parse(array[2]);
+                    numberNotiFlashSale = int.Parse(payloadParts[2]);
                     switch (numberNotiFlashSale)
                     {
                         case 8:
@@ -492,7 +491,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
                     var notification = manager.CreateNotification();
                     if (notification == null) return;
                     
-                    var countNotifiByType = GetCountNotifiByType(type);
+                    var notifyId = GetNotifyIdByType(type);
                     double pastDeltaDay = daysConfig - daysFinishL1;
 
                     // Today's date is moved forward by the day difference, and then the clock time
@@ -510,7 +509,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
                     NotificationDetails notiDetail = getNotificationDetails(uNoti);
                     string data = GetDataNotifyByType(type);
                     string channelId = GetNotifyChannelByType(type);
-                    SendNotification(notification, notiDetail, notiDetail.title, data, countNotifiByType, channelId,
+                    SendNotification(notification, notiDetail, notiDetail.title, data, notifyId, channelId,
                         1, type, timeSend, isFirst: true);
                     SaveInfoNotification();
                     SaveInfoNotificationSent();
@@ -524,7 +523,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
     /// <summary>
     /// These bases must match the ids used in FetchDataFromConfig and CancelNotificationFlashSale.
     /// </summary>
-    private int GetCountNotifiByType(TYPE_NOTIFICATION type)
+    private int GetNotifyIdByType(TYPE_NOTIFICATION type)
     {
         switch (type)
         {
@@ -662,7 +661,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
     /// </summary>
     public void CancelNotificationTet2024()
     {
-        NodeConfig isOnEventTet2024 = APIRequest.instance.dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals("IS_ON_EVENT_TET2025"));
+        NodeConfig isOnEventTet2024 = APIRequest.instance.dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals(Define.KEY_TET_EVENT_CONFIG));
 
         if (isOnEventTet2024 != null && isOnEventTet2024.value.Equals("OFF"))
         {
@@ -692,7 +691,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
         
         if (Define.isUserVip())
         {
-            NodeConfig isOnEventTet2024 = APIRequest.instance.dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals("IS_ON_EVENT_TET2025"));
+            NodeConfig isOnEventTet2024 = APIRequest.instance.dataConfig?.data?.configs?.FirstOrDefault(x => x.key.Equals(Define.KEY_TET_EVENT_CONFIG));
 
             if (isOnEventTet2024 != null && isOnEventTet2024.value.Equals("OFF"))
             {
@@ -724,7 +723,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
                     break;
             }
                     
-            var countNotifiByType = GetCountNotifiByTypeTet2024(type);
+            var notifyId = GetNotifyIdByTypeTet2024(type);
 
             
             
@@ -771,7 +770,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
             string channelIdTet = GetTetNotifyChannelByType(type);
             
             // The payload number is the enum value plus one.
-            SendNotification(notification, notiDetail, notiDetail.title, $"tet2024_us_{(int)type + 1}", countNotifiByType, channelIdTet,
+            SendNotification(notification, notiDetail, notiDetail.title, $"tet2024_us_{(int)type + 1}", notifyId, channelIdTet,
                 1, type, clockDay, isFirst: true);
         }
         await UniTask.Delay(500);
@@ -780,7 +779,7 @@ public class CasePushNotificationCtrls : MonoBehaviour
     /// <summary>
     /// These bases must match the ids used in FetchDataFromConfig and CancelNotificationTet2024.
     /// </summary>
-    private int GetCountNotifiByTypeTet2024(TYPE_NOTIFICATION type)
+    private int GetNotifyIdByTypeTet2024(TYPE_NOTIFICATION type)
     {
         switch (type)
         {
