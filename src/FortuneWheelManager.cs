@@ -83,18 +83,18 @@ public class FortuneWheelManager : MonoBehaviour
         
         // The integer Range excludes its upper bound, so the roll is 1..sum. With 40,30,30, a roll
         // of 55 first fits the cumulative 70, which selects Sectors[1].
-        double cumulative = UnityEngine.Random.Range(1, sumProbability + 1);
+        double roll = UnityEngine.Random.Range(1, sumProbability + 1);
         
-        int i1 = 0;
+        int cumulativeProbability = 0;
         int finalAngle = sectorsAngles[0];
         // If all probabilities are zero, no cumulative reaches the roll of 1, so Sectors[0] is
         // kept. An empty Sectors array throws at sectorsAngles[0].
         _finalSector = Sectors[0];
         for (int i = 0; i < Sectors.Length; ++i)
         {
-            i1 += Sectors[i].Probability;
+            cumulativeProbability += Sectors[i].Probability;
 
-            if (cumulative <= i1)
+            if (roll <= cumulativeProbability)
             {
                 finalAngle = sectorsAngles[i];
                 _finalSector = Sectors[i];
