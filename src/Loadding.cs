@@ -67,9 +67,9 @@ public class Loadding : MonoBehaviour
         StartCoroutine(APIRequest.instance.ApiProfileUser(CallbackApiProfileUser));
     }
 
-    public void CallbackApiProfileUser(bool callback)
+    public void CallbackApiProfileUser(bool isSuccess)
     {
-        if (callback)
+        if (isSuccess)
         {
             PanelHome.SetActive(true);
             if (APIRequest.instance.profileUser.data != null)
