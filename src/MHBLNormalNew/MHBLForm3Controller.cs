@@ -34,7 +34,7 @@ namespace MHBLNormalNew
         /// Holds the parsed year between ChooseNumber and OnConfirmAge. OnConfirmAge sends this
         /// value, not the visible text.
         /// </summary>
-        private int ageFinal = 0;
+        private int birthYear = 0;
         private Coroutine checkAgeDelay;
         private System.Action<bool> onClickBackCallBack;
         private System.Action<bool> onClickBackCallBackClose;
@@ -61,7 +61,7 @@ namespace MHBLNormalNew
         /// Fallback ranges, in years of age, that ReadConfigAge overwrites. A config value that is
         /// not "from-to" with two numbers leaves its range as it is.
         /// </summary>
-        private int _warningAgeForm = 18;
+        private int _warningAgeFrom = 18;
         private int _warningAgeTo = 100;
 
         private int _verifyAgeFrom = 21;
@@ -69,18 +69,18 @@ namespace MHBLNormalNew
 
         void ReadConfigAge()
         {
-            string ageInput = MHBLClass.NORMAL_MHBL2_FORM3_WARNING_AGE;
+            string ageRange = MHBLClass.NORMAL_MHBL2_FORM3_WARNING_AGE;
             // The config value is read as "from-to".
-            string[] arrInput = ageInput.Split("-");
-            if (arrInput.Length == 2 && int.TryParse(arrInput[0], out int ageFrom) && int.TryParse(arrInput[1], out int ageTo))
+            string[] rangeParts = ageRange.Split("-");
+            if (rangeParts.Length == 2 && int.TryParse(rangeParts[0], out int ageFrom) && int.TryParse(rangeParts[1], out int ageTo))
             {
-                _warningAgeForm = ageFrom;
+                _warningAgeFrom = ageFrom;
                 _warningAgeTo = ageTo;
             }
 
-            ageInput = MHBLClass.NORMAL_MHBL2_FORM3_VERIFY_AGE;
-            arrInput = ageInput.Split("-");
-            if (arrInput.Length == 2 && int.TryParse(arrInput[0], out ageFrom) && int.TryParse(arrInput[1], out ageTo))
+            ageRange = MHBLClass.NORMAL_MHBL2_FORM3_VERIFY_AGE;
+            rangeParts = ageRange.Split("-");
+            if (rangeParts.Length == 2 && int.TryParse(rangeParts[0], out ageFrom) && int.TryParse(rangeParts[1], out ageTo))
             {
                 _verifyAgeFrom = ageFrom;
                 _verifyAgeTo = ageTo;
@@ -88,17 +88,16 @@ namespace MHBLNormalNew
         }
 
         /// <summary>
-        /// The parameter holds a birth year despite its name. The age is yearCurrent minus the
-        /// year, with both bounds inclusive.
+        /// The age is _yearCurrent minus _birthYear, with both bounds inclusive.
         /// </summary>
-        bool isCorrectWarningAge(int _yearCurrent, int _ageInput)
+        bool isCorrectWarningAge(int _yearCurrent, int _birthYear)
         {
-            return _yearCurrent - _ageInput >= _warningAgeForm && _yearCurrent - _ageInput <= _warningAgeTo;
+            return _yearCurrent - _birthYear >= _warningAgeFrom && _yearCurrent - _birthYear <= _warningAgeTo;
         }
 
-        bool isCorrectVerifyAge(int _yearCurrent, int _ageInput)
+        bool isCorrectVerifyAge(int _yearCurrent, int _birthYear)
         {
-            return _yearCurrent - _ageInput >= _verifyAgeFrom && _yearCurrent - _ageInput <= _verifyAgeTo;
+            return _yearCurrent - _birthYear >= _verifyAgeFrom && _yearCurrent - _birthYear <= _verifyAgeTo;
         }
 
         /// <summary>
@@ -160,38 +159,38 @@ namespace MHBLNormalNew
                         MHBLClass.mhbl2Form23 = MHBLClass.MHBL2_FORM23.Form3_finish;
                         MHBLClass.Tracking_Normal_MHBL2_Form23();
 
-                        string age = string.Empty;
+                        string year = string.Empty;
                         for (int i = 0; i < textAges.Count; i++)
                         {
-                            age += textAges[i].text.ToString();
+                            year += textAges[i].text;
                         }
 
-                        ageInput = age;
+                        ageInput = year;
                         BlockInput.SetActive(true);
 
-                        int ageCurrent = Define
+                        int currentYear = Define
                             .ConvertStringtoDateTime(APIRequest.instance.dataConfig.data.current_time).Year;
-                        int.TryParse(ageInput, out ageFinal);
+                        int.TryParse(ageInput, out birthYear);
                         // Order matters. Inside both ranges the year is sent directly. Outside the
                         // warning range it is rejected and cleared. Inside warning but outside
                         // verify, the confirm step opens.
-                        if (isCorrectVerifyAge(ageCurrent, ageFinal) && isCorrectWarningAge(ageCurrent, ageFinal))
+                        if (isCorrectVerifyAge(currentYear, birthYear) && isCorrectWarningAge(currentYear, birthYear))
                         {
                             MHBLClass.mhbl2Form23 = MHBLClass.MHBL2_FORM23.Form3_PH_verify;
                             MHBLClass.Tracking_Normal_MHBL2_Form23();
 
                             ///Đủ chuẩn
                             MHBLClass.Tracking_MHBL_Ver2_Form3();
-                            SaveYearParent(ageFinal);
+                            SaveYearParent(birthYear);
                         }
-                        else if (!isCorrectWarningAge(ageCurrent, ageFinal))
+                        else if (!isCorrectWarningAge(currentYear, birthYear))
                         {
                             OpenWarning();
                             // ClearNumber also hides BlockInput, which was set a few lines above.
                             // Without it the keypad would stay locked.
                             ClearNumber();
                         }
-                        else if (isCorrectWarningAge(ageCurrent, ageFinal) && !isCorrectVerifyAge(ageCurrent, ageFinal))
+                        else if (isCorrectWarningAge(currentYear, birthYear) && !isCorrectVerifyAge(currentYear, birthYear))
                         {
                             MHBLClass.mhbl2Form23 = MHBLClass.MHBL2_FORM23.Form3_PH_nonverify;
                             MHBLClass.Tracking_Normal_MHBL2_Form23();
@@ -202,14 +201,14 @@ namespace MHBLNormalNew
             }
         }
 
-        void SaveYearParent(int stepConvert)
+        void SaveYearParent(int year)
         {
             string name = PlayerPrefs.GetString(DataInfo.NAME_MHBL);
             string phone = PlayerPrefs.GetString(DataInfo.PHONE_MHBL);
             string address = PlayerPrefs.GetString(DataInfo.ADDRESS_MHBL);
             int userId = PlayerPrefs.GetInt(DataInfo.KEY_USER_ID, -1);
             string token = PlayerPrefs.GetString(DataInfo.KEY_TOKEN, "");
-            DataManager.Instance.SendRegisterApiBuyPackageV2(name, phone, address, stepConvert, userId.ToString(),
+            DataManager.Instance.SendRegisterApiBuyPackageV2(name, phone, address, year, userId.ToString(),
                 token, UploadSucessCallBack);
         }
 
@@ -294,7 +293,7 @@ namespace MHBLNormalNew
 
         public void OnConfirmAge()
         {
-            SaveYearParent(ageFinal);
+            SaveYearParent(birthYear);
         }
 
         public void OnCancelConfirmAge()
@@ -352,10 +351,10 @@ namespace MHBLNormalNew
         
         void FinishForm3FromNotifyTracking()
         {
-            string needTrackingCode = UsingFirebaseAuth.ReceiveNotifyCode;
-            if (!string.IsNullOrEmpty(needTrackingCode))
+            string notifyName = UsingFirebaseAuth.ReceiveNotifyCode;
+            if (!string.IsNullOrEmpty(notifyName))
             {
-                L1NewFinishForm3FromNotify(needTrackingCode);
+                L1NewFinishForm3FromNotify(notifyName);
             }
         }
         void L1NewFinishForm3FromNotify(string notifyName = "")
