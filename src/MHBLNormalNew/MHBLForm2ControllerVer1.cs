@@ -88,9 +88,9 @@ namespace MHBLNormalNew
 
                 // The config value is read as "from-to", for example "18-100". Any other value
                 // keeps the fallback.
-                string ageInput = MHBLClass.NORMAL_MHBL_FORM3_VERIFY_AGE_VER3;
-                string[] arrInput = ageInput.Split("-");
-                if (arrInput.Length == 2 && int.TryParse(arrInput[0], out int ageFrom) && int.TryParse(arrInput[1], out int ageTo))
+                string ageRange = MHBLClass.NORMAL_MHBL_FORM3_VERIFY_AGE_VER3;
+                string[] rangeParts = ageRange.Split("-");
+                if (rangeParts.Length == 2 && int.TryParse(rangeParts[0], out int ageFrom) && int.TryParse(rangeParts[1], out int ageTo))
                 {
                     _ageFrom = ageFrom;
                     _ageTo = ageTo;
@@ -101,9 +101,9 @@ namespace MHBLNormalNew
                 _ageFrom = ageFromTE;
                 _ageTo = ageToTE;
                 
-                string ageInput = MHBLClass.NORMAL_MHBL_FORM3_VERIFY_AGE_VER3_KID;
-                string[] arrInput = ageInput.Split("-");
-                if (arrInput.Length == 2 && int.TryParse(arrInput[0], out int ageFrom) && int.TryParse(arrInput[1], out int ageTo))
+                string ageRange = MHBLClass.NORMAL_MHBL_FORM3_VERIFY_AGE_VER3_KID;
+                string[] rangeParts = ageRange.Split("-");
+                if (rangeParts.Length == 2 && int.TryParse(rangeParts[0], out int ageFrom) && int.TryParse(rangeParts[1], out int ageTo))
                 {
                     _ageFrom = ageFrom;
                     _ageTo = ageTo;
@@ -344,7 +344,7 @@ namespace MHBLNormalNew
                     string ageComplete = string.Empty;
                     for (int i = 0; i < textAges.Count; i++)
                     {
-                        ageComplete += textAges[i].text.ToString();
+                        ageComplete += textAges[i].text;
                     }
 
                     ageInput = ageComplete;
@@ -355,16 +355,16 @@ namespace MHBLNormalNew
                     MHBLClass.mhbl2Form23 = MHBLClass.MHBL2_FORM23.Form3_finish;
                     MHBLClass.Tracking_Normal_MHBL2_Form23();
 
-                    int age = 0;
+                    int birthYear = 0;
                     // The age uses the server's current_time rather than the device clock, so
                     // changing the phone date does not move the range. For example, year 2024 and
                     // input 1990 gives an age of 34.
-                    int ageCurrent = Define.ConvertStringtoDateTime(APIRequest.instance.dataConfig.data.current_time).Year;
+                    int currentYear = Define.ConvertStringtoDateTime(APIRequest.instance.dataConfig.data.current_time).Year;
                     // All slots hold single digits, so with four slots the result is a four-digit
-                    // year. If parsing fails, age stays 0 and the computed age is far above any
+                    // year. If parsing fails, birthYear stays 0 and the computed age is far above any
                     // range.
-                    int.TryParse(ageInput, out age);
-                    if (ageCurrent - age >= _ageFrom && ageCurrent - age <= _ageTo)
+                    int.TryParse(ageInput, out birthYear);
+                    if (currentYear - birthYear >= _ageFrom && currentYear - birthYear <= _ageTo)
                     {
                         TaskUtil.Delay(this, () =>
                         {
@@ -399,13 +399,13 @@ namespace MHBLNormalNew
         {
             // int.Parse throws on an empty or unparsed ageInput. This is only reached after a full
             // entry.
-            int stepConvert = int.Parse(ageInput);
+            int yearToSend = int.Parse(ageInput);
             
-            int age = 0;
-            int ageCurrent = Define.ConvertStringtoDateTime(APIRequest.instance.dataConfig.data.current_time).Year;
-            int.TryParse(ageInput, out age);
+            int birthYear = 0;
+            int currentYear = Define.ConvertStringtoDateTime(APIRequest.instance.dataConfig.data.current_time).Year;
+            int.TryParse(ageInput, out birthYear);
 
-            if (ageCurrent - age >= _ageFrom && ageCurrent - age <= _ageTo)
+            if (currentYear - birthYear >= _ageFrom && currentYear - birthYear <= _ageTo)
             {
                 //Result Yes
                 MHBLClass.mhbl2Form23 = MHBLClass.MHBL2_FORM23.Form3_PH_verify;
@@ -428,7 +428,7 @@ namespace MHBLNormalNew
                 string address = PlayerPrefs.GetString(DataInfo.ADDRESS_MHBL);
                 int userId = PlayerPrefs.GetInt(DataInfo.KEY_USER_ID, -1);
                 string token = PlayerPrefs.GetString(DataInfo.KEY_TOKEN, "");
-                DataManager.Instance.SendRegisterApiBuyPackageV2(name, phone, address, stepConvert, userId.ToString(),
+                DataManager.Instance.SendRegisterApiBuyPackageV2(name, phone, address, yearToSend, userId.ToString(),
                     token, UploadSucessCallBack);
             }
             else
@@ -492,10 +492,10 @@ namespace MHBLNormalNew
         /// </summary>
         void FinishForm2FromNotifyTracking()
         {
-            string needTrackingCode = UsingFirebaseAuth.ReceiveNotifyCode;
-            if (!string.IsNullOrEmpty(needTrackingCode))
+            string notifyName = UsingFirebaseAuth.ReceiveNotifyCode;
+            if (!string.IsNullOrEmpty(notifyName))
             {
-                L1NewFinishForm2FromNotify(needTrackingCode);
+                L1NewFinishForm2FromNotify(notifyName);
             }
         }
         void L1NewFinishForm2FromNotify(string notifyName = "")
@@ -509,10 +509,10 @@ namespace MHBLNormalNew
         
         void FinishForm3FromNotifyTracking()
         {
-            string needTrackingCode = UsingFirebaseAuth.ReceiveNotifyCode;
-            if (!string.IsNullOrEmpty(needTrackingCode))
+            string notifyName = UsingFirebaseAuth.ReceiveNotifyCode;
+            if (!string.IsNullOrEmpty(notifyName))
             {
-                L1NewFinishForm3FromNotify(needTrackingCode);
+                L1NewFinishForm3FromNotify(notifyName);
             }
         }
         void L1NewFinishForm3FromNotify(string notifyName = "")
