@@ -81,9 +81,9 @@ public class RemindLessonsForFreeUser
     /// <summary>
     /// Skip tạm thời màn FirtsLorrorixCall.
     /// </summary>
-    public static void SetOffSkipCallButtonValue(bool val)
+    public static void SetOffSkipCallButtonValue(bool isOff)
     {
-        offSkipCallButton = val;
+        offSkipCallButton = isOff;
     }
     /// <summary>
     /// Skip tạm thời màn FirtsLorrorixCall.
@@ -103,9 +103,9 @@ public class RemindLessonsForFreeUser
     /// <summary>
     /// Xác định nếu skip từ màn l1New hay không ?.
     /// </summary>
-    public static void SetBackFromL1NewValue(bool val = false)
+    public static void SetBackFromL1NewValue(bool isBack = false)
     {
-        isBackFromL1New = val;
+        isBackFromL1New = isBack;
     }
     /// <summary>
     /// Xác định nếu skip từ màn l1New thì bật popup.
@@ -122,9 +122,9 @@ public class RemindLessonsForFreeUser
     /// <summary>
     /// Xác định nếu quay về màn FirstLorrorixCall từ màn l1New hay không ?.
     /// </summary>
-    public static void SetBackFromFisrtLorrorixCallValue(bool val = false)
+    public static void SetBackFromFisrtLorrorixCallValue(bool isBack = false)
     {
-        isBackFromFisrtLorrorixCall = val;
+        isBackFromFisrtLorrorixCall = isBack;
     }
     /// <summary>
     /// Xác định nếu quay về màn FirstLorrorixCall từ màn l1New thì bật popup.
@@ -213,7 +213,7 @@ public class RemindLessonsForFreeUser
     /// <summary>
     /// Cập điểm 1 part l1New.
     /// </summary>
-    private static async UniTaskVoid UpPointByPart(int idPart, int stickerIdTemp)
+    private static async UniTaskVoid UpPointByPart(int idPart, int stickerId)
     {
         string profileid = PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID, -1).ToString();
         string token = PlayerPrefs.GetString(DataInfo.KEY_TOKEN, "");
@@ -223,17 +223,17 @@ public class RemindLessonsForFreeUser
         string unitid = DataManager.Instance.getIdUnit().ToString();
         string lessonid = DataManager.Instance.getIdLesson().ToString();
         string partid = idPart.ToString();
-        float f1mins = 10f;
-        string weight = f1mins.ToString();
+        float partWeight = 10f;
+        string weight = partWeight.ToString();
 
 
         if (DataManager.Instance.babilalaDictionary.dicTotalPart.ContainsKey(partid))
         {
-            DataManager.Instance.babilalaDictionary.dicTotalPart[partid] = f1mins;
+            DataManager.Instance.babilalaDictionary.dicTotalPart[partid] = partWeight;
         }
         else
         {
-            DataManager.Instance.babilalaDictionary.dicTotalPart.Add(partid, f1mins);
+            DataManager.Instance.babilalaDictionary.dicTotalPart.Add(partid, partWeight);
         }
 
         UpPoint upPointResult = new UpPoint();
@@ -242,13 +242,13 @@ public class RemindLessonsForFreeUser
         string bodyListStep = JsonConvert.SerializeObject(upPointResult.steps);
         APIRequest.instance.TaskUpPointWhenSkip(profileid, token, levelid,
             unitid, lessonid, partid, weight,
-            bodyListStep, userID, stickerIdTemp).Forget();
+            bodyListStep, userID, stickerId).Forget();
     }
-    public static async UniTaskVoid L1NewUpPartPointFake(int idPart, int stickerIdTemp)
+    public static async UniTaskVoid L1NewUpPartPointFake(int idPart, int stickerId)
     {
-        UpPointByPart(idPart, stickerIdTemp).Forget();
+        UpPointByPart(idPart, stickerId).Forget();
     }
-    private static async UniTaskVoid UpPointByPart(int levelId, int unitId, int lessonId, int partId, int stickerIdTemp)
+    private static async UniTaskVoid UpPointByPart(int levelId, int unitId, int lessonId, int partId, int stickerId)
     {
         string profileid = PlayerPrefs.GetInt(DataInfo.KEY_PROFILE_ID, -1).ToString();
         string token = PlayerPrefs.GetString(DataInfo.KEY_TOKEN, "");
@@ -258,17 +258,17 @@ public class RemindLessonsForFreeUser
         string unitid = unitId.ToString();
         string lessonid = lessonId.ToString();
         string partid = partId.ToString();
-        float f1mins = 10f;
-        string weight = f1mins.ToString();
+        float partWeight = 10f;
+        string weight = partWeight.ToString();
 
 
         if (DataManager.Instance.babilalaDictionary.dicTotalPart.ContainsKey(partid))
         {
-            DataManager.Instance.babilalaDictionary.dicTotalPart[partid] = f1mins;
+            DataManager.Instance.babilalaDictionary.dicTotalPart[partid] = partWeight;
         }
         else
         {
-            DataManager.Instance.babilalaDictionary.dicTotalPart.Add(partid, f1mins);
+            DataManager.Instance.babilalaDictionary.dicTotalPart.Add(partid, partWeight);
         }
 
         UpPoint upPointResult = new UpPoint();
@@ -277,11 +277,11 @@ public class RemindLessonsForFreeUser
         string bodyListStep = JsonConvert.SerializeObject(upPointResult.steps);
         APIRequest.instance.TaskUpPointWhenSkip(profileid, token, levelid,
             unitid, lessonid, partid, weight,
-            bodyListStep, userID, stickerIdTemp).Forget();
+            bodyListStep, userID, stickerId).Forget();
     }
-    public static async UniTaskVoid L1NewUpPartPointFake(int idLevel, int idUnit, int idLesson, int idPart, int idStickerTemp)
+    public static async UniTaskVoid L1NewUpPartPointFake(int idLevel, int idUnit, int idLesson, int idPart, int idSticker)
     {
-        UpPointByPart(idLevel, idUnit, idLesson, idPart, idStickerTemp).Forget();
+        UpPointByPart(idLevel, idUnit, idLesson, idPart, idSticker).Forget();
     }
     /// <summary>
     /// Xác nhận user có được mở khóa {L1San , L2New}
@@ -330,16 +330,16 @@ public class PrepareLessonObjectUpPoint
         }
         return false;
     }
-    public bool IsContainPartId(int partIdTemp)
+    public bool IsContainPartId(int partId)
     {
-        if (partIdList.Exists(x => x == partIdTemp))
+        if (partIdList.Exists(x => x == partId))
         {
             return true;
         }
         return false;
     }
-    public bool IsLastPart(int partIdTemp)
+    public bool IsLastPart(int partId)
     {
-        return partIdList[partIdList.Count - 1] == partIdTemp;
+        return partIdList[partIdList.Count - 1] == partId;
     }
 }
