@@ -14,10 +14,10 @@ namespace MHBLNormalNew
             // later.
             Invoke(nameof(OnClose), 3);
             
-            TrackingCTAFooter();
+            TrackingCTAForm3();
         }
         
-        private void TrackingCTAFooter()
+        private void TrackingCTAForm3()
         {
             MHBLClass.Tracking_Normal_MHBL2_CTA_Form3();
         }
