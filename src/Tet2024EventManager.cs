@@ -193,7 +193,7 @@ public class Tet2024EventManager
     
     private static void SendStickerIDRequest(int stickerId)
     {
-        APIRequest.instance.TaskSaveStickerTet2024(stickerId).Forget();;
+        APIRequest.instance.TaskSaveStickerTet2024(stickerId).Forget();
     }
 
     private static bool CanOpenSpecialLixi()
