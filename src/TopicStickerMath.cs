@@ -91,8 +91,7 @@ public class TopicStickerMath : MonoBehaviour
             Define.LoadImage(currentTopicInfomation.icon2, this.gameObject);
         }
 
-        string name = nameTopic;
-        topicNameText.text = name;
+        topicNameText.text = nameTopic;
 
 
         int stickerUnlocked = 0;
