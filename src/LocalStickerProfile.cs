@@ -178,9 +178,9 @@ public class LocalStickerProfile
             weeklyStickerCount++;
             PlayerPrefs.SetInt("WeeklyStickerCount", weeklyStickerCount);
 
-            int num = PlayerPrefs.GetInt("numOfUnlockSticker", 0);
-            num++;
-            PlayerPrefs.SetInt("numOfUnlockSticker", num);
+            int unlockStickerCount = PlayerPrefs.GetInt("numOfUnlockSticker", 0);
+            unlockStickerCount++;
+            PlayerPrefs.SetInt("numOfUnlockSticker", unlockStickerCount);
         }
         else
         {
