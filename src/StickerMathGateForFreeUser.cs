@@ -23,15 +23,15 @@ public class StickerMathGateForFreeUser: FreeUserMathGate
             string rangeAge = DataManager.Instance.babilalaConfigAPI.rangeVerifyAgeFreeUserMathNew;
             if (!String.IsNullOrEmpty(rangeAge))
             {
-                string[] homo = rangeAge.Split('-');
+                string[] ageBounds = rangeAge.Split('-');
                 int min = 0, max = 0;
                 // A part that fails to parse keeps the previous static bound rather than
                 // overwriting it with 0.
-                if (int.TryParse(homo[0], out min))
+                if (int.TryParse(ageBounds[0], out min))
                 {
                     RemindLessonsForFreeUser.minAge = min;
                 }
-                if (int.TryParse(homo[1], out max))
+                if (int.TryParse(ageBounds[1], out max))
                 {
                     RemindLessonsForFreeUser.maxAge = max;
                 }
