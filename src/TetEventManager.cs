@@ -176,11 +176,11 @@ public class TetEventManager : MonoBehaviour
 
     private async UniTaskVoid GetPosStickerTet2025()
     {
-        string getValueEvent = await APIRequest.instance.TaskGetTet2024StickerPosition(DataManager.Instance.babilalaKeyProfile.profileid,
+        string posString = await APIRequest.instance.TaskGetTet2024StickerPosition(DataManager.Instance.babilalaKeyProfile.profileid,
             DataManager.Instance.babilalaKeyProfile.token,
             PanelSticker.EVENT2025_POSITION,"1");
 
-        if (!string.IsNullOrEmpty(getValueEvent))
+        if (!string.IsNullOrEmpty(posString))
         {
             JsonSerializerSettings jsonSettings = new JsonSerializerSettings
             {
@@ -188,7 +188,7 @@ public class TetEventManager : MonoBehaviour
                 MissingMemberHandling = MissingMemberHandling.Ignore
             };
             
-            var stickerPositions = JsonConvert.DeserializeObject<DataGetUserSeting>(getValueEvent, jsonSettings);
+            var stickerPositions = JsonConvert.DeserializeObject<DataGetUserSeting>(posString, jsonSettings);
             // Only result code "1" with non-null data replaces the cached positions.
             if (stickerPositions != null && "1".Equals(stickerPositions.resultCode) && stickerPositions.data != null)
             {
