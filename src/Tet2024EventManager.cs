@@ -137,9 +137,9 @@ public class Tet2024EventManager
             
             if (APIRequest.instance.profileUser.event_stickers_tet_2025.dataEvent != null && APIRequest.instance.profileUser.event_stickers_tet_2025.dataEvent.Count > 0)
             {
-                foreach (var temp in APIRequest.instance.profileUser.event_stickers_tet_2025.dataEvent)
+                foreach (var stickerId in APIRequest.instance.profileUser.event_stickers_tet_2025.dataEvent)
                 {
-                    localProfile.dataEvent.Add(temp);
+                    localProfile.dataEvent.Add(stickerId);
                 }
                 localProfile.dataEvent = localProfile.dataEvent.Distinct().ToList();
             }
