@@ -102,10 +102,10 @@ public class Tet2024DetailPanel : MonoBehaviour
         if (eventData.dataEvent.Count > 0)
         {
             //Loại bỏ nếu bị trùng giá trị
-            List<int> list = eventData.dataEvent.Distinct().ToList();
-            for (int i = 0; i < list.Count; i++)
+            List<int> stickerIds = eventData.dataEvent.Distinct().ToList();
+            for (int i = 0; i < stickerIds.Count; i++)
             {
-                itemId = list[i];
+                itemId = stickerIds[i];
                 GameObject obj = Instantiate(itemPrefab, rootOnBg);
                 obj.name = itemId.ToString();
                 item = obj.GetComponent<Tet2024StickerItem>();
@@ -143,9 +143,9 @@ public class Tet2024DetailPanel : MonoBehaviour
             sClickedItems = PlayerPrefs.GetString(PanelSticker.TET2025_INTERACTION_ITEMS,"");
         if(!string.IsNullOrEmpty(sClickedItems)){
             
-            string[] items = sClickedItems.Split(',');
+            string[] clickedIds = sClickedItems.Split(',');
             int value = 0;
-            foreach(string clicked in items){
+            foreach(string clicked in clickedIds){
                 if(int.TryParse(clicked, out value)){
                     clickedItems.Add(value);
                 }
@@ -202,8 +202,8 @@ public class Tet2024DetailPanel : MonoBehaviour
                     if (posSticker.ContainsKey(itemIDString)) {
                         var pos = posSticker[itemID.ToString()];
                         if (pos.Length >= 2) {
-                            Vector2 vector2 = new Vector2(pos[0], pos[1]);
-                            item.SetPosition(vector2);
+                            Vector2 savedPos = new Vector2(pos[0], pos[1]);
+                            item.SetPosition(savedPos);
                         }
                     }
                 }
@@ -283,7 +283,7 @@ public class Tet2024DetailPanel : MonoBehaviour
     /// <summary>
     /// The result is ignored; the panel closes whether or not the update succeeded.
     /// </summary>
-    private void CallbackApiUpdateUserSetting(bool callback) {
+    private void CallbackApiUpdateUserSetting(bool isSuccess) {
         gameObject.SetActive(false);
     }
 }
