@@ -26,9 +26,9 @@ public class Tet2024StickerListMenu : MonoBehaviour
     {
         if (items != null && items.Count > 0)
         {
-            foreach (var temp in items)
+            foreach (var sticker in items)
             {
-                temp?.PlayBeginAnim();
+                sticker?.PlayBeginAnim();
             }
         }
 
@@ -129,7 +129,7 @@ public class Tet2024StickerListMenu : MonoBehaviour
             var localPos = items[i]?.GetComponent<RectTransform>().anchoredPosition;
             // Value assumes every slot in items is set. A null entry would throw here.
             Vector2 currentPos = localPos.Value;
-            float[] e = new float[3]
+            float[] stickerPos = new float[3]
             {
                 currentPos.x,
                 currentPos.y,
@@ -139,11 +139,11 @@ public class Tet2024StickerListMenu : MonoBehaviour
             var currentKey = items[i].GetStickerIDString();
             if (posSticker.ContainsKey(currentKey))
             {
-                posSticker[currentKey] = e;
+                posSticker[currentKey] = stickerPos;
             }
             else
             {
-                posSticker.Add(currentKey, e);   
+                posSticker.Add(currentKey, stickerPos);   
             }
         }
 
@@ -164,7 +164,7 @@ public class Tet2024StickerListMenu : MonoBehaviour
 
     }
 
-    private void CallbackApiUpdateUserSetting(bool callback)
+    private void CallbackApiUpdateUserSetting(bool isSuccess)
     {
         
     }
