@@ -130,9 +130,9 @@ public class PanelSticker : MonoBehaviour
     /// Builds one topic entry per server topic, then runs InitData; with a false result nothing is
     /// built and InitData never runs.
     /// </summary>
-    public void CallbackListStickerTopic(bool callback)
+    public void CallbackListStickerTopic(bool isSuccess)
     {
-        if (callback)
+        if (isSuccess)
         {
             // Read once, so every topic in this pass is compared against the same profile level.
             var levelProfileCurr = APIRequest.instance.GetMaxLevelIdInProfile();
