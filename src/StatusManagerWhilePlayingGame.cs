@@ -436,15 +436,15 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     /// <summary>
     /// Only the first part listed for the next lesson is prefetched.
     /// </summary>
-    private void callbackDownloadNext(int idLesson, bool callack)
+    private void callbackDownloadNext(int idLesson, bool isSuccess)
     {
-        if (callack)
+        if (isSuccess)
         {
             if (LessonAndPartIdentity.partIdentityNgam.Count > 0)
             {
-                int _lstIdPartTmp = LessonAndPartIdentity.partIdentityNgam[0].partIdentity;
+                int _firstPartId = LessonAndPartIdentity.partIdentityNgam[0].partIdentity;
                 List<int> _ListPartId = new List<int>();
-                _ListPartId.Add(_lstIdPartTmp);
+                _ListPartId.Add(_firstPartId);
                 bool downForCurrentLevel = false;
                 StartCoroutine(DownloadNgam(idLesson, _ListPartId, downForCurrentLevel));
             }
@@ -475,11 +475,11 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             && !_isLiveClass
             && !hasPartInfoDataLocal)
         {
-            var _paratInfo = new InfoDownloadPart();
-            _paratInfo.idLesson = DataManager.Instance.getIdLesson().ToString();
-            _paratInfo.idPart = DataManager.Instance.getIdPart().ToString();
-            _paratInfo.isDownloaded = true;
-            DataManager.Instance.babilalaPlayerFrebs.localDownloadPart.addPartInfo(_paratInfo);
+            var _partInfo = new InfoDownloadPart();
+            _partInfo.idLesson = DataManager.Instance.getIdLesson().ToString();
+            _partInfo.idPart = DataManager.Instance.getIdPart().ToString();
+            _partInfo.isDownloaded = true;
+            DataManager.Instance.babilalaPlayerFrebs.localDownloadPart.addPartInfo(_partInfo);
 
             string _timeTracker = getTimeTracking(mDownloadTime, false);
             string _timeTrackerJalnenix = getTimeTracking(mDownloadTime, true);
@@ -717,19 +717,19 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 int partId = DataManager.Instance.getIdPart();
                 // Find returns null for a part id not in partIdentity. The next line would then
                 // throw.
-                PartResourcesStatus isPartFound = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
-                isPartFound.statusDoneResources = false;
+                PartResourcesStatus partStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
+                partStatus.statusDoneResources = false;
 
                 DataGameMapper dgm = new DataGameMapper();
                 dgm.StartNewData(partId, true).Forget();
-                isPartFound = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
+                partStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
 
-                // isPartFound is the same reference found at 672 unless the re-fetch replaced the
+                // partStatus is the same reference found at 672 unless the re-fetch replaced the
                 // list entry. The lambda watches whichever instance the second Find returned.
                 yield return new WaitUntil(() =>
                 {
 
-                    return isPartFound.statusDoneResources;
+                    return partStatus.statusDoneResources;
                 });
                 assetBundleRequest = AssetBundle.LoadFromFileAsync(bundleDatapath);
                 yield return assetBundleRequest;
@@ -842,16 +842,16 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 }
                 DeletedFile(bundleData).Forget();
                 int partId = DataManager.Instance.getIdPart();
-                PartResourcesStatus isPartFound = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
-                isPartFound.statusDoneResources = false;
+                PartResourcesStatus partStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
+                partStatus.statusDoneResources = false;
 
                 DataGameMapper dgm = new DataGameMapper();
                 dgm.StartNewData(partId, true).Forget();
-                isPartFound = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
+                partStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
 
                 yield return new WaitUntil(() =>
                 {
-                    return isPartFound.statusDoneResources;
+                    return partStatus.statusDoneResources;
                 });
                 tracingGame = AssetBundle.LoadFromFileAsync(bundleData);
                 yield return tracingGame;
@@ -883,9 +883,9 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         }
         else if (platformID == eGamePlatform.G_PLATFORM_EXTRA_RACING)
         {
-            AssetBundleCreateRequest tracingGame = AssetBundle.LoadFromFileAsync(bundleData);
-            yield return tracingGame;
-            var ab = tracingGame.assetBundle;
+            AssetBundleCreateRequest racingGame = AssetBundle.LoadFromFileAsync(bundleData);
+            yield return racingGame;
+            var ab = racingGame.assetBundle;
             if (ab == null)
             {
                 try
@@ -904,21 +904,21 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 }
                 DeletedFile(bundleData).Forget();
                 int partId = DataManager.Instance.getIdPart();
-                PartResourcesStatus isPartFound = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
-                isPartFound.statusDoneResources = false;
+                PartResourcesStatus partStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
+                partStatus.statusDoneResources = false;
 
                 DataGameMapper dgm = new DataGameMapper();
                 dgm.StartNewData(partId, true).Forget();
-                isPartFound = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
+                partStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
 
                 yield return new WaitUntil(() =>
                 {
-                    return isPartFound.statusDoneResources;
+                    return partStatus.statusDoneResources;
                 });
 
-                tracingGame = AssetBundle.LoadFromFileAsync(bundleData);
-                yield return tracingGame;
-                ab = tracingGame.assetBundle;
+                racingGame = AssetBundle.LoadFromFileAsync(bundleData);
+                yield return racingGame;
+                ab = racingGame.assetBundle;
 
             }
             if (ab != null)
@@ -932,8 +932,8 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     // Racing games are parented to mExtraPlaceholder, not gameRoot. Their end
                     // callback is OnExtraGameDone, which ends the whole part.
                     mGamePlaceholder = Instantiate(gameObj, mExtraPlaceholder.transform) as GameObject;
-                    RacingGame.GameManager m = mGamePlaceholder.GetComponent<RacingGame.GameManager>();
-                    m.SetBundleData(ab);
+                    RacingGame.GameManager racingGameManager = mGamePlaceholder.GetComponent<RacingGame.GameManager>();
+                    racingGameManager.SetBundleData(ab);
                     mGamePlaceholder.GetComponent<RacingGame.GameManager>().SetGameID(gameID);
                     mGamePlaceholder.GetComponent<RacingGame.GameManager>().RegisterEndgame(new RacingGame.GameManager.GameEndCallback(OnExtraGameDone));
                     mGamePlaceholder.GetComponent<RacingGame.GameManager>().RegisterUpPointHandler(new RacingGame.QuestionController.UpPointHanler(SetGamePointObject));
@@ -951,10 +951,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         }
     }
 
-    protected bool IsExtraGame(eGamePlatform flatform)
+    protected bool IsExtraGame(eGamePlatform platform)
     {
-        if (flatform == eGamePlatform.G_PLATFORM_EXTRA_RACING ||
-            flatform == eGamePlatform.G_PLATFORM_EXTRA_TRACING)
+        if (platform == eGamePlatform.G_PLATFORM_EXTRA_RACING ||
+            platform == eGamePlatform.G_PLATFORM_EXTRA_TRACING)
         {
             return true;
         }
