@@ -746,7 +746,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             GameObject gameObj = gameLoadingRequest.asset as GameObject;
             if (gameObj != null)
             {
-                mGamePlaceholder = GameObject.Instantiate(gameObj, parent.transform) as GameObject;
+                mGamePlaceholder = GameObject.Instantiate(gameObj, parent.transform);
                 mGamePlaceholder.gameObject.name = "MiniGame";
                 mGamePlaceholder.gameObject.SetActive(false);
                 // The bundle is kept open only when the MiniGame asset was found; otherwise it is
@@ -869,7 +869,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
             if (gameObj != null)
             {
-                mGamePlaceholder = GameObject.Instantiate(gameObj, parent.transform) as GameObject;
+                mGamePlaceholder = GameObject.Instantiate(gameObj, parent.transform);
                 mGamePlaceholder.GetComponent<TracingGame.GameManager>().SetBundleData(ab);
                 mGamePlaceholder.GetComponent<TracingGame.GameManager>().SetGameID(gameID);
                 mGamePlaceholder.GetComponent<TracingGame.GameManager>().RegisterEndgame(new TracingGame.GameManager.GameEndCallback(NextStep));
@@ -931,7 +931,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 {
                     // Racing games are parented to mExtraPlaceholder, not gameRoot. Their end
                     // callback is OnExtraGameDone, which ends the whole part.
-                    mGamePlaceholder = Instantiate(gameObj, mExtraPlaceholder.transform) as GameObject;
+                    mGamePlaceholder = Instantiate(gameObj, mExtraPlaceholder.transform);
                     RacingGame.GameManager racingGameManager = mGamePlaceholder.GetComponent<RacingGame.GameManager>();
                     racingGameManager.SetBundleData(ab);
                     mGamePlaceholder.GetComponent<RacingGame.GameManager>().SetGameID(gameID);
@@ -976,7 +976,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             GameObject _gamePlaceholder = _assetBundle.LoadAsset<GameObject>("StoryGameCtrl");
             if (_gamePlaceholder != null)
             {
-                GameObject _game = Instantiate(_gamePlaceholder, parent) as GameObject;
+                GameObject _game = Instantiate(_gamePlaceholder, parent);
 
                 _game.SetActive(false);
                 StoryGame.StoryCtrl _gameCtrl = _game.GetComponent<StoryGame.StoryCtrl>();
@@ -1087,11 +1087,11 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             if (_platformType == 6)
             {
                 GameObject gameObjLoading = Resources.Load<GameObject>("GameVietChuNew_Resource");
-                gameObj = (GameObject)Instantiate(gameObjLoading, gameRoot);
+                gameObj = Instantiate(gameObjLoading, gameRoot);
             }
             else
             {
-                gameObj = (GameObject)Instantiate(GameType[_platformType], gameRoot);
+                gameObj = Instantiate(GameType[_platformType], gameRoot);
             }
             switch (_platformType)
             {
@@ -1271,7 +1271,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                                 {"PartId" , parId},
                                 {"DownloadTime", _timeTracker }
                             };
-                            UsingFirebaseAnalytic.instance.TriggerTimeDownloadMathFirebase(dataFirebase); ;
+                            UsingFirebaseAnalytic.instance.TriggerTimeDownloadMathFirebase(dataFirebase);
 
                             var dataJalnenix = new Dictionary<string, string>
                             {
@@ -1304,7 +1304,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 {"PartId" , _partIdLiveClassString},
                 {"DownloadTime", _timeTrackerLiveClass }
             };
-            UsingFirebaseAnalytic.instance.TriggerTimeDownloadLiveClassFirebase(data); ;
+            UsingFirebaseAnalytic.instance.TriggerTimeDownloadLiveClassFirebase(data);
 
             var dataJalnenix = new Dictionary<string, string>
             {
@@ -1518,10 +1518,11 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
     private InfoPerRound CreateInfoPerRound(string contentString, int point)
     {
-        InfoPerRound _infoPerRound = new InfoPerRound();
-        _infoPerRound.content = contentString;
-        _infoPerRound.point = point;
-        return _infoPerRound;
+        return new InfoPerRound
+        {
+            content = contentString,
+            point = point
+        };
     }
 
     #endregion
@@ -1579,7 +1580,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         {
             gameRoot.GetChild(0).gameObject.SetActive(false);
             SoundManager.instance.StopfxSource();
-            CategoryDetailController mCategoryDetailController = (object)this as CategoryDetailController;
+            CategoryDetailController mCategoryDetailController = this as CategoryDetailController;
             StartCoroutine(mCategoryDetailController.OnGameEnded());
             return;
         }
@@ -1675,7 +1676,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         {
             mExtraPlaceholder.transform.GetChild(0).gameObject.SetActive(false);
             SoundManager.instance.StopfxSource();
-            CategoryDetailController mCategoryDetailController = (object)this as CategoryDetailController;
+            CategoryDetailController mCategoryDetailController = this as CategoryDetailController;
             StartCoroutine(mCategoryDetailController.OnGameEnded());
             return;
         }
