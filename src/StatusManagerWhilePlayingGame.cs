@@ -84,7 +84,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         for (int i = 0; i < _currentPartData.listStepsId.Count; i++)
         {
             StepInfo _stepInfo = new StepInfo();
-            if (int.Parse(APIRequest.instance.dicData[_currentPartData.listStepsId[i].ToString()].platform_code.Split('.')[0]) == 7)
+            if (int.Parse(APIRequest.instance.dicData[_currentPartData.listStepsId[i].ToString()].platform_code.Split('.')[0]) == (int)eGamePlatform.G_PLATFORM_VIDEO_GAME)
             {
                 _stepInfo.point = 100;
             }
@@ -1019,7 +1019,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     yield return StartCoroutine(LoadExtraGame((eGamePlatform)_platformType, _currentPartData.listStepsId[i], bundleData, gameRoot));
                     // Type 100 does not go into listGame. It hides the default camera and canvas,
                     // and its end is reported through OnExtraGameDone rather than NextStep.
-                    if (_platformType == 100)
+                    if (_platformType == (int)eGamePlatform.G_PLATFORM_EXTRA_RACING)
                     {
                         mDefaultCamera.SetActive(false);
                         mDefaultCanvas.SetActive(false);
@@ -1032,7 +1032,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     }
                     continue;
                 }
-                else if (_platformType == 101)
+                else if (_platformType == (int)eGamePlatform.G_PLATFORM_STORY_LVL3)
                 {
                     GameObject _gameObject = LoadStoryLvl3Game((eGamePlatform)_platformType, _currentPartData.listStepsId[i], bundleData, gameRoot);
                     if (_gameObject != null)
