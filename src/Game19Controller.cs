@@ -49,7 +49,7 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
         isWinner
     }
 
-    int temp;
+    int roundCount;
     int idQuesAns;
 
     int countAns;
@@ -129,7 +129,7 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
         }
     }
 
-    private Sprite SetSpriteQuestionDirect(int step, int pos)
+    private Sprite GetSpriteQuestionDirect(int step, int pos)
     {
         if (step >= 0 &&
             GameDataPool.resources[gameID.ToString()].allSprite.TryGetValue("step" + step.ToString(),
@@ -252,7 +252,7 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
                 activeTweens.Add(null);
             }
 
-            SetupAnswersPerRound(item, i, answer[temp].resource[i]);
+            SetupAnswersPerRound(item, i, answer[roundCount].resource[i]);
             StartScaleEffect(item.transform, i);
         }
 
@@ -269,7 +269,7 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
         var img = go.GetComponent<Image>();
         if (img != null)
         {
-            img.sprite = SetSpriteQuestionDirect(idQuesAns, indexOfNode);
+            img.sprite = GetSpriteQuestionDirect(idQuesAns, indexOfNode);
             img.type = Image.Type.Simple;
             img.SetNativeSize();
             img.rectTransform.localPosition = nodeData.localPos[0];
@@ -324,41 +324,41 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
         List<Answer> answer = data.answers;
         #region Save point
 
-        // Saves the result of the round just finished (temp - 1) before loading the next; the
-        // first call has temp 0 and nothing to save.
-        if (temp > 0 && APIRequest.instance.upPoint.steps.TryGetValue(gameID.ToString(), out var upPoint))
+        // Saves the result of the round just finished (roundCount - 1) before loading the next;
+        // the first call has roundCount 0 and nothing to save.
+        if (roundCount > 0 && APIRequest.instance.upPoint.steps.TryGetValue(gameID.ToString(), out var upPoint))
         {
-            if (upPoint.result.ContainsKey(data.answers[temp - 1].id.ToString()))
+            if (upPoint.result.ContainsKey(data.answers[roundCount - 1].id.ToString()))
             {
-                upPoint.result[data.answers[temp - 1].id.ToString()] =
+                upPoint.result[data.answers[roundCount - 1].id.ToString()] =
                     CreateInfoPerRound(content, roundPoint);
             }
             else
             {
-                upPoint.result.Add(data.answers[temp - 1].id.ToString(),
+                upPoint.result.Add(data.answers[roundCount - 1].id.ToString(),
                     CreateInfoPerRound(content, roundPoint));
             }
         }
 
         #endregion
 
-        if (temp < answer.Count)
+        if (roundCount < answer.Count)
         {
-            idQuesAns = answer[temp].id.Value;
-            countAns = answer[temp].resource.Count;
-            content = GetContentPerRound(answer[temp].resource);
-            ResultQA.res = GetTrueAnswer(answer[temp].resource);
+            idQuesAns = answer[roundCount].id.Value;
+            countAns = answer[roundCount].resource.Count;
+            content = GetContentPerRound(answer[roundCount].resource);
+            ResultQA.res = GetTrueAnswer(answer[roundCount].resource);
 
             // Script ids are looked up by round index, the position in the ';'-separated
             // data.scriptId list; a missing entry gives null.
-            mCurrentScriptId = GetScriptId(temp);
+            mCurrentScriptId = GetScriptId(roundCount);
             SetupAllAnswers();
 
             SetPhase1HippoAnim(HIPPO_1_ANIM.isIdle.ToString());
 
-            // temp advances before the question plays, so from here on it is one past the index of
-            // the round being shown.
-            temp++;
+            // roundCount advances before the question plays, so from here on it is one past the
+            // index of the round being shown.
+            roundCount++;
             btnClick = 0;
             roundPoint = 0;
             yield return StartCoroutine(PlayFirstQuestionClip(idQuesAns));
@@ -377,7 +377,7 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
         }
     }
 
-    IEnumerator CheckCondition(int result)
+    IEnumerator CheckCondition(int pickedIndex)
     {
         // All buttons are disabled while feedback plays so a second click cannot overlap this
         // check.
@@ -390,7 +390,7 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
 
         #region Context
 
-        bool isCorrect = ResultQA.res == result;
+        bool isCorrect = ResultQA.res == pickedIndex;
 
         if (isCorrect == true)
         {
@@ -420,7 +420,7 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
         else
         {
             PlayAudioClip(mFalseClip);
-            Shake(result);
+            Shake(pickedIndex);
             SetPhase1HippoAnim(HIPPO_1_ANIM.isFalse.ToString());
 
         }
@@ -431,11 +431,11 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
 
         yield return new WaitForSeconds(0.5f);
 
-        yield return StartCoroutine(PlayAnswerClip(idQuesAns, result, () =>
+        yield return StartCoroutine(PlayAnswerClip(idQuesAns, pickedIndex, () =>
         {
             if (isCorrect == true)
             {
-                NextPhase(result);
+                NextPhase(pickedIndex);
             }
             else
             {
@@ -455,14 +455,14 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
 
     private void NextPhase(int indexNode)
     {
-        // NextPhase runs at most once per round; temp was already advanced in BindingRound, so it
-        // identifies the current round.
-        if (mPhase2ShowList.Exists(x => x == temp))
+        // NextPhase runs at most once per round; roundCount was already advanced in BindingRound,
+        // so it identifies the current round.
+        if (mPhase2ShowList.Exists(x => x == roundCount))
         {
             return;
         }
 
-        mPhase2ShowList.Add(temp);
+        mPhase2ShowList.Add(roundCount);
 
         if (activeTweens != null && activeTweens.Count > 0)
         {
@@ -674,7 +674,7 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
 
     IEnumerator PlayFirstQuestionClip(int pos)
     {
-        AudioClip _qClip = SetQuestionAudioClip(pos);
+        AudioClip _qClip = GetQuestionAudioClip(pos);
         if (_qClip != null)
         {
             //Play clip question here + play animation
@@ -686,7 +686,7 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
         }
     }
 
-    private AudioClip SetQuestionAudioClip(int pos)
+    private AudioClip GetQuestionAudioClip(int pos)
     {
         List<Audio_Details> audios = new List<Audio_Details>();
         // Question audio is found by round id in resourceName; null if absent, and the question is
@@ -704,7 +704,7 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
         return null;
     }
 
-    private AudioClip SetAnswerAudioClip(int step, int name)
+    private AudioClip GetAnswerAudioClip(int step, int name)
     {
         List<Audio_Details> audios = new List<Audio_Details>();
         if (GameDataPool.resources[gameID.ToString()].allAudio.TryGetValue("step" + step.ToString(),
@@ -723,7 +723,7 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
 
     IEnumerator PlayAnswerClip(int step, int name, Action action)
     {
-        AudioClip _qClip = SetAnswerAudioClip(step, name);
+        AudioClip _qClip = GetAnswerAudioClip(step, name);
         if (_qClip != null)
         {
             SoundManager.instance.PlayClip(_qClip);
@@ -740,7 +740,7 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
 
     IEnumerator PlaySecondQuestionClip(int pos)
     {
-        AudioClip _qClip = SetQuestionAudio2Clip(pos);
+        AudioClip _qClip = GetQuestionAudio2Clip(pos);
         if (_qClip != null)
         {
             //Play clip question here + play animation
@@ -752,7 +752,7 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
         }
     }
 
-    private AudioClip SetQuestionAudio2Clip(int pos)
+    private AudioClip GetQuestionAudio2Clip(int pos)
     {
         List<Audio_Details> audios = new List<Audio_Details>();
         if (GameDataPool.resources[gameID.ToString()].allAudio.TryGetValue("quesAudioSecond", out audios)) {
@@ -1104,7 +1104,7 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
 
     async UniTaskVoid RequestHomonymList()
     {
-        var oneString = "";
+        var wordList = "";
 
         // Builds a comma-separated list of every word across all rounds, e.g. "red apple" and
         // "cat" give "red,apple,cat".
@@ -1114,14 +1114,14 @@ public class Game19Controller : MonoBehaviour, ISpeechToTextListener
             var str = GetContentPerRound(item.resource);
             foreach (var word in RemoveSpecChars(str).Split(' '))
             {
-                oneString += word + ",";
+                wordList += word + ",";
             }
         }
 
         // Drops the trailing comma; with no words at all the string is empty and this Remove
         // throws.
-        oneString = oneString.Remove(oneString.Length - 1, 1);
-        var result = await APIRequest.instance.TaskGetTuDongAm(oneString);
+        wordList = wordList.Remove(wordList.Length - 1, 1);
+        var result = await APIRequest.instance.TaskGetTuDongAm(wordList);
         tuDongAmJson = new TuDongAm();
         tuDongAmJson.tuDongAmIspeak = new Dictionary<string, TrueFalse>();
         tuDongAmJson.tuDongAmIspeak =
