@@ -200,25 +200,25 @@ public class LiveClassControler : MonoBehaviour
                     }
 
                     //tắt hướng dẫn của ISpeak
-                    GameISpeakManager speakIspaek = listGame[mStepGameIndex].gameObject.GetComponent<GameISpeakManager>();
-                    if (speakIspaek != null)
+                    GameISpeakManager iSpeakManager = listGame[mStepGameIndex].gameObject.GetComponent<GameISpeakManager>();
+                    if (iSpeakManager != null)
                     {
-                        speakIspaek.isShowGuide = false;
+                        iSpeakManager.isShowGuide = false;
                     }
 
-                    EduMiniGame listenIspaek = listGame[mStepGameIndex].gameObject.GetComponent<EduMiniGame>();
-                    if (listenIspaek != null)
+                    EduMiniGame miniGame = listGame[mStepGameIndex].gameObject.GetComponent<EduMiniGame>();
+                    if (miniGame != null)
                     {
                         mProcessIsShowing = true;
                         ActiveProcess(true, 10);
 
                         // The mini-game gets a 10 s limit to match the progress bar. The 999 start
                         // time keeps its own countdown from showing within that limit.
-                        listenIspaek.mLimitTime = 10;
-                        listenIspaek.mStartShowCountdownTime = 999;
-                        LiveClassController.GameIdLiveClass = listenIspaek.GetGameID();
+                        miniGame.mLimitTime = 10;
+                        miniGame.mStartShowCountdownTime = 999;
+                        LiveClassController.GameIdLiveClass = miniGame.GetGameID();
                         DataManager.Instance.babilalaKeyBool.isShowEffectStar = true;
-                        listenIspaek.StartIntro();
+                        miniGame.StartIntro();
                     }
                     mStepGameIndex += 1;
                 }
@@ -443,24 +443,24 @@ public class LiveClassControler : MonoBehaviour
             // Both indices are recomputed from the new position, pointing one past the last entry
             // already passed; past the last entry they equal the list's count, so nothing is shown
             // again.
-            var count = listAppearanceTime.Count - 1;
-            for (var i = count; i >= 0; i--)
+            var lastGameIndex = listAppearanceTime.Count - 1;
+            for (var i = lastGameIndex; i >= 0; i--)
             {
                 if (videoTime + totalTimeDelta > listAppearanceTime[i])
                 {
                     mStepGameIndex = i + 1;
-                    mStepGameIndex = Mathf.Clamp(mStepGameIndex, 0, count + 1);
+                    mStepGameIndex = Mathf.Clamp(mStepGameIndex, 0, lastGameIndex + 1);
                     break;
                 }
             }
 
-            var count2 = listRankingTime.Count - 1;
-            for (var i = count2; i >= 0; i--)
+            var lastRankingIndex = listRankingTime.Count - 1;
+            for (var i = lastRankingIndex; i >= 0; i--)
             {
                 if (videoTime + totalTimeDelta > listRankingTime[i])
                 {
                     mStepRankIndex = i + 1;
-                    mStepRankIndex = Mathf.Clamp(mStepRankIndex, 0, count2 + 1);
+                    mStepRankIndex = Mathf.Clamp(mStepRankIndex, 0, lastRankingIndex + 1);
                     break;
                 }
             }
@@ -595,13 +595,13 @@ public class LiveClassControler : MonoBehaviour
         DataManager.Instance.babilalaKeyBool.isShowEffectStar = false;
     }
 
-    void EndUpPoint(bool result, string res2)
+    void EndUpPoint(bool result, string message)
     {
     }
 
-    void CallbackApiGetRankingLiveClass(bool callback)
+    void CallbackApiGetRankingLiveClass(bool isSuccess)
     {
-        if (callback)
+        if (isSuccess)
         {
             for (int i = 0; i < APIRequest.instance.rankingLiveClass.data.Count; i++)
             {
@@ -858,7 +858,7 @@ public class LiveClassControler : MonoBehaviour
     {
         vp.url = APIRequest.instance.dataGameLiveClass.data.info.videoPath;
         vp.Prepare();
-        for (var elapsedTime1st = 15; elapsedTime1st >= 0; elapsedTime1st--)
+        for (var checksLeft1st = 15; checksLeft1st >= 0; checksLeft1st--)
         {
             if (vp.isPrepared)
             {
@@ -873,7 +873,7 @@ public class LiveClassControler : MonoBehaviour
             vp.Stop();
             vp.url = APIRequest.instance.dataGameLiveClass.data.info.videoPath2;
             vp.Prepare();
-            for (var elapsedTime2nd = 15; elapsedTime2nd >= 0; elapsedTime2nd--)
+            for (var checksLeft2nd = 15; checksLeft2nd >= 0; checksLeft2nd--)
             {
                 if (vp.isPrepared)
                 {
@@ -978,9 +978,9 @@ public class LiveClassControler : MonoBehaviour
         }
     }
 
-    void CallbackReactInfo(bool callback)
+    void CallbackReactInfo(bool isSuccess)
     {
-        if (callback)
+        if (isSuccess)
         {
             StartCoroutine(DelayTimeReactInfo());
         }
@@ -1009,26 +1009,26 @@ public class LiveClassControler : MonoBehaviour
     /// </summary>
     string GetTimeMoveStr(double time)
     {
-        int second = (int)(time / 60);
-        int minute = (int)(time % 60);
+        int minutes = (int)(time / 60);
+        int seconds = (int)(time % 60);
         string strP;
-        if (second < 10)
+        if (minutes < 10)
         {
-            strP = "0" + second.ToString();
+            strP = "0" + minutes.ToString();
         }
         else
         {
-            strP = second.ToString();
+            strP = minutes.ToString();
         }
 
         string strG;
-        if (minute < 10)
+        if (seconds < 10)
         {
-            strG = "0" + minute.ToString();
+            strG = "0" + seconds.ToString();
         }
         else
         {
-            strG = minute.ToString();
+            strG = seconds.ToString();
         }
         return strP + ":" + strG;
     }
