@@ -84,7 +84,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         for (int i = 0; i < _currentPartData.listStepsId.Count; i++)
         {
             StepInfo _stepInfo = new StepInfo();
-            if (int.Parse(APIRequest.instance.dicData[_currentPartData.listStepsId[i].ToString()].platform_code.Split('.')[0]) == 7)
+            if (int.Parse(APIRequest.instance.dicData[_currentPartData.listStepsId[i].ToString()].platform_code.Split('.')[0]) == (int)eGamePlatform.G_PLATFORM_VIDEO_GAME)
             {
                 _stepInfo.point = 100;
             }
@@ -436,15 +436,15 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
     /// <summary>
     /// Only the first part listed for the next lesson is prefetched.
     /// </summary>
-    private void callbackDownloadNext(int idLesson, bool callack)
+    private void callbackDownloadNext(int idLesson, bool isSuccess)
     {
-        if (callack)
+        if (isSuccess)
         {
             if (LessonAndPartIdentity.partIdentityNgam.Count > 0)
             {
-                int _lstIdPartTmp = LessonAndPartIdentity.partIdentityNgam[0].partIdentity;
+                int _firstPartId = LessonAndPartIdentity.partIdentityNgam[0].partIdentity;
                 List<int> _ListPartId = new List<int>();
-                _ListPartId.Add(_lstIdPartTmp);
+                _ListPartId.Add(_firstPartId);
                 bool downForCurrentLevel = false;
                 StartCoroutine(DownloadNgam(idLesson, _ListPartId, downForCurrentLevel));
             }
@@ -475,11 +475,11 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             && !_isLiveClass
             && !hasPartInfoDataLocal)
         {
-            var _paratInfo = new InfoDownloadPart();
-            _paratInfo.idLesson = DataManager.Instance.getIdLesson().ToString();
-            _paratInfo.idPart = DataManager.Instance.getIdPart().ToString();
-            _paratInfo.isDownloaded = true;
-            DataManager.Instance.babilalaPlayerFrebs.localDownloadPart.addPartInfo(_paratInfo);
+            var _partInfo = new InfoDownloadPart();
+            _partInfo.idLesson = DataManager.Instance.getIdLesson().ToString();
+            _partInfo.idPart = DataManager.Instance.getIdPart().ToString();
+            _partInfo.isDownloaded = true;
+            DataManager.Instance.babilalaPlayerFrebs.localDownloadPart.addPartInfo(_partInfo);
 
             string _timeTracker = getTimeTracking(mDownloadTime, false);
             string _timeTrackerJalnenix = getTimeTracking(mDownloadTime, true);
@@ -717,19 +717,19 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 int partId = DataManager.Instance.getIdPart();
                 // Find returns null for a part id not in partIdentity. The next line would then
                 // throw.
-                PartResourcesStatus isPartFound = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
-                isPartFound.statusDoneResources = false;
+                PartResourcesStatus partStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
+                partStatus.statusDoneResources = false;
 
                 DataGameMapper dgm = new DataGameMapper();
                 dgm.StartNewData(partId, true).Forget();
-                isPartFound = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
+                partStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
 
-                // isPartFound is the same reference found at 672 unless the re-fetch replaced the
+                // partStatus is the same reference found at 672 unless the re-fetch replaced the
                 // list entry. The lambda watches whichever instance the second Find returned.
                 yield return new WaitUntil(() =>
                 {
 
-                    return isPartFound.statusDoneResources;
+                    return partStatus.statusDoneResources;
                 });
                 assetBundleRequest = AssetBundle.LoadFromFileAsync(bundleDatapath);
                 yield return assetBundleRequest;
@@ -746,7 +746,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             GameObject gameObj = gameLoadingRequest.asset as GameObject;
             if (gameObj != null)
             {
-                mGamePlaceholder = GameObject.Instantiate(gameObj, parent.transform) as GameObject;
+                mGamePlaceholder = GameObject.Instantiate(gameObj, parent.transform);
                 mGamePlaceholder.gameObject.name = "MiniGame";
                 mGamePlaceholder.gameObject.SetActive(false);
                 // The bundle is kept open only when the MiniGame asset was found; otherwise it is
@@ -842,16 +842,16 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 }
                 DeletedFile(bundleData).Forget();
                 int partId = DataManager.Instance.getIdPart();
-                PartResourcesStatus isPartFound = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
-                isPartFound.statusDoneResources = false;
+                PartResourcesStatus partStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
+                partStatus.statusDoneResources = false;
 
                 DataGameMapper dgm = new DataGameMapper();
                 dgm.StartNewData(partId, true).Forget();
-                isPartFound = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
+                partStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
 
                 yield return new WaitUntil(() =>
                 {
-                    return isPartFound.statusDoneResources;
+                    return partStatus.statusDoneResources;
                 });
                 tracingGame = AssetBundle.LoadFromFileAsync(bundleData);
                 yield return tracingGame;
@@ -869,7 +869,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
             if (gameObj != null)
             {
-                mGamePlaceholder = GameObject.Instantiate(gameObj, parent.transform) as GameObject;
+                mGamePlaceholder = GameObject.Instantiate(gameObj, parent.transform);
                 mGamePlaceholder.GetComponent<TracingGame.GameManager>().SetBundleData(ab);
                 mGamePlaceholder.GetComponent<TracingGame.GameManager>().SetGameID(gameID);
                 mGamePlaceholder.GetComponent<TracingGame.GameManager>().RegisterEndgame(new TracingGame.GameManager.GameEndCallback(NextStep));
@@ -883,9 +883,9 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         }
         else if (platformID == eGamePlatform.G_PLATFORM_EXTRA_RACING)
         {
-            AssetBundleCreateRequest tracingGame = AssetBundle.LoadFromFileAsync(bundleData);
-            yield return tracingGame;
-            var ab = tracingGame.assetBundle;
+            AssetBundleCreateRequest racingGame = AssetBundle.LoadFromFileAsync(bundleData);
+            yield return racingGame;
+            var ab = racingGame.assetBundle;
             if (ab == null)
             {
                 try
@@ -904,21 +904,21 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 }
                 DeletedFile(bundleData).Forget();
                 int partId = DataManager.Instance.getIdPart();
-                PartResourcesStatus isPartFound = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
-                isPartFound.statusDoneResources = false;
+                PartResourcesStatus partStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
+                partStatus.statusDoneResources = false;
 
                 DataGameMapper dgm = new DataGameMapper();
                 dgm.StartNewData(partId, true).Forget();
-                isPartFound = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
+                partStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
 
                 yield return new WaitUntil(() =>
                 {
-                    return isPartFound.statusDoneResources;
+                    return partStatus.statusDoneResources;
                 });
 
-                tracingGame = AssetBundle.LoadFromFileAsync(bundleData);
-                yield return tracingGame;
-                ab = tracingGame.assetBundle;
+                racingGame = AssetBundle.LoadFromFileAsync(bundleData);
+                yield return racingGame;
+                ab = racingGame.assetBundle;
 
             }
             if (ab != null)
@@ -931,9 +931,9 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 {
                     // Racing games are parented to mExtraPlaceholder, not gameRoot. Their end
                     // callback is OnExtraGameDone, which ends the whole part.
-                    mGamePlaceholder = Instantiate(gameObj, mExtraPlaceholder.transform) as GameObject;
-                    RacingGame.GameManager m = mGamePlaceholder.GetComponent<RacingGame.GameManager>();
-                    m.SetBundleData(ab);
+                    mGamePlaceholder = Instantiate(gameObj, mExtraPlaceholder.transform);
+                    RacingGame.GameManager racingGameManager = mGamePlaceholder.GetComponent<RacingGame.GameManager>();
+                    racingGameManager.SetBundleData(ab);
                     mGamePlaceholder.GetComponent<RacingGame.GameManager>().SetGameID(gameID);
                     mGamePlaceholder.GetComponent<RacingGame.GameManager>().RegisterEndgame(new RacingGame.GameManager.GameEndCallback(OnExtraGameDone));
                     mGamePlaceholder.GetComponent<RacingGame.GameManager>().RegisterUpPointHandler(new RacingGame.QuestionController.UpPointHanler(SetGamePointObject));
@@ -951,10 +951,10 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         }
     }
 
-    protected bool IsExtraGame(eGamePlatform flatform)
+    protected bool IsExtraGame(eGamePlatform platform)
     {
-        if (flatform == eGamePlatform.G_PLATFORM_EXTRA_RACING ||
-            flatform == eGamePlatform.G_PLATFORM_EXTRA_TRACING)
+        if (platform == eGamePlatform.G_PLATFORM_EXTRA_RACING ||
+            platform == eGamePlatform.G_PLATFORM_EXTRA_TRACING)
         {
             return true;
         }
@@ -976,7 +976,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             GameObject _gamePlaceholder = _assetBundle.LoadAsset<GameObject>("StoryGameCtrl");
             if (_gamePlaceholder != null)
             {
-                GameObject _game = Instantiate(_gamePlaceholder, parent) as GameObject;
+                GameObject _game = Instantiate(_gamePlaceholder, parent);
 
                 _game.SetActive(false);
                 StoryGame.StoryCtrl _gameCtrl = _game.GetComponent<StoryGame.StoryCtrl>();
@@ -1019,7 +1019,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     yield return StartCoroutine(LoadExtraGame((eGamePlatform)_platformType, _currentPartData.listStepsId[i], bundleData, gameRoot));
                     // Type 100 does not go into listGame. It hides the default camera and canvas,
                     // and its end is reported through OnExtraGameDone rather than NextStep.
-                    if (_platformType == 100)
+                    if (_platformType == (int)eGamePlatform.G_PLATFORM_EXTRA_RACING)
                     {
                         mDefaultCamera.SetActive(false);
                         mDefaultCanvas.SetActive(false);
@@ -1032,7 +1032,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                     }
                     continue;
                 }
-                else if (_platformType == 101)
+                else if (_platformType == (int)eGamePlatform.G_PLATFORM_STORY_LVL3)
                 {
                     GameObject _gameObject = LoadStoryLvl3Game((eGamePlatform)_platformType, _currentPartData.listStepsId[i], bundleData, gameRoot);
                     if (_gameObject != null)
@@ -1087,11 +1087,11 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
             if (_platformType == 6)
             {
                 GameObject gameObjLoading = Resources.Load<GameObject>("GameVietChuNew_Resource");
-                gameObj = (GameObject)Instantiate(gameObjLoading, gameRoot);
+                gameObj = Instantiate(gameObjLoading, gameRoot);
             }
             else
             {
-                gameObj = (GameObject)Instantiate(GameType[_platformType], gameRoot);
+                gameObj = Instantiate(GameType[_platformType], gameRoot);
             }
             switch (_platformType)
             {
@@ -1271,7 +1271,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                                 {"PartId" , parId},
                                 {"DownloadTime", _timeTracker }
                             };
-                            UsingFirebaseAnalytic.instance.TriggerTimeDownloadMathFirebase(dataFirebase); ;
+                            UsingFirebaseAnalytic.instance.TriggerTimeDownloadMathFirebase(dataFirebase);
 
                             var dataJalnenix = new Dictionary<string, string>
                             {
@@ -1304,7 +1304,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 {"PartId" , _partIdLiveClassString},
                 {"DownloadTime", _timeTrackerLiveClass }
             };
-            UsingFirebaseAnalytic.instance.TriggerTimeDownloadLiveClassFirebase(data); ;
+            UsingFirebaseAnalytic.instance.TriggerTimeDownloadLiveClassFirebase(data);
 
             var dataJalnenix = new Dictionary<string, string>
             {
@@ -1518,10 +1518,11 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
 
     private InfoPerRound CreateInfoPerRound(string contentString, int point)
     {
-        InfoPerRound _infoPerRound = new InfoPerRound();
-        _infoPerRound.content = contentString;
-        _infoPerRound.point = point;
-        return _infoPerRound;
+        return new InfoPerRound
+        {
+            content = contentString,
+            point = point
+        };
     }
 
     #endregion
@@ -1579,7 +1580,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         {
             gameRoot.GetChild(0).gameObject.SetActive(false);
             SoundManager.instance.StopfxSource();
-            CategoryDetailController mCategoryDetailController = (object)this as CategoryDetailController;
+            CategoryDetailController mCategoryDetailController = this as CategoryDetailController;
             StartCoroutine(mCategoryDetailController.OnGameEnded());
             return;
         }
@@ -1675,7 +1676,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         {
             mExtraPlaceholder.transform.GetChild(0).gameObject.SetActive(false);
             SoundManager.instance.StopfxSource();
-            CategoryDetailController mCategoryDetailController = (object)this as CategoryDetailController;
+            CategoryDetailController mCategoryDetailController = this as CategoryDetailController;
             StartCoroutine(mCategoryDetailController.OnGameEnded());
             return;
         }
