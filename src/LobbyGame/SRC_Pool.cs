@@ -26,36 +26,36 @@ namespace LobbyGame
 
 		static GameObject GetFreeObjectFromEntry(PoolEntry entry, GameObject prefab, GameObject parent = null)
 		{
-			GameObject gameObject = null;
+			GameObject freeObject = null;
 			// Objects destroyed since they were pooled (e.g. by a scene unload) leave the pool.
 			entry.list.RemoveAll(pooled => pooled == null);
 			using (List<GameObject>.Enumerator enumerator = entry.list.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					GameObject gameObject2 = enumerator.Current;
+					GameObject pooledObject = enumerator.Current;
 					// activeSelf, not activeInHierarchy, so an object inside an inactive parent is
 					// still treated as in use.
-					if (!gameObject2.activeSelf)
+					if (!pooledObject.activeSelf)
 					{
-						gameObject = gameObject2;
+						freeObject = pooledObject;
 						break;
 					}
 				}
 			}
-			if (gameObject == null)
+			if (freeObject == null)
 			{
-				gameObject = parent ? UnityEngine.Object.Instantiate(prefab, parent.transform) : UnityEngine.Object.Instantiate(prefab);
+				freeObject = parent ? UnityEngine.Object.Instantiate(prefab, parent.transform) : UnityEngine.Object.Instantiate(prefab);
 				if(parent)
 				{
-					gameObject.transform.SetParent(parent.transform);
+					freeObject.transform.SetParent(parent.transform);
 				}
-				entry.list.Add(gameObject);
+				entry.list.Add(freeObject);
 			}
 			// Reused objects keep their old parent; the parent argument only applies to newly
 			// created ones.
-			gameObject.SetActive(true);
-			return gameObject;
+			freeObject.SetActive(true);
+			return freeObject;
 		}
 
 		public static GameObject GetFreeObject(GameObject prefab, GameObject parent = null)
@@ -65,10 +65,10 @@ namespace LobbyGame
 			{
 				while (enumerator.MoveNext())
 				{
-					PoolEntry poolEntry2 = enumerator.Current;
-					if (poolEntry2.prefab == prefab)
+					PoolEntry candidate = enumerator.Current;
+					if (candidate.prefab == prefab)
 					{
-						poolEntry = poolEntry2;
+						poolEntry = candidate;
 						break;
 					}
 				}
@@ -91,10 +91,10 @@ namespace LobbyGame
 			{
 				while (enumerator.MoveNext())
 				{
-					PoolEntry poolEntry2 = enumerator.Current;
-					if (poolEntry2.prefab == prefab)
+					PoolEntry candidate = enumerator.Current;
+					if (candidate.prefab == prefab)
 					{
-						poolEntry = poolEntry2;
+						poolEntry = candidate;
 						break;
 					}
 				}
@@ -115,10 +115,10 @@ namespace LobbyGame
 			foreach (PoolEntry entry in entries)
 			{
 				entry.list.RemoveAll(pooled => pooled == null);
-				foreach (GameObject gameOject in entry.list)
+				foreach (GameObject pooledObject in entry.list)
 				{
-					gameOject.transform.SetParent(null);
-					gameOject.SetActive(false);
+					pooledObject.transform.SetParent(null);
+					pooledObject.SetActive(false);
 				}
 			}
 		}
