@@ -239,17 +239,17 @@ public class MarketGamesLoader : MonoBehaviour
             // The absolute x positions decide which end each sprite flies to. If the owl sits
             // farther from centre than the ship, the owl returns to PointFrom and the ship goes to
             // PointTo; otherwise the opposite.
-            float x1 = panelLoading.PhiThuyen.transform.localPosition.x;
-            if (x1 < 0)
+            float shipX = panelLoading.PhiThuyen.transform.localPosition.x;
+            if (shipX < 0)
             {
-                x1 *= -1;
+                shipX *= -1;
             }
-            float x2 = panelLoading.Owl.transform.localPosition.x;
-            if (x2 < 0)
+            float owlX = panelLoading.Owl.transform.localPosition.x;
+            if (owlX < 0)
             {
-                x2 *= -1;
+                owlX *= -1;
             }
-            if (x2 > x1)
+            if (owlX > shipX)
             {
                 panelLoading.Owl.transform.DOLocalMove(panelLoading.PointFrom.localPosition, 1f).SetEase(curveLui);
                 panelLoading.PhiThuyen.transform.DOLocalMove(panelLoading.PointTo.localPosition, 1f).SetEase(curveLen);
@@ -353,15 +353,15 @@ public class MarketGamesLoader : MonoBehaviour
     /// </summary>
     public void OnCheckPlayFree()
     {
-        string hasLeardDaysy;
+        string hasLearnedADay;
         if (!Define.isUserVipMath())
         {
-            hasLeardDaysy = PlayerPrefs.GetString(DataInfo.KEY_HAS_LEARNED_A_DAY);
+            hasLearnedADay = PlayerPrefs.GetString(DataInfo.KEY_HAS_LEARNED_A_DAY);
             if (DataManager.Instance.babilalaCategoryConfig.categoryGamePerDay == 0)
             {
                 ShowPanelOutOfFreeCategory();
             }
-            else if (hasLeardDaysy.Equals(DataInfo.NO))
+            else if (hasLearnedADay.Equals(DataInfo.NO))
             {
                 ShowPanelEarnPlayCategory();
             }
@@ -372,7 +372,7 @@ public class MarketGamesLoader : MonoBehaviour
         }
         else
         {
-            hasLeardDaysy = PlayerPrefs.GetString(DataInfo.KEY_HAS_LEARNED_A_DAY);
+            hasLearnedADay = PlayerPrefs.GetString(DataInfo.KEY_HAS_LEARNED_A_DAY);
             // Defaults to NO when the key was never saved, so a fresh install reaches the math
             // earn-play popup.
             string showGiftMath =PlayerPrefs.GetString(DataInfo.KEY_SHOW_GIFT_DAILY_MATH_LESSON_CONTENT_LIMIT, DataInfo.NO);
@@ -381,7 +381,7 @@ public class MarketGamesLoader : MonoBehaviour
                 showGiftMath.Equals(DataInfo.NO);
                 ShowPanelOutOfFreeCategory();
             }
-            else if (hasLeardDaysy.Equals(DataInfo.NO))
+            else if (hasLearnedADay.Equals(DataInfo.NO))
             {
                 ShowPanelEarnPlayCategory();
             }
