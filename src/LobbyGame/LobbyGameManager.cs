@@ -162,7 +162,7 @@ namespace LobbyGame
 
         /// <summary>
         /// Only the panel chosen differs: non-VIP users always get the out-of-free panel at zero
-        /// plays, while VIP users get the earn-play panel until the reopen flag changes from NO.
+        /// plays, while VIP users get the earn-play panel until the math-gift flag changes from NO.
         /// </summary>
         public void OnCheckPlayFree()
         {
@@ -170,7 +170,7 @@ namespace LobbyGame
             bool isVip = Define.isUserVipMath();
             if (!isVip)
             {
-                string lastPlayTime2 = PlayerPrefs.GetString(DataInfo.KEY_HAS_LEARNED_A_DAY);
+                string hasLearnedADay = PlayerPrefs.GetString(DataInfo.KEY_HAS_LEARNED_A_DAY);
                 if (DataManager.Instance.babilalaCategoryConfig.categoryGamePerDay == 0)
                 {
                     if (market != null)
@@ -181,11 +181,11 @@ namespace LobbyGame
             }
             else
             {
-                string lastPlayTime2 = PlayerPrefs.GetString(DataInfo.KEY_HAS_LEARNED_A_DAY);
-                string reopenApp = PlayerPrefs.GetString(DataInfo.KEY_SHOW_GIFT_DAILY_MATH_LESSON_CONTENT_LIMIT, DataInfo.NO);
+                string hasLearnedADay = PlayerPrefs.GetString(DataInfo.KEY_HAS_LEARNED_A_DAY);
+                string showGiftMath = PlayerPrefs.GetString(DataInfo.KEY_SHOW_GIFT_DAILY_MATH_LESSON_CONTENT_LIMIT, DataInfo.NO);
                 if (DataManager.Instance.babilalaCategoryConfig.categoryGamePerDay == 0)
                 {
-                    if (reopenApp.Equals(DataInfo.NO))
+                    if (showGiftMath.Equals(DataInfo.NO))
                     {
                         if (market != null)
                         {
@@ -352,10 +352,10 @@ namespace LobbyGame
                 RectTransform rectTransform = this._miniLoading?.transform?.parent?.GetComponent<RectTransform>();
                 if (rectTransform)
                 {
-                    Vector2 sizeDelta = rectTransform.rect.size;
+                    Vector2 parentSize = rectTransform.rect.size;
                     // Parks the loader one parent height above its rest position, out of view;
                     // fadeIn tweens it to zero and fadeOut back here.
-                    this.mMiniLoadingPos = new Vector2(0f, (float)sizeDelta.y);
+                    this.mMiniLoadingPos = new Vector2(0f, parentSize.y);
                     this._miniLoading.GetComponent<RectTransform>().anchoredPosition = this.mMiniLoadingPos;
                 }
             }
