@@ -81,12 +81,12 @@ public class CategoryDetailLoader : LoadingPanelController
         int throwIfErrorWithAssetID = 0;
 
         // Throws KeyNotFoundException when the exercise ID has no entry in dicData.
-        var temp = APIRequest.instance.dicData[exerciseID.ToString()];
+        var itemData = APIRequest.instance.dicData[exerciseID.ToString()];
         // The .mp4 extension is added only when the item has no pack_file_window; otherwise the
         // path keeps no extension.
-        if (string.IsNullOrEmpty(temp.pack_file_window))
+        if (string.IsNullOrEmpty(itemData.pack_file_window))
         {
-            path += string.IsNullOrEmpty(temp.pack_file_window) ? ".mp4" : "";
+            path += string.IsNullOrEmpty(itemData.pack_file_window) ? ".mp4" : "";
         }
 
         Downloader.Instance.DownloadFile(LocalPathUtils.domain + url, path, cancelDownload, FinishedDownloading, throwIfErrorWithAssetID).Forget();
@@ -150,7 +150,7 @@ public class CategoryDetailLoader : LoadingPanelController
             }
 
             // The second event always carries the exact seconds, without the buckets.
-            string stringTimeDownloadFirebase2 = timeResultDownloadSuccess.ToString();
+            string stringTimeDownloadBabilala = timeResultDownloadSuccess.ToString();
 
             if (DataManager.Instance.babilalaState.typeTabCategory == TYPE_TAB_CATEGORY.STORY)
             {
@@ -160,10 +160,10 @@ public class CategoryDetailLoader : LoadingPanelController
                 para["DownloadTime"] = stringTimeDownloadFirebase;
                 UsingFirebaseAnalytic.instance.TriggerTimeDownloadStoryFirebase(para);
                 
-                System.Collections.Generic.Dictionary<string,string> para2 = new System.Collections.Generic.Dictionary<string, string>();
-                para2["PartId"] = partid;
-                para2["DownloadTime"] = stringTimeDownloadFirebase2;
-                UsingFirebaseAnalytic.instance.TriggerTimeDownloadStoryBabilala(para2, this.begin.ToString(), this.end.ToString());
+                System.Collections.Generic.Dictionary<string,string> paraBabilala = new System.Collections.Generic.Dictionary<string, string>();
+                paraBabilala["PartId"] = partid;
+                paraBabilala["DownloadTime"] = stringTimeDownloadBabilala;
+                UsingFirebaseAnalytic.instance.TriggerTimeDownloadStoryBabilala(paraBabilala, this.begin.ToString(), this.end.ToString());
             }
             if (DataManager.Instance.babilalaState.typeTabCategory == TYPE_TAB_CATEGORY.GAME)
             {
@@ -173,10 +173,10 @@ public class CategoryDetailLoader : LoadingPanelController
                 para["DownloadTime"] = stringTimeDownloadFirebase;
                 UsingFirebaseAnalytic.instance.TriggerTimeDownloadGameFirebase(para);
                 
-                System.Collections.Generic.Dictionary<string,string> para2 = new System.Collections.Generic.Dictionary<string, string>();
-                para2["PartId"] = partid;
-                para2["DownloadTime"] = stringTimeDownloadFirebase2;
-                UsingFirebaseAnalytic.instance.TriggerTimeDownloadGameBabilala(para2, this.begin.ToString(), this.end.ToString());
+                System.Collections.Generic.Dictionary<string,string> paraBabilala = new System.Collections.Generic.Dictionary<string, string>();
+                paraBabilala["PartId"] = partid;
+                paraBabilala["DownloadTime"] = stringTimeDownloadBabilala;
+                UsingFirebaseAnalytic.instance.TriggerTimeDownloadGameBabilala(paraBabilala, this.begin.ToString(), this.end.ToString());
             }
             if (DataManager.Instance.babilalaState.typeTabCategory == TYPE_TAB_CATEGORY.VIDEO)
             {
@@ -186,18 +186,18 @@ public class CategoryDetailLoader : LoadingPanelController
                 para["DownloadTime"] = stringTimeDownloadFirebase;
                 UsingFirebaseAnalytic.instance.TriggerTimeDownloadVideoFirebase(para);
                 
-                System.Collections.Generic.Dictionary<string,string> para2 = new System.Collections.Generic.Dictionary<string, string>();
-                para2["PartId"] = partid;
-                para2["DownloadTime"] = stringTimeDownloadFirebase2;
-                UsingFirebaseAnalytic.instance.TriggerTimeDownloadVideoBabilala(para2, this.begin.ToString(), this.end.ToString());
+                System.Collections.Generic.Dictionary<string,string> paraBabilala = new System.Collections.Generic.Dictionary<string, string>();
+                paraBabilala["PartId"] = partid;
+                paraBabilala["DownloadTime"] = stringTimeDownloadBabilala;
+                UsingFirebaseAnalytic.instance.TriggerTimeDownloadVideoBabilala(paraBabilala, this.begin.ToString(), this.end.ToString());
             }
             
-            StartCoroutine(FinishedLoading2());
+            StartCoroutine(FinishedLoading());
         }
     }
     private System.DateTime begin,end;
 
-    IEnumerator FinishedLoading2()
+    IEnumerator FinishedLoading()
     {
         // The 1.3 s delay before letting DetailController start instantiating games.
         yield return new WaitForSeconds(1.3f);
@@ -220,15 +220,15 @@ public class CategoryDetailLoader : LoadingPanelController
     /// </summary>
     private void ShowMessageLostInternetConnection()
     {
-        GameObject packagePanel = Instantiate(PanelPopUpPanelThongBao,
+        GameObject noticePanel = Instantiate(PanelPopUpPanelThongBao,
             GameObject.FindGameObjectWithTag("PopupRoot").transform);
-        packagePanel.transform.SetAsLastSibling();
-        PanelPopUpThongBaoUnLock panelPopUpPackage = packagePanel.GetComponent<PanelPopUpThongBaoUnLock>();
-        panelPopUpPackage.ShowPopupDisconnectNetwork();
+        noticePanel.transform.SetAsLastSibling();
+        PanelPopUpThongBaoUnLock panelPopUpNotice = noticePanel.GetComponent<PanelPopUpThongBaoUnLock>();
+        panelPopUpNotice.ShowPopupDisconnectNetwork();
         // Falls back to a default message when the popup's text is blank.
-        if (panelPopUpPackage.textPopUp1.text.Trim().Equals(string.Empty))
+        if (panelPopUpNotice.textPopUp1.text.Trim().Equals(string.Empty))
         {
-            panelPopUpPackage.textPopUp1.text = "Download failed.";
+            panelPopUpNotice.textPopUp1.text = "Download failed.";
         }
         DetailController.UnloadCategoryDetail();
     }
