@@ -116,8 +116,7 @@ public class CategoryItem : MonoBehaviour
     {
         Texture2D texture = new Texture2D(1, 1);
         texture.LoadImage(File.ReadAllBytes(localPath));
-        Sprite sprite = texture.ToSprite();
-        thumb.sprite = loadedSprite = sprite;
+        thumb.sprite = loadedSprite = texture.ToSprite();
     }
 
     private void LoadPresentImage()
@@ -145,14 +144,14 @@ public class CategoryItem : MonoBehaviour
         int numberOfMinutes = time / 60;
         int numberOfSeconds = time % 60;
 
-        string durationTime;
+        string durationMinutes;
         if (numberOfMinutes < 10)
         {
-            durationTime = "0" + numberOfMinutes;
+            durationMinutes = "0" + numberOfMinutes;
         }
         else
         {
-            durationTime = numberOfMinutes.ToString();
+            durationMinutes = numberOfMinutes.ToString();
         }
 
         string durationSeconds;
@@ -165,7 +164,7 @@ public class CategoryItem : MonoBehaviour
             durationSeconds = numberOfSeconds.ToString();
         }
 
-        return durationTime + ":" + durationSeconds;
+        return durationMinutes + ":" + durationSeconds;
     }
 
     public void OnClickItemButton()
