@@ -109,9 +109,8 @@ public class CategoryItemGameUnit : MonoBehaviour
             {
                 // The pivot is at the bottom-left with 1 pixel per unit, unlike the centered
                 // sprite from a fresh download.
-                Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero, 1);
-                thumb.sprite = loadedSprite = sprite;
-            };
+                thumb.sprite = loadedSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero, 1);
+            }
         }
     }
 
