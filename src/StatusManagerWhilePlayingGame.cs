@@ -724,8 +724,9 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
                 dgm.StartNewData(partId, true).Forget();
                 partStatus = LessonAndPartIdentity.partIdentity.Find(a => a.partIdentity == partId);
 
-                // partStatus is the same reference found at 672 unless the re-fetch replaced the
-                // list entry. The lambda watches whichever instance the second Find returned.
+                // partStatus is the same reference the first Find returned unless the re-fetch
+                // replaced the list entry. The lambda watches whichever instance the second Find
+                // returned.
                 yield return new WaitUntil(() =>
                 {
 
@@ -1214,7 +1215,7 @@ public class StatusManagerWhilePlayingGame : MonoBehaviour
         }
 
         // On the non-live path the loading panel is destroyed here. loadingPanelController is
-        // nulled later at 1183. The live path destroys it in its own branch instead.
+        // nulled further down. The live path destroys it in its own branch instead.
         loadingPanelController.panelLoading.gameObject.SetActive(false);
         Destroy(loadingPanelController.panelLoading.gameObject);
         Destroy(loadingPanelController);
